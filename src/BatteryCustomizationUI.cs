@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using BGC.Parameters;
-using BGC.UI.Dialogs;
-using BGC.UI.Panels;
+using RALNOFEN.Parameters;
+using RALNOFEN.UI.Dialogs;
+using RALNOFEN.UI.Panels;
 using Stimuli;
 using Serialization;
 

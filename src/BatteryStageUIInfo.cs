@@ -1,11 +1,11 @@
 using System;
-using BGC.Extensions;
-using BGC.Mathematics;
+using RALNOFEN.Extensions;
+using RALNOFEN.Mathematics;
 using UnityEngine;
 using UnityEngine.UI;
 
 using Stimuli;
-using BGC.UI.Dialogs;
+using RALNOFEN.UI.Dialogs;
 
 public class BatteryStageUIInfo
 {

@@ -6,14 +6,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using BGC.Audio;
-using BGC.Drawing;
-using BGC.RawData;
-using BGC.Users;
-using BGC.UI.Dialogs;
-using BGC.Parameters;
-using BGC.Localization;
-using BGC.Utility;
+using RALNOFEN.Audio;
+using RALNOFEN.Drawing;
+using RALNOFEN.Users;
+using RALNOFEN.UI.Dialogs;
+using RALNOFEN.Parameters;
+using Localization;
+using RALNOFEN.Utility;
 using LightJson;
 using ACT.Drawing;
 
@@ -22,7 +21,7 @@ public class DrawingTaskEngine : ACT.Utility.PortraitModePanel
 {
     // Various actions that the engine needs to perform
     [Header ("Engine References")]
-    [SerializeField] private BGCClipPlayer clipPlayer = null;
+    [SerializeField] private RALNOFENClipPlayer clipPlayer = null;
 
 
     // UI Elements that are part of the drawing task

@@ -52,7 +52,7 @@ public class MenuManager : MonoBehaviour
     
     [Header("Engine References")]
     [SerializeField] private RALNOFEN.UI.Panels.ModePanelManager panelManager;
-    [SerializeField] private TitleScreenUI titleScreenManager;
+    [SerializeField] private RALNOFENScienceUserIDMenu titleScreenManager;
     [SerializeField] private ManagePanelUI managePanelUI;
     [SerializeField] private ViewReportsPanelUI viewReportsPanelUI;
     [SerializeField] private AssessmentSettingsUI assessmentSettingsUI;

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using ACT.Question;
 using ACT.Utility;
-using BGC.Audio;
-using BGC.Parameters;
-using BGC.Scripting;
-using BGC.UI.Dialogs;
-using BGC.UI.Panels;
-using BGC.Users;
-using BGC.Utility;
+using RALNOFEN.Audio;
+using RALNOFEN.Parameters;
+using RALNOFEN.Scripting;
+using RALNOFEN.UI.Dialogs;
+using RALNOFEN.UI.Panels;
+using RALNOFEN.Users;
+using RALNOFEN.Utility;
 using LightJson;
 using Localization;
 using Stimuli;
@@ -26,7 +26,7 @@ public class QuestionTaskEngine : PortraitModePanel
 	// Exported Variables (Set in Inspector)
 	[Header("Engine References")]
 	[SerializeField]
-	private BGCClipPlayer clipPlayer;
+	private RALNOFENClipPlayer clipPlayer;
 
 	[SerializeField]
 	private ModePanelManager modePanelManager;

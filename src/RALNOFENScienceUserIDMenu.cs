@@ -1,11 +1,9 @@
 using RALNOFEN.IO;
 using RALNOFEN.MonoUtility;
 using RALNOFEN.Study;
-using RALNOFEN.UI;
 using RALNOFEN.UI.CI.Dialogs;
 using RALNOFEN.UI.Dialogs;
 using RALNOFEN.UI.Panels;
-using RALNOFEN.UI.TrialInfo;
 using RALNOFEN.Users;
 using System;
 using System.Collections;

@@ -5,11 +5,11 @@ using System.Linq;
 
 using ACT.TrailMaking;
 using ACT.Utility;
+using Localization;
 
 using RALNOFEN.Audio;
 using RALNOFEN.DataStructures.Generic;
 using RALNOFEN.Drawing;
-using RALNOFEN.Mathematics;
 using RALNOFEN.Parameters;
 using RALNOFEN.Scripting;
 using RALNOFEN.Users;

@@ -1,4 +1,4 @@
-using BGC.Parameters;
+using RALNOFEN.Parameters;
 using System.Collections.Generic;
 
 namespace Stimuli

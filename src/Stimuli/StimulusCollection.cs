@@ -1,4 +1,4 @@
-using BGC.Parameters;
+using RALNOFEN.Parameters;
 using Stimuli.Clicks;
 using Stimuli.Custom;
 using Stimuli.DichoticSentences;

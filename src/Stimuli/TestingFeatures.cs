@@ -1,12 +1,12 @@
-using BGC.Parameters;
-using BGC.Parameters.Algorithms;
-using BGC.Parameters.Algorithms.AdaptiveScan;
-using BGC.Parameters.Algorithms.ConstantStimulus;
-using BGC.Parameters.Algorithms.FixedPresentation;
-using BGC.Parameters.Algorithms.Progressive;
-using BGC.Parameters.Algorithms.Scripted;
-using BGC.Parameters.Algorithms.SimpleStaircase;
-using BGC.Parameters.Algorithms.StagedStaircase;
+using RALNOFEN.Parameters;
+using RALNOFEN.Parameters.Algorithms;
+using RALNOFEN.Parameters.Algorithms.AdaptiveScan;
+using RALNOFEN.Parameters.Algorithms.ConstantStimulus;
+using RALNOFEN.Parameters.Algorithms.FixedPresentation;
+using RALNOFEN.Parameters.Algorithms.Progressive;
+using RALNOFEN.Parameters.Algorithms.Scripted;
+using RALNOFEN.Parameters.Algorithms.SimpleStaircase;
+using RALNOFEN.Parameters.Algorithms.StagedStaircase;
 
 namespace Stimuli
 {

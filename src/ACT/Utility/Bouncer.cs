@@ -1,0 +1,37 @@
+using UnityEngine;
+
+namespace ACT.Utility
+{
+    /// <summary>
+    /// Moves an object up and down from wherever it is placed, by up to bounceLength; one way takes
+    /// 1 / bounceSpeed seconds.
+    /// </summary>
+    public class Bouncer
+    {
+        private readonly GameObject target;
+        private readonly float bounceLength;
+        private readonly float bounceSpeed;
+        private float lastOffset = 0;
+
+        public Bouncer(GameObject target, float bounceLength, float bounceSpeed)
+        {
+            this.target = target;
+            this.bounceLength = bounceLength;
+            this.bounceSpeed = bounceSpeed;
+        }
+
+        public void Update()
+        {
+            if (target == null || !target.activeInHierarchy)
+            {
+                return;
+            }
+
+            // Only the change of offset is applied, so a move or re-parenting in between is kept.
+            float phase = Time.time * bounceSpeed % 2f;
+            float offset = (phase > 1f ? 2f - phase : phase) * bounceLength;
+            target.transform.localPosition += new Vector3(0, offset - lastOffset, 0);
+            lastOffset = offset;
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System.Linq;
+using UnityEngine;
+using RALNOFEN.Audio;
+
+namespace Scene
+{
+    public static partial class SceneBuilder
+    {
+        #region Task Engines
+
+        public static QAAQTaskEngine BuildQAAQTaskEngine(Transform canvas) =>
+            BuildTrialTask<QAAQTaskEngine>(canvas, "QAAQTaskPanel", false, "Interval2", "Interval3");
+
+        /// <summary>
+        /// The colour-by-number grid: "Blue1Button" .. "Green8Button".
+        /// </summary>
+        public static SpatialReleaseEngine BuildSpatialReleaseEngine(Transform canvas) =>
+            BuildTrialTask<SpatialReleaseEngine>(canvas, "SpatialReleasePanel", false, CallSignResponses());
+
+        public static PipesTaskEngine BuildPipesTaskEngine(Transform canvas) =>
+            BuildTrialTask<PipesTaskEngine>(canvas, "PipesTaskPanel", false, CallSignResponses());
+
+        public static SwipeTaskEngine BuildSwipeTaskEngine(Transform canvas) =>
+            BuildTrialTask<SwipeTaskEngine>(canvas, "SwipeTaskPanel", false, "Up", "Down", "Left", "Right");
+
+        public static DichoticSentencesTaskEngine BuildDichoticSentencesTaskEngine(Transform canvas) =>
+            BuildTrialTask<DichoticSentencesTaskEngine>(canvas, "DichoticSentencesPanel", false,
+                Numbered("Sentence", DichoticSentencesTaskEngine.SentenceCount));
+
+        public static DigitSequenceEngine BuildDigitSequenceEngine(Transform canvas) =>
+            BuildTrialTask<DigitSequenceEngine>(canvas, "DigitSequencePanel", true);
+
+        public static DialTaskEngine BuildDialTaskEngine(Transform canvas) =>
+            BuildTrialTask<DialTaskEngine>(canvas, "DialTaskPanel", true);
+
+        public static YesNoTaskEngine BuildYesNoTaskEngine(Transform canvas) =>
+            BuildTrialTask<YesNoTaskEngine>(canvas, "YesNoTaskPanel", false, "Yes", "No");
+
+        public static CustomSelectionTaskEngine BuildCustomSelectionTaskEngine(Transform canvas) =>
+            BuildTrialTask<CustomSelectionTaskEngine>(canvas, "CustomSelectionPanel", false, Numbered("Option", 8));
+
+        private static string[] Numbered(string prefix, int count) =>
+            Enumerable.Range(1, count).Select(x => prefix + x).ToArray();
+
+        private static string[] CallSignResponses() =>
+            SpatialReleaseEngine.Colors.SelectMany(x => Numbered(x, SpatialReleaseEngine.NumberCount)).ToArray();
+
+        /// <summary>
+        /// An inactive task panel with its clip player, texts, one "&lt;response&gt;Button" per response,
+        /// a "ResponseField" and "SubmitButton" when the response is typed, and "NextButton" and
+        /// "QuitButton".
+        /// </summary>
+        private static T BuildTrialTask<T>(Transform canvas, string name, bool typed, params string[] responses)
+            where T : TrialTaskEngine
+        {
+            GameObject panel = CreateObject(name, canvas);
+            panel.SetActive(false);
+            Transform root = panel.transform;
+
+            T engine = panel.AddComponent<T>();
+            engine.SetField("clipPlayer", panel.AddComponent<RALNOFENClipPlayer>())
+                .SetField("instructionsText", CreateText("InstructionsText", root))
+                .SetField("feedbackText", CreateText("FeedbackText", root))
+                .SetField("responseButtons", responses.Select(x => CreateButton(x + "Button", root, x)).ToArray());
+
+            if (typed)
+            {
+                engine.SetField("responseField", CreateInputField("ResponseField", root))
+                    .SetField("submitButton", CreateButton("SubmitButton", root, "Submit"));
+            }
+
+            return engine.SetField("nextButton", CreateButton("NextButton", root, "Next"))
+                .SetField("quitButton", CreateButton("QuitButton", root, "Quit"));
+        }
+
+        #endregion Task Engines
+    }
+}

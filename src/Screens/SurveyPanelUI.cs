@@ -1,0 +1,70 @@
+using LightJson;
+using RALNOFEN.Scripting;
+using Stimuli;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Asks the survey's questions one by one; a pressed answer is stored in the question's variable
+/// and the next question follows.
+/// </summary>
+public class SurveyPanelUI : StageEnginePanel
+{
+    [SerializeField] private Text titleText = null;
+    [SerializeField] private Text questionText = null;
+    [SerializeField] private Button[] answerButtons = null;
+
+    private SurveyStageInfo survey;
+    private int questionIndex;
+    private JsonArray answers;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        ListenAll(answerButtons, AnswerPressed);
+    }
+
+    public void StartSurvey(SurveyStageInfo surveyStageInfo, GlobalRuntimeContext scriptContext)
+    {
+        BeginStage(surveyStageInfo, scriptContext);
+        survey = surveyStageInfo;
+        titleText.text = survey.Title;
+        questionIndex = 0;
+        answers = new JsonArray();
+        ShowQuestion();
+    }
+
+    private void ShowQuestion()
+    {
+        if (questionIndex >= survey.Questions.Count)
+        {
+            FinishStage(new JsonObject { ["Answers"] = answers });
+            return;
+        }
+
+        questionText.text = survey.Questions[questionIndex].QuestionText;
+        ShowButtons(answerButtons, survey.Questions[questionIndex].GetAnswers());
+    }
+
+    private void AnswerPressed(int answerIndex)
+    {
+        if (!Running)
+        {
+            return;
+        }
+
+        SurveyQuestion question = survey.Questions[questionIndex];
+        string answer = question.GetAnswers()[answerIndex];
+        answers.Add(new JsonObject
+        {
+            ["QuestionIndex"] = questionIndex,
+            ["QuestionText"] = question.QuestionText,
+            ["AnswerIndex"] = answerIndex,
+            ["AnswerText"] = answer
+        });
+        SetOutput(question.VariableName, answer);
+
+        questionIndex++;
+        ShowQuestion();
+    }
+}

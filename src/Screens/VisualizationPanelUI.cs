@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using System.Text;
+using RALNOFEN.Audio;
+using RALNOFEN.Scripting;
+using RALNOFEN.UI.Panels;
+using Stimuli;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Renders one set of an assessment's stimuli (a standard and a target interval) and lists each
+/// clip's length, channels and level.
+/// </summary>
+public class VisualizationPanelUI : ModePanel
+{
+    [SerializeField] private MenuManager menuManager = null;
+    [SerializeField] private Text titleText = null;
+    [SerializeField] private Text clipsText = null;
+    [SerializeField] private Button backButton = null;
+
+    private StimulusCollectionRenderer stimulusRenderer = null;
+
+    private void Awake()
+    {
+        backButton.onClick.AddListener(BackPressed);
+    }
+
+    public void ShowVisualization(AssessmentInfo assessmentInfo, GlobalRuntimeContext scriptContext)
+    {
+        // A clone, so drawing random values never changes the edited assessment.
+        AssessmentInfo assessment = assessmentInfo.Clone();
+        assessment.InitializeParameters(scriptContext);
+        stimulusRenderer = assessment.StimulusCollection.ConstructSound(2);
+        assessment.InitializeScripts(scriptContext);
+        assessment.InitializeAssessment();
+
+        titleText.text = "Visualization: " + assessment.Name;
+        clipsText.text = "Rendering...";
+        stimulusRenderer.BuildSet(new[] { false, true });
+    }
+
+    private void Update()
+    {
+        if (stimulusRenderer == null || !stimulusRenderer.AllSoundsReady)
+        {
+            return;
+        }
+
+        if (!string.IsNullOrEmpty(stimulusRenderer.errorReport))
+        {
+            clipsText.text = "Error: " + stimulusRenderer.errorReport;
+        }
+        else
+        {
+            StringBuilder builder = new StringBuilder();
+            int index = 1;
+            foreach (IBGCStream clip in stimulusRenderer.GetClips())
+            {
+                builder.AppendLine($"Clip {index++}: {clip.Duration:0.000} s, {clip.Channels} channels, {GetLevel(clip):0.0} dB RMS");
+            }
+            clipsText.text = index == 1 ? "No clips" : builder.ToString().TrimEnd();
+        }
+        stimulusRenderer = null;
+    }
+
+    /// <summary>
+    /// RMS level of all samples in dB full scale.
+    /// </summary>
+    private static double GetLevel(IBGCStream clip)
+    {
+        float[] samples = new float[clip.TotalSamples];
+        clip.Reset();
+        int read = clip.Read(samples, 0, samples.Length);
+        clip.Reset();
+        double rms = Math.Sqrt(samples.Take(read).Sum(x => (double)x * x) / Math.Max(read, 1));
+        return 20 * Math.Log10(Math.Max(rms, 1e-10));
+    }
+
+    private void BackPressed()
+    {
+        stimulusRenderer = null;
+        menuManager.PopWindowState();
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using RALNOFEN.Parameters;
+
+namespace Stimuli.FM
+{
+    /// <summary>
+    /// A tone whose frequency swings sinusoidally by the depth around the carrier in the target,
+    /// and a steady carrier in the standard.
+    /// </summary>
+    [PropertyChoiceTitle("Frequency Modulation", "")]
+    [DoubleFieldDisplay("Frequency", "Carrier Frequency", 1000.0, 20.0, 20000.0, "Hz")]
+    [DoubleFieldDisplay("Rate", "Modulation Rate", 2.0, 0.0, 1000.0, "Hz")]
+    [DoubleFieldDisplay("Depth", "Modulation Depth", 10.0, 0.0, 10000.0, "Hz")]
+    public class FrequencyModulationStimulus : TimedStimulus
+    {
+        [DisplayInputField("Frequency")]
+        public double Frequency { get; set; }
+
+        [DisplayInputField("Rate")]
+        public double Rate { get; set; }
+
+        [DisplayInputField("Depth")]
+        public double Depth { get; set; }
+
+        public override float[] Render(bool target, Random random, out int channels)
+        {
+            channels = 1;
+            double depth = target ? Depth : 0.0;
+            return Synth.Shape(Synth.Tone(t => Frequency + depth * Math.Sin(2.0 * Math.PI * Rate * t), Seconds(target)), Level);
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using RALNOFEN.Web;
+using UnityEngine;
+
+namespace Stimuli
+{
+    /// <summary>
+    /// Downloaded stimulus modules: the server's Modules/&lt;ModuleType&gt;/ folder is copied to
+    /// &lt;data&gt;/Modules/&lt;ModuleType&gt;/.
+    /// </summary>
+    public static class ModuleLibrary
+    {
+        public static string GetPath(ModuleType module)
+        {
+            return Path.Combine(Application.persistentDataPath, "Modules", module.ToString());
+        }
+
+        public static bool IsAvailable(ModuleType module)
+        {
+            string folder = GetPath(module);
+            return Directory.Exists(folder) && Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).Any();
+        }
+
+        /// <summary>
+        /// Throws when the server lacks the module.
+        /// </summary>
+        public static Task Download(ModuleType module)
+        {
+            string source = Path.Combine(ServerFolder.Path, "Modules", module.ToString());
+            string target = GetPath(module);
+            return Task.Run(() =>
+            {
+                if (!Directory.Exists(source))
+                {
+                    throw new Exception($"Module {module} is missing on the server.");
+                }
+                foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+                {
+                    string destination = Path.Combine(target, Path.GetRelativePath(source, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                    File.Copy(file, destination, true);
+                }
+            });
+        }
+
+        /// <summary>
+        /// One of the module's recordings, drawn at random, as mono scaled to the level.
+        /// </summary>
+        public static float[] ReadRandomWav(ModuleType module, System.Random random, double level)
+        {
+            string[] files = Directory.GetFiles(GetPath(module), "*.wav", SearchOption.AllDirectories);
+            Array.Sort(files, StringComparer.Ordinal);
+            float[] samples = Synth.ReadWav(files[random.Next(files.Length)], out int channels);
+            float[] mono = new float[samples.Length / channels];
+            for (int i = 0; i < samples.Length; i++)
+            {
+                mono[i / channels] += samples[i] / channels;
+            }
+            return Synth.Scale(mono, level);
+        }
+    }
+}

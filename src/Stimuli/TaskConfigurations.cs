@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using RALNOFEN.Parameters;
+using RALNOFEN.Parameters.Algorithms;
+using RALNOFEN.Parameters.Algorithms.AdaptiveScan;
+using RALNOFEN.Parameters.Algorithms.ConstantStimulus;
+using RALNOFEN.Parameters.Algorithms.FixedPresentation;
+using RALNOFEN.Parameters.Algorithms.Progressive;
+using RALNOFEN.Parameters.Algorithms.Scripted;
+using RALNOFEN.Parameters.Algorithms.SimpleStaircase;
+using RALNOFEN.Parameters.Algorithms.StagedStaircase;
+
+namespace Stimuli
+{
+    /// <summary>
+    /// Base of the task configurations whose trials are scored right or wrong for one algorithm.
+    /// </summary>
+    public abstract class BinaryTaskConfiguration : StimulusPropertyGroup, ITaskConfiguration
+    {
+        [AppendSelection(
+            typeof(SimpleStaircaseAlgorithm),
+            typeof(StagedStaircaseAlgorithm),
+            typeof(FixedPresentationAlgorithm),
+            typeof(ProgressiveAlgorithm),
+            typeof(ConstantStimulusAlgorithm),
+            typeof(AdaptiveScanAlgorithm),
+            typeof(ScriptedAlgorithm)
+        )]
+        public IBinaryOutcomeAlgorithm Algorithm { get; set; }
+
+        public abstract TaskType GetTaskType();
+
+        IAlgorithm ITaskConfiguration.GetAlgorithm()
+        {
+            return Algorithm;
+        }
+    }
+
+    /// <summary>
+    /// Swipe task: the target sound is answered by a swipe in the target direction, the standard
+    /// sound by a swipe the other way, along the chosen orientation.
+    /// </summary>
+    [PropertyChoiceTitle("REABX Swipe", "")]
+    [EnumDropdownDisplay("Orientation", "Orientation", (int)SwipeOrientation.LeftRight, "OrientationChoices")]
+    public class SwipeTask : BinaryTaskConfiguration
+    {
+        [AppendSelection(typeof(FixedSwipeDirection))]
+        public ISwipeTargetDirection TargetDirection { get; set; }
+
+        [DisplayInputField("Orientation")]
+        public SwipeOrientation Orientation { get; set; }
+
+        public override TaskType GetTaskType() => TaskType.REABX;
+
+        public static List<ValueNamePair> OrientationChoices()
+        {
+            return new List<ValueNamePair>()
+            {
+                new ValueNamePair((int)SwipeOrientation.LeftRight, SwipeOrientation.LeftRight.ToDisplayName()),
+                new ValueNamePair((int)SwipeOrientation.UpDown, SwipeOrientation.UpDown.ToDisplayName())
+            };
+        }
+    }
+
+    [PropertyChoiceTitle("Dichotic Sentence Identification", "")]
+    public class DichoticSentencesTask : BinaryTaskConfiguration
+    {
+        public override TaskType GetTaskType() => TaskType.DSI;
+    }
+
+    [PropertyChoiceTitle("Digit Sequence", "")]
+    public class DigitSequenceTask : BinaryTaskConfiguration
+    {
+        public override TaskType GetTaskType() => TaskType.DigitSequence;
+    }
+
+    /// <summary>
+    /// Dial task: the value heard is answered on a dial running from the minimum to the maximum.
+    /// </summary>
+    [PropertyChoiceTitle("Dial", "")]
+    [IntFieldDisplay("Minimum", "Minimum Value", 1, -1000, 1000)]
+    [IntFieldDisplay("Maximum", "Maximum Value", 10, -1000, 1000)]
+    public class DialTask : BinaryTaskConfiguration
+    {
+        [DisplayInputField("Minimum")]
+        public int Minimum { get; set; }
+
+        [DisplayInputField("Maximum")]
+        public int Maximum { get; set; }
+
+        public override TaskType GetTaskType() => TaskType.DialTask;
+    }
+
+    [PropertyChoiceTitle("Yes/No", "")]
+    public class YesNoTask : BinaryTaskConfiguration
+    {
+        public override TaskType GetTaskType() => TaskType.YesNo;
+    }
+
+    /// <summary>
+    /// Custom selection: one of the options (comma-separated) is the answer of each trial.
+    /// </summary>
+    [PropertyChoiceTitle("Custom Selection", "")]
+    [StringFieldDisplay("Options", "Options", "A,B,C")]
+    public class CustomSelectionTask : BinaryTaskConfiguration
+    {
+        [DisplayInputField("Options")]
+        public string Options { get; set; }
+
+        public override TaskType GetTaskType() => TaskType.CustomSelection;
+    }
+}

@@ -1,0 +1,99 @@
+using RALNOFEN.Parameters;
+using RALNOFEN.Parameters.Algorithms;
+
+namespace Stimuli
+{
+    /// <summary>
+    /// Base of the groups that configure stimuli and tasks.
+    /// </summary>
+    public abstract class StimulusPropertyGroup : CommonPropertyGroup
+    {
+    }
+
+    public interface ITestingFeatures
+    {
+        bool GetDisplayParameters();
+        bool GetDisplayFeedback();
+        bool GetHideIncomingTransition();
+    }
+
+    public interface ITaskConfiguration
+    {
+        TaskType GetTaskType();
+        IAlgorithm GetAlgorithm();
+    }
+
+    public interface ICRMGridTask
+    {
+        bool Interruptible { get; }
+        bool AutoAdvance { get; }
+        double InterTrialInterval { get; }
+        IBinaryOutcomeAlgorithm GetAlgorithm();
+    }
+
+    public interface ICRMPipesTask
+    {
+        IBinaryOutcomeAlgorithm GetAlgorithm();
+    }
+
+    /// <summary>
+    /// Timing of the interval tasks, in seconds.
+    /// </summary>
+    public interface IIntervalTaskParameters
+    {
+        IntervalStyle IntervalStyle { get; }
+        double InterStimulusInterval { get; }
+        double MinimumStimulusInterval { get; }
+        double FeedbackDuration { get; }
+        double InterTrialInterval { get; }
+        IBinaryOutcomeAlgorithm GetAlgorithm();
+    }
+
+    /// <summary>
+    /// Stored as integers: keep the values.
+    /// </summary>
+    public enum IntervalStyle
+    {
+        Sterile = 0,
+        Cartoon = 1,
+        Stylish = 2
+    }
+
+    public interface IIntertrialInterval
+    {
+        /// <summary>
+        /// Seconds.
+        /// </summary>
+        double GetDuration();
+    }
+
+    public interface ISwipeTargetDirection
+    {
+        SwipeTargetDirection GetTargetSwipeDirection();
+    }
+
+    /// <summary>
+    /// Stored as integers: keep the values.
+    /// </summary>
+    public enum SwipeTargetDirection
+    {
+        Right = 0,
+        Left = 1,
+        Up = 2,
+        Down = 3
+    }
+
+    public enum SwipeOrientation
+    {
+        UpDown = 0,
+        LeftRight = 1
+    }
+
+    public interface ISimulusDuration
+    {
+        /// <summary>
+        /// Seconds.
+        /// </summary>
+        double GetStimulusDuration(bool target);
+    }
+}

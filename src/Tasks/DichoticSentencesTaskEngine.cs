@@ -1,0 +1,43 @@
+using System;
+using RALNOFEN.Parameters.Algorithms;
+using Stimuli;
+
+/// <summary>
+/// Dichotic sentence identification: two different sentences play at once, one in each ear, and
+/// the participant picks both from the sentence buttons ("Sentence1Button".."Sentence6Button").
+/// </summary>
+public class DichoticSentencesTaskEngine : TrialTaskEngine
+{
+    public const int SentenceCount = 6;
+
+    private string firstPick;
+
+    protected override IBinaryOutcomeAlgorithm ReadConfiguration(ITaskConfiguration configuration) =>
+        (configuration as DichoticSentencesTask)?.Algorithm;
+
+    protected override (string target, bool[] targets) NextTrial()
+    {
+        firstPick = null;
+        int left = random.Next(SentenceCount) + 1;
+        int right = (left + random.Next(SentenceCount - 1)) % SentenceCount + 1;
+        return (Pair($"Sentence{left}", $"Sentence{right}"), singleTarget);
+    }
+
+    /// <summary>
+    /// The response is complete with the second, different sentence.
+    /// </summary>
+    protected override string CollectResponse(string clicked)
+    {
+        if (firstPick == null || firstPick == clicked)
+        {
+            firstPick = clicked;
+            return null;
+        }
+
+        return Pair(firstPick, clicked);
+    }
+
+    private static string Pair(string a, string b) => string.CompareOrdinal(a, b) < 0 ? $"{a}+{b}" : $"{b}+{a}";
+
+    protected override string Instructions => "Choose the two sentences you heard, one in each ear.";
+}

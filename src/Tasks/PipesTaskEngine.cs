@@ -1,0 +1,15 @@
+using RALNOFEN.Parameters.Algorithms;
+using Stimuli;
+
+/// <summary>
+/// CRM pipes task: the same call-sign sentences, answered with the colour and number heard.
+/// </summary>
+public class PipesTaskEngine : TrialTaskEngine
+{
+    protected override IBinaryOutcomeAlgorithm ReadConfiguration(ITaskConfiguration configuration) =>
+        (configuration as ICRMPipesTask)?.GetAlgorithm();
+
+    protected override (string target, bool[] targets) NextTrial() => (SpatialReleaseEngine.NextCallSignTarget(), singleTarget);
+
+    protected override string Instructions => "Choose the pipe of the colour and number you heard.";
+}

@@ -1,0 +1,29 @@
+using RALNOFEN.Parameters.Algorithms;
+using Stimuli;
+
+/// <summary>
+/// CRM grid task: a call-sign sentence ("Ready Baron, go to blue one now") is answered on a grid
+/// of colour-by-number buttons, named e.g. "Blue1Button".
+/// </summary>
+public class SpatialReleaseEngine : TrialTaskEngine
+{
+    public static readonly string[] Colors = { "Blue", "Red", "White", "Green" };
+    public const int NumberCount = 8;
+
+    private ICRMGridTask task;
+
+    protected override IBinaryOutcomeAlgorithm ReadConfiguration(ITaskConfiguration configuration)
+    {
+        task = configuration as ICRMGridTask;
+        return task?.GetAlgorithm();
+    }
+
+    protected override (string target, bool[] targets) NextTrial() => (NextCallSignTarget(), singleTarget);
+
+    public static string NextCallSignTarget() => Colors[random.Next(Colors.Length)] + (random.Next(NumberCount) + 1);
+
+    protected override string Instructions => "Choose the colour and number you heard after \"Baron\".";
+    protected override bool RespondDuringPlayback => task.Interruptible;
+    protected override bool AutoAdvance => task.AutoAdvance;
+    protected override double InterTrialInterval => task.InterTrialInterval;
+}

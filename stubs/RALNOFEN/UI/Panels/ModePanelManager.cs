@@ -1,0 +1,58 @@
+// Stand-in for the helper library: shows one ModePanel at a time (transitions are instant).
+using System;
+using UnityEngine;
+
+namespace RALNOFEN.UI.Panels
+{
+    public enum ShowPanelMode
+    {
+        LinkedShow,
+        LinkedPush,
+        LinkedPop,
+        LinkedTransposition,
+        LinkedInstantSwitch
+    }
+
+    public class ModePanelManager : MonoBehaviour
+    {
+        public ModePanel CurrentPanel { get; private set; }
+
+        public void ImmediatePanelSet(ModePanel panel)
+        {
+            SetPanelActive(panel, ShowPanelMode.LinkedInstantSwitch);
+        }
+
+        /// <summary>
+        /// The old panel loses focus and is hidden, then the new one is shown and acquires focus.
+        /// A null panel only takes the focus away. The mode only names the transition.
+        /// </summary>
+        public void SetPanelActive(ModePanel panel, ShowPanelMode mode)
+        {
+            ModePanel oldPanel = CurrentPanel;
+            CurrentPanel = panel;
+
+            if (oldPanel != null)
+            {
+                oldPanel.FocusLost();
+                if (oldPanel != panel)
+                {
+                    oldPanel.gameObject.SetActive(false);
+                }
+            }
+
+            if (panel != null)
+            {
+                panel.gameObject.SetActive(true);
+                panel.FocusAcquired();
+            }
+        }
+
+        /// <summary>
+        /// The swipe keeps the same panel; midSwipe runs where the panel would be off-screen.
+        /// </summary>
+        public void SimulatePanelSwipe(ModePanel panel, Action midSwipe)
+        {
+            midSwipe?.Invoke();
+        }
+    }
+}
