@@ -321,6 +321,8 @@ namespace Scene
         {
             DrawingTaskEngine engine = CreatePanel<DrawingTaskEngine>(canvas);
             Transform panel = engine.transform;
+            Text title = CreateText("Title", panel);
+            DrawingImageClient drawingImage = CreateDrawingImage(panel);
 
             Button penButton = CreateLocalizedButton("PenButton", panel, "Draw");
             CreateImage("Icon", penButton.transform);
@@ -336,8 +338,8 @@ namespace Scene
 
             return engine
                 .SetField("clipPlayer", ClipPlayer(canvas))
-                .SetField("titleText", CreateText("Title", panel))
-                .SetField("drawingImageClient", CreateDrawingImage(panel))
+                .SetField("titleText", title)
+                .SetField("drawingImageClient", drawingImage)
                 .SetField("exampleImage", Create<RawImage>("ExampleImage", panel))
                 .SetField("instructionsText", CreateText("Instructions", panel))
                 .SetField("shortInstructionsText", CreateText("ShortInstructions", panel))

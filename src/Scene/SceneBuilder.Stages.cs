@@ -69,7 +69,6 @@ namespace Scene
             DogsAndMonkeysEngine panel = CreateStagePanel<DogsAndMonkeysEngine>(canvas, out Transform root);
             return panel.SetField("instructionsText", CreateText("InstructionsText", root))
                 .SetField("stimulusText", CreateText("StimulusText", root))
-                .SetField("startButton", CreateButton("StartButton", root, "Start"))
                 .SetField("tapButton", CreateButton("TapButton", root, "Tap"));
         }
 
@@ -78,7 +77,6 @@ namespace Scene
         {
             NeoCorsiBlocksEngine panel = CreateStagePanel<NeoCorsiBlocksEngine>(canvas, out Transform root);
             return panel.SetField("statusText", CreateText("StatusText", root))
-                .SetField("startButton", CreateButton("StartButton", root, "Start"))
                 .SetField("blockButtons", CreateButtons("Block", 9, root));
         }
 

@@ -17,7 +17,6 @@ namespace Cognitive.CorsiBlocks
     public class NeoCorsiBlocksEngine : StageEnginePanel
     {
         [SerializeField] private Text statusText = null;
-        [SerializeField] private Button startButton = null;
         [SerializeField] private Button[] blockButtons = null;
 
         private static readonly System.Random random = new System.Random();
@@ -38,7 +37,6 @@ namespace Cognitive.CorsiBlocks
         protected override void Awake()
         {
             base.Awake();
-            startButton.onClick.AddListener(StartPressed);
             ListenAll(blockButtons, BlockPressed);
         }
 
@@ -49,17 +47,8 @@ namespace Cognitive.CorsiBlocks
             span = stage.StartSpan;
             bestSpan = 0;
             failures = 0;
-            showing = false;
             sequences = new JsonArray();
-
-            statusText.text = "Watch the blocks light up, then tap them in the same order.";
-            startButton.gameObject.SetActive(true);
             SetBlocks(false);
-        }
-
-        private void StartPressed()
-        {
-            startButton.gameObject.SetActive(false);
             NextSequence();
         }
 
@@ -77,7 +66,7 @@ namespace Cognitive.CorsiBlocks
             shownIndex = -1;
             showing = true;
             nextTime = Time.time + (float)stage.BlockTime;
-            statusText.text = "Watch";
+            statusText.text = "Watch the blocks light up.";
         }
 
         private void Update()
@@ -99,7 +88,7 @@ namespace Cognitive.CorsiBlocks
 
             showing = false;
             SetBlocks(true);
-            statusText.text = "Repeat";
+            statusText.text = "Tap the blocks in the same order.";
             responseStartTime = Epoch.Time;
         }
 

@@ -19,7 +19,6 @@ namespace Cognitive.DogsAndMonkeys
 
         [SerializeField] private Text instructionsText = null;
         [SerializeField] private Text stimulusText = null;
-        [SerializeField] private Button startButton = null;
         [SerializeField] private Button tapButton = null;
 
         private static readonly System.Random random = new System.Random();
@@ -27,7 +26,6 @@ namespace Cognitive.DogsAndMonkeys
         private DogsAndMonkeysStageInfo stage;
         private List<bool> monkeyRounds;
         private int round;
-        private bool started;
         private bool showing;
         private float nextTime;
         private double shownTime;
@@ -37,7 +35,6 @@ namespace Cognitive.DogsAndMonkeys
         protected override void Awake()
         {
             base.Awake();
-            startButton.onClick.AddListener(StartPressed);
             tapButton.onClick.AddListener(() => EndRound(true));
         }
 
@@ -48,28 +45,18 @@ namespace Cognitive.DogsAndMonkeys
             int monkeys = System.Math.Min(stage.MonkeyTrials, stage.Trials);
             monkeyRounds = Enumerable.Range(0, stage.Trials).Select(x => x < monkeys).OrderBy(x => random.Next()).ToList();
             round = -1;
-            started = false;
             showing = false;
+            nextTime = Time.time + InterTrialInterval;
             score = 0;
             responses = new JsonArray();
 
             instructionsText.text = "Tap when you see a dog. Do not tap when you see a monkey.";
             stimulusText.text = "";
-            startButton.gameObject.SetActive(true);
-            tapButton.gameObject.SetActive(false);
-        }
-
-        private void StartPressed()
-        {
-            startButton.gameObject.SetActive(false);
-            tapButton.gameObject.SetActive(true);
-            started = true;
-            nextTime = Time.time + InterTrialInterval;
         }
 
         private void Update()
         {
-            if (!Running || !started || Time.time < nextTime)
+            if (!Running || Time.time < nextTime)
             {
                 return;
             }
@@ -89,7 +76,6 @@ namespace Cognitive.DogsAndMonkeys
             round++;
             if (round >= monkeyRounds.Count)
             {
-                started = false;
                 SetOutput(stage.OutputVariable, score);
                 FinishStage(new JsonObject { ["Score"] = score, ["Responses"] = responses });
                 return;
