@@ -8,10 +8,6 @@ using RALNOFEN.UI.Panels;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Does the engine's part: builds the scene, runs its frames, reads the UI for the screen and
-/// takes typed commands from standard input, one per line, until "quit" or the end of input.
-/// </summary>
 public static class Program
 {
     private static MenuManager menuManager;
@@ -61,7 +57,8 @@ public static class Program
                 break;
             case "type":
                 string[] parts = argument.Split(' ', 2);
-                Find<InputField>(parts[0]).text = parts.Length > 1 ? parts[1] : "";
+                (Active<InputField>().FirstOrDefault(x => x.name == parts[0])
+                    ?? throw new ArgumentException($"No active InputField named {parts[0]}")).text = parts.Length > 1 ? parts[1] : "";
                 break;
             case "drag":
                 Drag(argument);
@@ -90,33 +87,9 @@ public static class Program
 
     private static ModePanel CurrentPanel => menuManager.GetComponent<ModePanelManager>().CurrentPanel;
 
-    /// <summary>
-    /// What is open over the panel (dialogs, the status panel): active objects outside every panel.
-    /// </summary>
-    private static IEnumerable<GameObject> Overlays()
-    {
-        foreach (GameObject root in EngineLoop.RootObjects.Where(x => x.activeInHierarchy))
-        {
-            IEnumerable<GameObject> candidates = root == menuManager.gameObject
-                ? root.transform.Cast<Transform>().Select(x => x.gameObject)
-                : new[] { root };
-            foreach (GameObject candidate in candidates)
-            {
-                if (candidate.activeSelf && candidate.GetComponent<ModePanel>() == null && Read(candidate).Count > 0)
-                {
-                    yield return candidate;
-                }
-            }
-        }
-    }
-
-    /// <summary>
-    /// Where clicks and typing go: an open dialog first, as it covers the panel.
-    /// </summary>
-    private static IEnumerable<GameObject> Screens()
-    {
-        return CurrentPanel == null ? Overlays() : Overlays().Append(CurrentPanel.gameObject);
-    }
+    private static IEnumerable<GameObject> Overlays() => EngineLoop.RootObjects.Where(x => x.activeInHierarchy)
+        .SelectMany(root => root == menuManager.gameObject ? root.transform.Cast<Transform>().Select(x => x.gameObject) : new[] { root })
+        .Where(x => x.activeSelf && x.GetComponent<ModePanel>() == null && Read(x).Count > 0);
 
     private static void Show()
     {
@@ -136,21 +109,12 @@ public static class Program
         }
     }
 
-    /// <summary>
-    /// One line per visible text, button, input field and image, in hierarchy order.
-    /// </summary>
-    private static List<string> Read(GameObject gameObject)
+    private static List<string> Read(GameObject gameObject, List<string> lines = null)
     {
-        List<string> lines = new List<string>();
-        Read(gameObject, lines);
-        return lines;
-    }
-
-    private static void Read(GameObject gameObject, List<string> lines)
-    {
+        lines ??= new List<string>();
         if (!gameObject.activeSelf)
         {
-            return;
+            return lines;
         }
 
         Button button = gameObject.GetComponent<Button>();
@@ -166,7 +130,7 @@ public static class Program
         else if (inputField != null)
         {
             lines.Add($"  [input] {gameObject.name} = \"{inputField.text}\"");
-            return;
+            return lines;
         }
         else if (text != null && !IsLabel(gameObject) && !string.IsNullOrEmpty(text.text))
         {
@@ -186,20 +150,15 @@ public static class Program
         {
             Read(child.gameObject, lines);
         }
+        return lines;
     }
 
-    /// <summary>
-    /// A text that labels its parent's button or image is shown on the parent's line.
-    /// </summary>
     private static bool IsLabel(GameObject gameObject)
     {
         Transform parent = gameObject.transform.parent;
         return parent != null && (parent.GetComponent<Button>() != null || parent.GetComponent<Image>() != null);
     }
 
-    /// <summary>
-    /// Where an object on a drawing image lies, in the image's pixels (the coordinates of drag).
-    /// </summary>
     private static string Position(GameObject gameObject)
     {
         RectTransform parent = gameObject.transform.parent as RectTransform;
@@ -220,16 +179,15 @@ public static class Program
     #endregion Screen
     #region Input
 
-    private static T Find<T>(string name) where T : Component
+    private static IEnumerable<T> Active<T>() where T : Component
     {
-        return Screens().SelectMany(x => x.GetComponentsInChildren<T>(false)).FirstOrDefault(x => x.name == name)
-            ?? throw new ArgumentException($"No active {typeof(T).Name} named {name}");
+        IEnumerable<GameObject> screens = CurrentPanel == null ? Overlays() : Overlays().Append(CurrentPanel.gameObject);
+        return screens.SelectMany(x => x.GetComponentsInChildren<T>(false));
     }
 
     private static void Click(string name)
     {
-        Button button = Screens().SelectMany(x => x.GetComponentsInChildren<Button>(false))
-            .FirstOrDefault(x => x.name == name || Label(x) == name)
+        Button button = Active<Button>().FirstOrDefault(x => x.name == name || Label(x) == name)
             ?? throw new ArgumentException("No active button " + name);
         if (!button.interactable)
         {
@@ -239,10 +197,6 @@ public static class Program
         button.onClick.Invoke();
     }
 
-    /// <summary>
-    /// A stroke on the active drawing image: down at the first point, a drag per segment, up at
-    /// the last.
-    /// </summary>
     private static void Drag(string argument)
     {
         Vector2[] points = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries)

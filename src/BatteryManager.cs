@@ -7,18 +7,11 @@ using RALNOFEN.Study;
 using RALNOFEN.Users;
 using Stimuli;
 
-/// <summary>
-/// Runs a battery's stages one after another through MenuManager, with one script context per
-/// run. The screen shown when the run started is pushed on MenuManager's stack and shown again
-/// when the run ends or is aborted. A battery run for a protocol element then reports to the
-/// protocol.
-/// </summary>
+// Runs a battery's stages through MenuManager with one script context; the screen shown at the start
+// is pushed and shown again when the run ends or is aborted.
 public static class BatteryManager
 {
-    /// <summary>
-    /// The menu that shows the stages: set by every run, and by the scene, since a protocol element
-    /// starts its battery without one.
-    /// </summary>
+    // Set by every run, and by the scene, since a protocol element starts its battery without one.
     public static MenuManager MenuManager { get; set; }
 
     private static bool running;
@@ -27,18 +20,12 @@ public static class BatteryManager
     private static GlobalRuntimeContext scriptContext;
     private static bool protocolElement;
 
-    public static void RunBattery(BatteryInfo battery, MenuManager menuManager) => RunBattery(battery, menuManager, false);
-
-    /// <param name="protocolElement">true when a protocol's session element runs the battery</param>
-    public static void RunBattery(BatteryInfo battery, MenuManager menuManager, bool protocolElement) =>
-        Run(battery.Stages, menuManager, protocolElement);
+    public static void RunBattery(BatteryInfo battery, MenuManager menuManager, bool fromProtocol = false) =>
+        Run(battery.Stages, menuManager, fromProtocol);
 
     public static void RunTestBatteryStage(BatteryStageInfo stage, MenuManager menuManager) =>
         Run(new[] { stage }, menuManager, false);
 
-    /// <summary>
-    /// Shows the assessment in the visualization panel, which pops back to the screen pushed here.
-    /// </summary>
     public static void VisualizeAssessment(AssessmentInfo assessment, MenuManager menuManager)
     {
         menuManager.PushCurrentWindowState();
@@ -58,9 +45,6 @@ public static class BatteryManager
         AdvanceBatteryStage();
     }
 
-    /// <summary>
-    /// Starts the next stage, or ends the run after the last.
-    /// </summary>
     public static void AdvanceBatteryStage()
     {
         if (!running)
@@ -86,13 +70,8 @@ public static class BatteryManager
         }
     }
 
-    /// <summary>
-    /// The running battery's configuration stage of type T, or a new T with its defaults.
-    /// </summary>
-    public static T GetConfiguration<T>() where T : CommonPropertyGroup, IBatteryStageConfiguration, new()
-    {
-        return stages.OfType<ConfigurationStageInfo>().Select(x => x.Configuration).OfType<T>().FirstOrDefault() ?? new T();
-    }
+    public static T GetConfiguration<T>() where T : CommonPropertyGroup, IBatteryStageConfiguration, new() =>
+        stages.OfType<ConfigurationStageInfo>().Select(x => x.Configuration).OfType<T>().FirstOrDefault() ?? new T();
 
     private static void EndBattery(bool completed)
     {
@@ -103,7 +82,6 @@ public static class BatteryManager
 
         if (completed && protocolElement)
         {
-            // Completing the element starts the next one, unless the session or the study is over.
             switch (ProtocolManager.CompleteElement())
             {
                 case ProtocolStatus.SessionFinished:
@@ -129,7 +107,6 @@ public static class BatteryManager
                 RunAssessment(shared.GetAssessment(), shared.DisplayText);
                 break;
             case SubBatteryStageInfo subBattery:
-                // The other battery's stages run in this one's place.
                 stages.InsertRange(stageIndex + 1,
                     Serialization.BatterySerialization.GetBattery(subBattery.BatteryName)?.Stages ?? new List<BatteryStageInfo>());
                 AdvanceBatteryStage();

@@ -5,11 +5,8 @@ using RALNOFEN.Parameters;
 using RALNOFEN.Users;
 using RALNOFEN.Utility;
 
-/// <summary>
-/// Writes the logs of the logged-in user (or "Guest") as JSON files, plus the binary files
-/// (drawings, screenshots), under &lt;data&gt;/Logs/&lt;user&gt;/. Each stage log is one file; an
-/// assessment's log is one file that grows with its trials.
-/// </summary>
+// Logs of the logged-in user (or "Guest") under <data>/Logs/<user>/: a JSON file per stage and per
+// assessment run (growing with its trials), and binary files.
 public static class LogManager
 {
     private static string assessmentFile;
@@ -17,16 +14,14 @@ public static class LogManager
 
     private static string LogFolder => Path.Combine("Logs", PlayerData.UserName ?? "Guest");
 
-    private static string Stamp => ((long)Epoch.Time).ToString();
+    private static int fileCount;
 
-    private static void Write(string fileName, JsonObject log)
-    {
+    // The clock moves once a frame, so a running count keeps two files of one frame apart.
+    private static string Stamp => $"{(long)Epoch.Time}_{fileCount++}";
+
+    private static void Write(string fileName, JsonObject log) =>
         File.WriteAllText(DataManagement.PathForDataFile(LogFolder, fileName), log.ToString(true));
-    }
 
-    /// <summary>
-    /// Deletes the logs of every user.
-    /// </summary>
     public static void ClearAllLogs()
     {
         string folder = DataManagement.PathForDataFile("Logs", "", false);
@@ -39,30 +34,21 @@ public static class LogManager
 
     #region Binary files
 
-    /// <summary>
-    /// A unique path for a binary file; nothing is written yet.
-    /// </summary>
     public static string GetBinaryFileWritePath(int index, string prefix, string extension) =>
         DataManagement.PathForDataFile(LogFolder, $"{prefix}_{Stamp}_{index}{extension}");
 
     public static string LogBinaryFile(byte[] data, int index, string prefix, string extension)
     {
         string path = GetBinaryFileWritePath(index, prefix, extension);
-        LogBinaryFile(data, path);
+        File.WriteAllBytes(path, data);
         return path;
     }
 
-    public static void LogBinaryFile(byte[] data, string filePath)
-    {
-        File.WriteAllBytes(filePath, data);
-    }
+    public static void LogBinaryFile(byte[] data, string filePath) => File.WriteAllBytes(filePath, data);
 
     #endregion
     #region Stages
 
-    /// <summary>
-    /// Writes one stage's log: the stage's name, its start time and the given data.
-    /// </summary>
     public static void LogStage(string stageName, double taskStartTime, JsonObject data)
     {
         data["Stage"] = stageName;
@@ -90,9 +76,6 @@ public static class LogManager
     #endregion
     #region Assessments
 
-    /// <summary>
-    /// Starts the log of an assessment run: its settings and the context it starts with.
-    /// </summary>
     public static void CreateNewAssessmentLogFile(string assessmentName, TaskType taskType, Stimuli.AssessmentInfo assessment, JsonObject scriptContext)
     {
         assessmentFile = $"{assessmentName}_{Stamp}.json";
@@ -108,9 +91,7 @@ public static class LogManager
         Write(assessmentFile, assessmentLog);
     }
 
-    /// <summary>
-    /// The log of the named assessment, started here when another one (or none) is open.
-    /// </summary>
+    // The log of the named assessment, started here when another one (or none) is open.
     private static JsonObject AssessmentLog(string assessmentName)
     {
         if (assessmentLog == null || assessmentLog["Assessment"].AsString != assessmentName)
@@ -128,10 +109,6 @@ public static class LogManager
         Write(assessmentFile, assessmentLog);
     }
 
-    /// <summary>
-    /// A trial of the open-interval task: a timeout is (false, false, true) with responseTime -1,
-    /// a press (true, true, true), an early press (false, true, false).
-    /// </summary>
     public static void LogOpenIntervalTrial(int trialNum, bool correct, bool responded, bool stimulusPresented,
         double trialStartTime, double presentationTime, double responseTime, JsonObject parameters)
     {
@@ -148,9 +125,6 @@ public static class LogManager
         });
     }
 
-    /// <summary>
-    /// Ends the assessment's log with its outputs.
-    /// </summary>
     public static void LogAssessment(string assessmentName, double taskStartTime, JsonArray assessmentOutput)
     {
         JsonObject log = AssessmentLog(assessmentName);

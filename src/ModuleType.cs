@@ -1,7 +1,4 @@
-/// <summary>
-/// Downloadable stimulus modules. CoordinateResponse_0..7 are consecutive: talker k is
-/// CoordinateResponse_0 + k.
-/// </summary>
+// CoordinateResponse_0..7 are consecutive: talker k is CoordinateResponse_0 + k.
 public enum ModuleType
 {
     CoordinateResponse_0,

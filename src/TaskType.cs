@@ -1,6 +1,3 @@
-/// <summary>
-/// The kind of task an assessment runs; the names appear in messages and logs.
-/// </summary>
 public enum TaskType
 {
     _4I2C,

@@ -7,23 +7,16 @@ using RALNOFEN.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The word list stages: learning shows the words one by one (Next Word, or the word's time
-/// running out); recall gives the time limit to type the words remembered; recognition asks yes or
-/// no for each word seen and each distractor, in random order. Recall and recognition are scored.
-/// </summary>
 public class WordListTaskEngine : StageEnginePanel
 {
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private Text wordText = null;
-    [SerializeField] private Text timerText = null;
-    [SerializeField] private InputField recallField = null;
-    [SerializeField] private Button nextWordButton = null;
-    [SerializeField] private Button yesButton = null;
-    [SerializeField] private Button noButton = null;
-    [SerializeField] private Button continueButton = null;
-
-    private static readonly System.Random random = new System.Random();
+    [SerializeField] private Text titleText;
+    [SerializeField] private Text wordText;
+    [SerializeField] private Text timerText;
+    [SerializeField] private InputField recallField;
+    [SerializeField] private Button nextWordButton;
+    [SerializeField] private Button yesButton;
+    [SerializeField] private Button noButton;
+    [SerializeField] private Button continueButton;
 
     private WordListBaseStageInfo stage;
     private string[] words;
@@ -121,7 +114,6 @@ public class WordListTaskEngine : StageEnginePanel
         timing = true;
     }
 
-    // The next word, or the end of the stage after the last one
     private void NextWord()
     {
         if (!Running)
@@ -152,7 +144,6 @@ public class WordListTaskEngine : StageEnginePanel
         }
     }
 
-    // Right when "yes" is said to a word of the list or "no" to a distractor
     private void Recognize(bool yes)
     {
         if (!Running || wordIndex < 0 || wordIndex >= words.Length)
@@ -178,7 +169,6 @@ public class WordListTaskEngine : StageEnginePanel
         NextWord();
     }
 
-    // One point for each word of the list found among the typed words, in any case
     private void FinishRecall()
     {
         if (!Running)
@@ -197,7 +187,6 @@ public class WordListTaskEngine : StageEnginePanel
         });
     }
 
-    // A word list text as QuestionTaskEngine's options name it
     private static string Option(string key)
     {
         return typeof(QuestionTaskEngine.ConfigurationOptions)

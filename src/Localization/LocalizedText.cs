@@ -3,39 +3,25 @@ using UnityEngine.UI;
 
 namespace Localization
 {
-    /// <summary>
-    /// Sets the text of the Text beside it; ResetText puts back the text it had at the start.
-    /// </summary>
     public class LocalizedText : MonoBehaviour
     {
-        private string defaultText = null;
+        private string defaultText;
 
         public string CurrentText => GetComponent<Text>().text;
 
-        private void Awake()
-        {
-            KeepDefaultText();
-        }
+        // SetText may come before Awake, so the default is kept there too.
+        private void Awake() => defaultText ??= CurrentText;
 
         public void SetText(string text)
         {
-            // The default is also kept here, in case SetText comes before Awake.
-            KeepDefaultText();
+            Awake();
             GetComponent<Text>().text = text;
         }
 
         public void ResetText()
         {
-            KeepDefaultText();
+            Awake();
             GetComponent<Text>().text = defaultText;
-        }
-
-        private void KeepDefaultText()
-        {
-            if (defaultText == null)
-            {
-                defaultText = GetComponent<Text>().text;
-            }
         }
     }
 }

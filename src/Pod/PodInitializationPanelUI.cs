@@ -6,15 +6,11 @@ using UnityEngine.UI;
 
 namespace Pod
 {
-    /// <summary>
-    /// Connects to the pod and says whether it answered; Retry tries again after a failure and
-    /// Continue goes on either way, with the outcome stored in the stage's variable.
-    /// </summary>
     public class PodInitializationPanelUI : StageEnginePanel
     {
-        [SerializeField] private Text statusText = null;
-        [SerializeField] private Button retryButton = null;
-        [SerializeField] private Button continueButton = null;
+        [SerializeField] private Text statusText;
+        [SerializeField] private Button retryButton;
+        [SerializeField] private Button continueButton;
 
         private Stimuli.Pod.PodInitializationStageInfo stage;
         private bool connected;

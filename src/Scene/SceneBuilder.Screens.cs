@@ -11,17 +11,10 @@ namespace Scene
 {
     public static partial class SceneBuilder
     {
-        /// <summary>
-        /// Inactive holder of the prefabs: they are copied by the code, never shown themselves.
-        /// </summary>
-        private static Transform prefabs = null;
+        private static Transform prefabs;
 
         #region Scene
 
-        /// <summary>
-        /// Builds the whole scene under an inactive "Canvas", sets every serialized field and then
-        /// activates it, so Awake runs with the fields in place, as after scene loading.
-        /// </summary>
         public static MenuManager Build()
         {
             prefabs = CreateObject("Prefabs", null).transform;
@@ -45,7 +38,7 @@ namespace Scene
                 .SetField("batteryCustomizationUI", BuildBatteryCustomizationUI(canvas))
                 .SetField("breakPanelUI", BuildBreakPanelUI(canvas))
                 .SetField("qaaqTaskEngine", BuildQAAQTaskEngine(canvas))
-                .SetField("qccqTaskEngine", CreatePanel<QCCQTaskEngine>(canvas))
+                .SetField("qccqTaskEngine", CreatePanel<QCCQTaskEngine>(canvas, out _))
                 .SetField("spatialReleaseTaskEngine", BuildSpatialReleaseEngine(canvas))
                 .SetField("dichoticSentencesEngine", BuildDichoticSentencesTaskEngine(canvas))
                 .SetField("digitSequenceEngine", BuildDigitSequenceEngine(canvas))
@@ -70,34 +63,34 @@ namespace Scene
                 .SetField("customSelectionTaskEngine", BuildCustomSelectionTaskEngine(canvas))
                 .SetField("pipesTaskEngine", BuildPipesTaskEngine(canvas))
                 .SetField("modalDialog", BuildModalDialog(canvas))
-                .SetField("modalListDialog", CreatePanel<ModalListDialog>(canvas))
+                .SetField("modalListDialog", CreatePanel<ModalListDialog>(canvas, out _))
                 .SetField("statusPanel", statusPanel);
 
-            // Protocol elements start batteries through BatteryManager, which needs the menu.
             BatteryManager.MenuManager = menuManager;
             canvasObject.SetActive(true);
             return menuManager;
         }
 
-        /// <summary>
-        /// A panel or dialog named after its component, inactive before the component is added so
-        /// that Awake waits until it is shown.
-        /// </summary>
-        public static T CreatePanel<T>(Transform canvas) where T : Component
+        public static T CreatePanel<T>(Transform canvas, out Transform panel) where T : Component
         {
-            GameObject panel = CreateObject(typeof(T).Name, canvas);
-            panel.SetActive(false);
-            return panel.AddComponent<T>();
+            GameObject gameObject = CreateObject(typeof(T).Name, canvas);
+            gameObject.SetActive(false);
+            panel = gameObject.transform;
+            return gameObject.AddComponent<T>();
         }
 
-        public static GameObject CreatePrefab(string name)
+        private static T CreateMenuPanel<T>(Transform canvas, out Transform panel, string title = null) where T : Component
         {
-            return CreateObject(name, prefabs);
+            T menu = CreatePanel<T>(canvas, out panel);
+            if (title != null)
+            {
+                CreateText("Title", panel, title);
+            }
+            return menu.SetField("menuManager", canvas.GetComponent<MenuManager>());
         }
 
-        /// <summary>
-        /// A button with a LocalizedButton, as the ACT engines relabel their buttons.
-        /// </summary>
+        public static GameObject CreatePrefab(string name) => CreateObject(name, prefabs);
+
         private static Button CreateLocalizedButton(string name, Transform parent, string label)
         {
             Button button = CreateButton(name, parent, label);
@@ -112,9 +105,6 @@ namespace Scene
             return label;
         }
 
-        /// <summary>
-        /// The tap arrow of the ACT engines: an image with a localized text below it.
-        /// </summary>
         private static GameObject CreateArrowPrefab()
         {
             GameObject arrow = CreatePrefab("Arrow");
@@ -125,48 +115,43 @@ namespace Scene
 
         private static DrawingImageClient CreateDrawingImage(Transform parent)
         {
-            GameObject image = CreateObject("DrawingImage", parent);
-            // The same size as the drawing texture, so layout units are texture pixels.
-            image.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1440);
+            // Fills an area of the texture's size, as the trail making engine stretches its anchors.
+            GameObject area = CreateObject("DrawingArea", parent);
+            area.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1440);
+            GameObject image = CreateObject("DrawingImage", area.transform);
+            RectTransform rect = image.GetComponent<RectTransform>();
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
             RawImage rawImage = image.AddComponent<RawImage>();
             return image.AddComponent<DrawingImageClient>().SetField("rawImage", rawImage);
         }
 
-        private static RALNOFENClipPlayer ClipPlayer(Transform canvas)
-        {
-            return canvas.GetComponentInChildren<RALNOFENClipPlayer>();
-        }
+        private static RALNOFENClipPlayer ClipPlayer(Transform canvas) =>
+            canvas.GetComponentInChildren<RALNOFENClipPlayer>();
 
         #endregion Scene
         #region Dialogs
 
-        private static ModalDialog BuildModalDialog(Transform canvas)
-        {
-            ModalDialog dialog = CreatePanel<ModalDialog>(canvas);
-            Transform panel = dialog.transform;
-            return dialog
+        private static ModalDialog BuildModalDialog(Transform canvas) =>
+            CreatePanel<ModalDialog>(canvas, out Transform panel)
                 .SetField("titleText", CreateText("Title", panel))
                 .SetField("bodyText", CreateText("Body", panel))
                 .SetField("primaryButton", CreateButton("PrimaryButton", panel))
                 .SetField("secondaryButton", CreateButton("SecondaryButton", panel))
                 .SetField("tertiaryButton", CreateButton("TertiaryButton", panel));
-        }
 
-        private static StatusPanel BuildStatusPanel(Transform canvas)
-        {
-            StatusPanel status = CreatePanel<StatusPanel>(canvas);
-            return status
-                .SetField("titleText", CreateText("Title", status.transform))
-                .SetField("statusText", CreateText("Status", status.transform));
-        }
+        private static StatusPanel BuildStatusPanel(Transform canvas) =>
+            CreatePanel<StatusPanel>(canvas, out Transform panel)
+                .SetField("titleText", CreateText("Title", panel))
+                .SetField("statusText", CreateText("Status", panel));
 
         #endregion Dialogs
         #region Menus
 
         public static RALNOFENScienceUserIDMenu BuildRALNOFENScienceUserIDMenu(Transform canvas)
         {
-            RALNOFENScienceUserIDMenu menu = CreatePanel<RALNOFENScienceUserIDMenu>(canvas);
-            Transform panel = menu.transform;
+            RALNOFENScienceUserIDMenu menu = CreatePanel<RALNOFENScienceUserIDMenu>(canvas, out Transform panel);
             CreateText("Title", panel, "Users");
 
             GameObject userButton = CreateButton("UserButton", prefabs).gameObject;
@@ -184,48 +169,29 @@ namespace Scene
                 .SetField("userEntrySeparatorTemplate", separator);
         }
 
-        public static SettingsInnerPanel BuildSettingsInnerPanel(Transform canvas)
-        {
-            SettingsInnerPanel settings = CreatePanel<SettingsInnerPanel>(canvas);
-            Transform panel = settings.transform;
-            CreateText("Title", panel, "Settings");
-            return settings
-                .SetField("menuManager", canvas.GetComponent<MenuManager>())
+        public static SettingsInnerPanel BuildSettingsInnerPanel(Transform canvas) =>
+            CreateMenuPanel<SettingsInnerPanel>(canvas, out Transform panel, "Settings")
                 .SetField("batteriesButton", CreateButton("BatteriesButton", panel, "Batteries"))
                 .SetField("usersButton", CreateButton("UsersButton", panel, "Users"))
                 .SetField("reportsButton", CreateButton("ReportsButton", panel, "Reports"));
-        }
 
-        public static ManagePanelUI BuildManagePanelUI(Transform canvas)
-        {
-            ManagePanelUI manage = CreatePanel<ManagePanelUI>(canvas);
-            Transform panel = manage.transform;
-            CreateText("Title", panel, "Batteries");
-            return manage
-                .SetField("menuManager", canvas.GetComponent<MenuManager>())
+        public static ManagePanelUI BuildManagePanelUI(Transform canvas) =>
+            CreateMenuPanel<ManagePanelUI>(canvas, out Transform panel, "Batteries")
                 .SetField("batteryList", CreateScrollArea("BatteryList", panel).content.gameObject)
                 .SetField("newBatteryButton", CreateButton("NewBatteryButton", panel, "New Battery"))
                 .SetField("backButton", CreateButton("BackButton", panel, "Back"));
-        }
 
-        public static ViewReportsPanelUI BuildViewReportsPanelUI(Transform canvas)
-        {
-            ViewReportsPanelUI reports = CreatePanel<ViewReportsPanelUI>(canvas);
-            Transform panel = reports.transform;
-            CreateText("Title", panel, "Reports");
-            return reports
-                .SetField("menuManager", canvas.GetComponent<MenuManager>())
+        public static ViewReportsPanelUI BuildViewReportsPanelUI(Transform canvas) =>
+            CreateMenuPanel<ViewReportsPanelUI>(canvas, out Transform panel, "Reports")
                 .SetField("reportsText", CreateText("Reports", panel))
                 .SetField("backButton", CreateButton("BackButton", panel, "Back"));
-        }
 
         #endregion Menus
         #region Battery Editor
 
         public static BatteryCustomizationUI BuildBatteryCustomizationUI(Transform canvas)
         {
-            BatteryCustomizationUI editor = CreatePanel<BatteryCustomizationUI>(canvas);
-            Transform panel = editor.transform;
+            BatteryCustomizationUI editor = CreateMenuPanel<BatteryCustomizationUI>(canvas, out Transform panel);
 
             GameObject stageButton = CreateButton("StageButton", prefabs).gameObject;
             stageButton.AddComponent<ListViewButtonControl>();
@@ -236,7 +202,6 @@ namespace Scene
                 .SetField("detailsText", CreateText("StageDetails", info.transform));
 
             editor
-                .SetField("menuManager", canvas.GetComponent<MenuManager>())
                 .SetField("infoPanelControl", infoPanel)
                 .SetField("batteryNameInputField", CreateInputField("BatteryNameInput", panel))
                 .SetField("batteryDescriptionInputField", CreateInputField("BatteryDescriptionInput", panel))
@@ -253,7 +218,6 @@ namespace Scene
                 .SetField("cancelButton", CreateButton("CancelButton", panel, "Cancel"))
                 .SetField("taskTextButton", stageButton);
 
-            // The add panel lies over the editor and opens on demand.
             GameObject add = CreateObject("AddStagePanel", panel);
             add.SetActive(false);
             Transform addPanel = add.transform;
@@ -268,59 +232,40 @@ namespace Scene
                 .SetField("closeButton", CreateButton("CloseButton", addPanel, "Close")));
         }
 
-        public static AssessmentSettingsUI BuildAssessmentSettingsUI(Transform canvas)
-        {
-            AssessmentSettingsUI settings = CreatePanel<AssessmentSettingsUI>(canvas);
-            Transform panel = settings.transform;
-            return settings
-                .SetField("menuManager", canvas.GetComponent<MenuManager>())
+        public static AssessmentSettingsUI BuildAssessmentSettingsUI(Transform canvas) =>
+            CreateMenuPanel<AssessmentSettingsUI>(canvas, out Transform panel)
                 .SetField("titleText", CreateText("Title", panel))
                 .SetField("fieldList", CreateScrollArea("Fields", panel).content.gameObject)
                 .SetField("saveButton", CreateButton("SaveButton", panel, "Save"))
                 .SetField("cancelButton", CreateButton("CancelButton", panel, "Cancel"));
-        }
 
-        public static VisualizationPanelUI BuildVisualizationPanelUI(Transform canvas)
-        {
-            VisualizationPanelUI visualization = CreatePanel<VisualizationPanelUI>(canvas);
-            Transform panel = visualization.transform;
-            return visualization
-                .SetField("menuManager", canvas.GetComponent<MenuManager>())
+        public static VisualizationPanelUI BuildVisualizationPanelUI(Transform canvas) =>
+            CreateMenuPanel<VisualizationPanelUI>(canvas, out Transform panel)
                 .SetField("titleText", CreateText("Title", panel))
                 .SetField("clipsText", CreateText("Clips", panel))
                 .SetField("backButton", CreateButton("BackButton", panel, "Back"));
-        }
 
         #endregion Battery Editor
         #region Stage Panels
 
-        public static BreakPanelUI BuildBreakPanelUI(Transform canvas)
-        {
-            BreakPanelUI breakPanel = CreatePanel<BreakPanelUI>(canvas);
-            Transform panel = breakPanel.transform;
-            return breakPanel
+        public static BreakPanelUI BuildBreakPanelUI(Transform canvas) =>
+            CreatePanel<BreakPanelUI>(canvas, out Transform panel)
                 .SetField("breakText", CreateText("BreakText", panel))
                 .SetField("timerText", CreateText("Timer", panel))
                 .SetField("continueButton", CreateButton("ContinueButton", panel, "Continue"));
-        }
 
-        public static InstructionsPanelUI BuildInstructionsPanelUI(Transform canvas)
-        {
-            InstructionsPanelUI instructions = CreatePanel<InstructionsPanelUI>(canvas);
-            Transform panel = instructions.transform;
-            return instructions
+        public static InstructionsPanelUI BuildInstructionsPanelUI(Transform canvas) =>
+            CreatePanel<InstructionsPanelUI>(canvas, out Transform panel)
                 .SetField("titleText", CreateText("Title", panel))
                 .SetField("instructionsText", CreateText("Instructions", panel))
                 .SetField("continueButton", CreateButton("ContinueButton", panel, "Continue"));
-        }
 
         #endregion Stage Panels
         #region Task Engines
 
         public static DrawingTaskEngine BuildDrawingTaskEngine(Transform canvas)
         {
-            DrawingTaskEngine engine = CreatePanel<DrawingTaskEngine>(canvas);
-            Transform panel = engine.transform;
+            DrawingTaskEngine engine = CreatePanel<DrawingTaskEngine>(canvas, out Transform panel);
             Text title = CreateText("Title", panel);
             DrawingImageClient drawingImage = CreateDrawingImage(panel);
 
@@ -352,22 +297,13 @@ namespace Scene
                 .SetField("previewCanvas", preview)
                 .SetField("arrowPrefab", CreateArrowPrefab())
                 .SetField("previewImagePrefab", previewImage)
-                .SetField("exampleTextures", ExampleTextures())
+                .SetField("exampleTextures", new[] { new NamedTexture2D { Name = "Cube", Texture = new Texture2D(256, 256) } })
                 .SetField("submittedDrawingsText", submittedText.GetComponent<LocalizedText>());
-        }
-
-        /// <summary>
-        /// Blank placeholders for the example drawings that copy stages name.
-        /// </summary>
-        private static NamedTexture2D[] ExampleTextures()
-        {
-            return new[] { new NamedTexture2D { Name = "Cube", Texture = new Texture2D(256, 256) } };
         }
 
         public static TrailMakingTaskEngine BuildTrailMakingTaskEngine(Transform canvas)
         {
-            TrailMakingTaskEngine engine = CreatePanel<TrailMakingTaskEngine>(canvas);
-            Transform panel = engine.transform;
+            TrailMakingTaskEngine engine = CreatePanel<TrailMakingTaskEngine>(canvas, out Transform panel);
 
             GameObject circle = CreatePrefab("Circle");
             circle.GetComponent<RectTransform>().sizeDelta = new Vector2(80, 80);
@@ -394,8 +330,7 @@ namespace Scene
 
         public static QuestionTaskEngine BuildQuestionTaskEngine(Transform canvas)
         {
-            QuestionTaskEngine engine = CreatePanel<QuestionTaskEngine>(canvas);
-            Transform panel = engine.transform;
+            QuestionTaskEngine engine = CreatePanel<QuestionTaskEngine>(canvas, out Transform panel);
 
             GameObject answerPanel = CreatePrefab("AnswerPanel");
             answerPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 80);
@@ -427,8 +362,7 @@ namespace Scene
 
         public static OpenIntervalTaskEngine BuildOpenIntervalTaskEngine(Transform canvas)
         {
-            OpenIntervalTaskEngine engine = CreatePanel<OpenIntervalTaskEngine>(canvas);
-            Transform panel = engine.transform;
+            OpenIntervalTaskEngine engine = CreatePanel<OpenIntervalTaskEngine>(canvas, out Transform panel);
             GameObject errorPanel = CreateObject("ErrorTextPanel", panel);
             return engine
                 .SetField("clipPlayer", ClipPlayer(canvas))

@@ -6,14 +6,9 @@ namespace Scene
 {
     public static partial class SceneBuilder
     {
-        #region Task Engines
-
         public static QAAQTaskEngine BuildQAAQTaskEngine(Transform canvas) =>
             BuildTrialTask<QAAQTaskEngine>(canvas, "QAAQTaskPanel", false, "Interval2", "Interval3");
 
-        /// <summary>
-        /// The colour-by-number grid: "Blue1Button" .. "Green8Button".
-        /// </summary>
         public static SpatialReleaseEngine BuildSpatialReleaseEngine(Transform canvas) =>
             BuildTrialTask<SpatialReleaseEngine>(canvas, "SpatialReleasePanel", false, CallSignResponses());
 
@@ -45,11 +40,6 @@ namespace Scene
         private static string[] CallSignResponses() =>
             SpatialReleaseEngine.Colors.SelectMany(x => Numbered(x, SpatialReleaseEngine.NumberCount)).ToArray();
 
-        /// <summary>
-        /// An inactive task panel with its clip player, texts, one "&lt;response&gt;Button" per response,
-        /// a "ResponseField" and "SubmitButton" when the response is typed, and "NextButton" and
-        /// "QuitButton".
-        /// </summary>
         private static T BuildTrialTask<T>(Transform canvas, string name, bool typed, params string[] responses)
             where T : TrialTaskEngine
         {
@@ -72,7 +62,5 @@ namespace Scene
             return engine.SetField("nextButton", CreateButton("NextButton", root, "Next"))
                 .SetField("quitButton", CreateButton("QuitButton", root, "Quit"));
         }
-
-        #endregion Task Engines
     }
 }

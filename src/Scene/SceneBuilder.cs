@@ -3,14 +3,8 @@ using UnityEngine.UI;
 
 namespace Scene
 {
-    /// <summary>
-    /// Creates the scene as the engine's scene loading would: one GameObject per panel with its
-    /// component, the UI elements its serialized fields refer to, and those fields set.
-    /// </summary>
     public static partial class SceneBuilder
     {
-        #region UI Elements
-
         public static GameObject CreateObject(string name, Transform parent)
         {
             GameObject gameObject = new GameObject(name);
@@ -35,9 +29,6 @@ namespace Scene
             return label;
         }
 
-        /// <summary>
-        /// A button with an Image and a child "Text" holding its label.
-        /// </summary>
         public static Button CreateButton(string name, Transform parent, string label = null)
         {
             Button button = Create<Button>(name, parent);
@@ -53,14 +44,8 @@ namespace Scene
             return inputField;
         }
 
-        public static Image CreateImage(string name, Transform parent)
-        {
-            return Create<Image>(name, parent);
-        }
+        public static Image CreateImage(string name, Transform parent) => Create<Image>(name, parent);
 
-        /// <summary>
-        /// ScrollRect > Viewport (RectMask2D) > Content (VerticalLayoutGroup).
-        /// </summary>
         public static ScrollRect CreateScrollArea(string name, Transform parent)
         {
             ScrollRect scrollRect = Create<ScrollRect>(name, parent);
@@ -72,7 +57,5 @@ namespace Scene
             scrollRect.content = content;
             return scrollRect;
         }
-
-        #endregion UI Elements
     }
 }

@@ -1,32 +1,23 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Serialization;
 using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The battery editor's add panel, which offers every kind of stage a battery can hold and hands
-/// the choice to BatteryCustomizationUI.SubmitNewBatteryStage; the same panel is the standard
-/// editor of stages that use it.
-/// </summary>
 public class AddBatteryStagePanelControl : MonoBehaviour
 {
-    [SerializeField] private BatteryCustomizationUI batteryCustomizationUI = null;
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private InputField assessmentNameInputField = null;
-    [SerializeField] private Button newLocalAssessmentButton = null;
-    [SerializeField] private Button newSharedAssessmentButton = null;
-    [SerializeField] private GameObject optionList = null;
-    [SerializeField] private Button applyButton = null;
-    [SerializeField] private Button closeButton = null;
+    [SerializeField] private BatteryCustomizationUI batteryCustomizationUI;
+    [SerializeField] private Text titleText;
+    [SerializeField] private InputField assessmentNameInputField;
+    [SerializeField] private Button newLocalAssessmentButton;
+    [SerializeField] private Button newSharedAssessmentButton;
+    [SerializeField] private GameObject optionList;
+    [SerializeField] private Button applyButton;
+    [SerializeField] private Button closeButton;
 
-    private PropertyFieldRows editorRows = null;
+    private PropertyFieldRows editorRows;
 
-    /// <summary>
-    /// Every stage kind that can be built on its own; the assessment stages are offered above.
-    /// </summary>
     private static readonly Type[] stageKinds = typeof(BatteryStageInfo).Assembly.GetTypes()
         .Where(x => !x.IsAbstract && typeof(BatteryStageInfo).IsAssignableFrom(x) && x.GetConstructor(Type.EmptyTypes) != null)
         .Where(x => x != typeof(LocalAssessmentStageInfo) && x != typeof(SharedAssessmentStageInfo))
@@ -68,9 +59,6 @@ public class AddBatteryStagePanelControl : MonoBehaviour
         editorRows = new PropertyFieldRows(optionList.transform, uiInfo.StageInfo);
     }
 
-    /// <summary>
-    /// The name field and the new-assessment buttons belong to adding, Apply to editing.
-    /// </summary>
     private void Open(string title, bool editing)
     {
         gameObject.SetActive(true);

@@ -5,21 +5,17 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The assessment editor: a field per bound value. Save stores a shared assessment under its
-/// name, or writes a local one into its stage, and goes back.
-/// </summary>
 public class AssessmentSettingsUI : ModePanel
 {
-    [SerializeField] private MenuManager menuManager = null;
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private GameObject fieldList = null;
-    [SerializeField] private Button saveButton = null;
-    [SerializeField] private Button cancelButton = null;
+    [SerializeField] private MenuManager menuManager;
+    [SerializeField] private Text titleText;
+    [SerializeField] private GameObject fieldList;
+    [SerializeField] private Button saveButton;
+    [SerializeField] private Button cancelButton;
 
-    private AssessmentInfo assessment = null;
-    private bool local = false;
-    private PropertyFieldRows rows = null;
+    private AssessmentInfo assessment;
+    private bool local;
+    private PropertyFieldRows rows;
 
     private void Awake()
     {
@@ -27,14 +23,10 @@ public class AssessmentSettingsUI : ModePanel
         cancelButton.onClick.AddListener(menuManager.PopWindowState);
     }
 
-    public void LoadAssessmentInfo(AssessmentInfo assessmentInfo)
-    {
-        Load(assessmentInfo, false, "Shared Assessment");
-    }
+    public void LoadAssessmentInfo(AssessmentInfo assessmentInfo) => Load(assessmentInfo, false, "Shared Assessment");
 
     public void LoadLocalAssessmentInfo(LocalAssessmentStageInfo localAssessmentStageInfo)
     {
-        // The rows edit the stage's own assessment, so Save writes straight into the stage.
         Load(localAssessmentStageInfo.AssessmentInfo, true, "Local Assessment");
     }
 

@@ -5,24 +5,17 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// A timed pause between stages. The countdown runs on Time.time; when it ends the break either
-/// ends by itself or offers Continue. With allowSkip, the same button offers Skip from the start.
-/// </summary>
 public class BreakPanelUI : ModePanel
 {
-    [SerializeField] private Text breakText = null;
-    [SerializeField] private Text timerText = null;
-    [SerializeField] private Button continueButton = null;
+    [SerializeField] private Text breakText;
+    [SerializeField] private Text timerText;
+    [SerializeField] private Button continueButton;
 
-    private float endTime = 0f;
-    private bool automaticallyEnd = false;
-    private bool running = false;
+    private float endTime;
+    private bool automaticallyEnd;
+    private bool running;
 
-    private void Awake()
-    {
-        continueButton.onClick.AddListener(EndBreak);
-    }
+    private void Awake() => continueButton.onClick.AddListener(EndBreak);
 
     public void StartBreak(BreakStageInfo breakStageInfo, GlobalRuntimeContext scriptContext)
     {
@@ -77,7 +70,6 @@ public class BreakPanelUI : ModePanel
 
     private void EndBreak()
     {
-        // The flag keeps a second press or a late frame from advancing twice.
         if (!running)
         {
             return;

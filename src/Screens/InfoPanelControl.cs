@@ -3,13 +3,10 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Shows the battery editor's selected stage: its label and every value it holds.
-/// </summary>
 public class InfoPanelControl : MonoBehaviour
 {
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private Text detailsText = null;
+    [SerializeField] private Text titleText;
+    [SerializeField] private Text detailsText;
 
     public void ShowBatteryStage(BatteryStageInfo stage)
     {

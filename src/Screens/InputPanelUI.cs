@@ -5,16 +5,12 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// One labelled field per value of the stage; Continue stores each typed value in its variable,
-/// as a number when it reads as one.
-/// </summary>
 public class InputPanelUI : StageEnginePanel
 {
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private Text[] labelTexts = null;
-    [SerializeField] private InputField[] inputFields = null;
-    [SerializeField] private Button continueButton = null;
+    [SerializeField] private Text titleText;
+    [SerializeField] private Text[] labelTexts;
+    [SerializeField] private InputField[] inputFields;
+    [SerializeField] private Button continueButton;
 
     private InputStageInfo input;
 

@@ -4,19 +4,13 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Shows an instructions stage until Continue, or the lockdown message with nothing to continue.
-/// </summary>
 public class InstructionsPanelUI : ModePanel
 {
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private Text instructionsText = null;
-    [SerializeField] private Button continueButton = null;
+    [SerializeField] private Text titleText;
+    [SerializeField] private Text instructionsText;
+    [SerializeField] private Button continueButton;
 
-    private void Awake()
-    {
-        continueButton.onClick.AddListener(ContinuePressed);
-    }
+    private void Awake() => continueButton.onClick.AddListener(ContinuePressed);
 
     public void ShowInstructions(InstructionsStageInfo instructionsStageInfo, GlobalRuntimeContext scriptContext)
     {
@@ -34,7 +28,6 @@ public class InstructionsPanelUI : ModePanel
 
     private void ContinuePressed()
     {
-        // Hidden at once, so a second press cannot advance twice.
         continueButton.gameObject.SetActive(false);
         BatteryManager.AdvanceBatteryStage();
     }

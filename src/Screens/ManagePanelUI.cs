@@ -4,15 +4,12 @@ using Serialization;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Lists the stored batteries; each opens in the battery editor, as does a new empty one.
-/// </summary>
 public class ManagePanelUI : ModePanel
 {
-    [SerializeField] private MenuManager menuManager = null;
-    [SerializeField] private GameObject batteryList = null;
-    [SerializeField] private Button newBatteryButton = null;
-    [SerializeField] private Button backButton = null;
+    [SerializeField] private MenuManager menuManager;
+    [SerializeField] private GameObject batteryList;
+    [SerializeField] private Button newBatteryButton;
+    [SerializeField] private Button backButton;
 
     private void Awake()
     {

@@ -3,9 +3,6 @@ using RALNOFEN.Users;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// One entry of the user list: the user's name on a button that reports itself when pressed.
-/// </summary>
 public class OnlineUserButton : MonoBehaviour
 {
     public string UserName { get; private set; }

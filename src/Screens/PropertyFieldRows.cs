@@ -3,10 +3,6 @@ using RALNOFEN.Parameters;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The plain parameter editor: a label and an InputField per bound value of a group. Typed text
-/// reaches the group only when Apply is called.
-/// </summary>
 public class PropertyFieldRows
 {
     private readonly List<KeyValuePair<PropertyField, InputField>> rows = new List<KeyValuePair<PropertyField, InputField>>();
@@ -32,9 +28,6 @@ public class PropertyFieldRows
         }
     }
 
-    /// <summary>
-    /// Unparents before destroying, so the rows disappear from the layout at once.
-    /// </summary>
     public static void ClearChildren(Transform container)
     {
         foreach (Transform child in container)

@@ -7,14 +7,11 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Shows the script context's values, one "name: value" line each, until Continue.
-/// </summary>
 public class ReportPanelUI : StageEnginePanel
 {
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private Text reportText = null;
-    [SerializeField] private Button continueButton = null;
+    [SerializeField] private Text titleText;
+    [SerializeField] private Text reportText;
+    [SerializeField] private Button continueButton;
 
     protected override void Awake()
     {

@@ -2,15 +2,12 @@ using RALNOFEN.UI.Panels;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The start panel: leads to the batteries, the users and the reports.
-/// </summary>
 public class SettingsInnerPanel : ModePanel
 {
-    [SerializeField] private MenuManager menuManager = null;
-    [SerializeField] private Button batteriesButton = null;
-    [SerializeField] private Button usersButton = null;
-    [SerializeField] private Button reportsButton = null;
+    [SerializeField] private MenuManager menuManager;
+    [SerializeField] private Button batteriesButton;
+    [SerializeField] private Button usersButton;
+    [SerializeField] private Button reportsButton;
 
     private void Awake()
     {

@@ -11,28 +11,20 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// What the stage panels share: the stage and script context they run with, the confirmed quit,
-/// and the end of a stage, which is logged, saved and followed by the next stage on the next frame.
-/// </summary>
 public abstract class StageEnginePanel : ModePanel
 {
-    [SerializeField] private Button quitButton = null;
+    [SerializeField] private Button quitButton;
+
+    protected static readonly System.Random random = new System.Random();
 
     private BatteryStageInfo stageInfo;
     private GlobalRuntimeContext scriptContext;
     private double taskStartTime;
     private JsonObject result;
 
-    /// <summary>
-    /// True from the stage's start until it ends or is quit.
-    /// </summary>
     protected bool Running { get; private set; }
 
-    protected virtual void Awake()
-    {
-        quitButton.onClick.AddListener(QuitPressed);
-    }
+    protected virtual void Awake() => quitButton.onClick.AddListener(QuitPressed);
 
     protected void BeginStage(BatteryStageInfo stageInfo, GlobalRuntimeContext scriptContext)
     {
@@ -51,10 +43,6 @@ public abstract class StageEnginePanel : ModePanel
         }
     }
 
-    /// <summary>
-    /// Ends the stage with the data to log. The log and the next stage wait for LateUpdate, so a
-    /// button handler never runs on into the next stage.
-    /// </summary>
     protected void FinishStage(JsonObject data)
     {
         if (Running)
@@ -103,9 +91,6 @@ public abstract class StageEnginePanel : ModePanel
         }
     }
 
-    /// <summary>
-    /// Shows the first buttons with the labels, hides the rest.
-    /// </summary>
     protected static void ShowButtons(Button[] buttons, IList<string> labels)
     {
         for (int i = 0; i < buttons.Length; i++)
@@ -118,8 +103,5 @@ public abstract class StageEnginePanel : ModePanel
         }
     }
 
-    protected static void SetLabel(Button button, string label)
-    {
-        button.GetComponentInChildren<Text>(true).text = label;
-    }
+    protected static void SetLabel(Button button, string label) => button.GetComponentInChildren<Text>(true).text = label;
 }

@@ -4,15 +4,11 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Asks the survey's questions one by one; a pressed answer is stored in the question's variable
-/// and the next question follows.
-/// </summary>
 public class SurveyPanelUI : StageEnginePanel
 {
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private Text questionText = null;
-    [SerializeField] private Button[] answerButtons = null;
+    [SerializeField] private Text titleText;
+    [SerializeField] private Text questionText;
+    [SerializeField] private Button[] answerButtons;
 
     private SurveyStageInfo survey;
     private int questionIndex;

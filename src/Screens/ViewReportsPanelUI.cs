@@ -4,19 +4,13 @@ using RALNOFEN.UI.Panels;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Lists the log files written so far, per user folder.
-/// </summary>
 public class ViewReportsPanelUI : ModePanel
 {
-    [SerializeField] private MenuManager menuManager = null;
-    [SerializeField] private Text reportsText = null;
-    [SerializeField] private Button backButton = null;
+    [SerializeField] private MenuManager menuManager;
+    [SerializeField] private Text reportsText;
+    [SerializeField] private Button backButton;
 
-    private void Awake()
-    {
-        backButton.onClick.AddListener(menuManager.PopWindowState);
-    }
+    private void Awake() => backButton.onClick.AddListener(menuManager.PopWindowState);
 
     public override void FocusAcquired()
     {

@@ -8,27 +8,19 @@ using Stimuli;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Renders one set of an assessment's stimuli (a standard and a target interval) and lists each
-/// clip's length, channels and level.
-/// </summary>
 public class VisualizationPanelUI : ModePanel
 {
-    [SerializeField] private MenuManager menuManager = null;
-    [SerializeField] private Text titleText = null;
-    [SerializeField] private Text clipsText = null;
-    [SerializeField] private Button backButton = null;
+    [SerializeField] private MenuManager menuManager;
+    [SerializeField] private Text titleText;
+    [SerializeField] private Text clipsText;
+    [SerializeField] private Button backButton;
 
-    private StimulusCollectionRenderer stimulusRenderer = null;
+    private StimulusCollectionRenderer stimulusRenderer;
 
-    private void Awake()
-    {
-        backButton.onClick.AddListener(BackPressed);
-    }
+    private void Awake() => backButton.onClick.AddListener(BackPressed);
 
     public void ShowVisualization(AssessmentInfo assessmentInfo, GlobalRuntimeContext scriptContext)
     {
-        // A clone, so drawing random values never changes the edited assessment.
         AssessmentInfo assessment = assessmentInfo.Clone();
         assessment.InitializeParameters(scriptContext);
         stimulusRenderer = assessment.StimulusCollection.ConstructSound(2);
@@ -64,9 +56,6 @@ public class VisualizationPanelUI : ModePanel
         stimulusRenderer = null;
     }
 
-    /// <summary>
-    /// RMS level of all samples in dB full scale.
-    /// </summary>
     private static double GetLevel(IBGCStream clip)
     {
         float[] samples = new float[clip.TotalSamples];

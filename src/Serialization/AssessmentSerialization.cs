@@ -5,18 +5,12 @@ using Stimuli;
 
 namespace Serialization
 {
-    /// <summary>
-    /// Shared assessments stored in &lt;data&gt;/Assessments/&lt;name&gt;.json.
-    /// </summary>
     public static class AssessmentSerialization
     {
         private static readonly GroupStore<AssessmentInfo> store = new GroupStore<AssessmentInfo>("Assessments", x => x.Name);
 
         public static SaveDataResult AddSharedAssessment(AssessmentInfo assessment, bool overwrite) => store.Save(assessment, overwrite);
 
-        /// <summary>
-        /// A fresh copy of the stored assessment, or null when it is missing.
-        /// </summary>
         public static AssessmentInfo GetAssessment(string name) => store.Get(name);
 
         public static bool HasAssessment(string name) => store.Stored.ContainsKey(name);

@@ -5,9 +5,6 @@ using Stimuli;
 
 namespace Serialization
 {
-    /// <summary>
-    /// Batteries stored in &lt;data&gt;/Batteries/&lt;name&gt;.json.
-    /// </summary>
     public static class BatterySerialization
     {
         private static readonly GroupStore<BatteryInfo> store = new GroupStore<BatteryInfo>("Batteries", x => x.Name);
@@ -38,11 +35,7 @@ namespace Serialization
         public static IEnumerable<string> GetSharedAssessments(string batteryName) =>
             GetStages(batteryName).OfType<SharedAssessmentStageInfo>().Select(x => x.AssessmentName).ToList();
 
-        /// <summary>
-        /// Adds the modules the battery's own stages need (not those of its sub-batteries) to the
-        /// caller's collection, without clearing it: the assessments' stimulus modules, and the ACT
-        /// module for ACT stages.
-        /// </summary>
+        // Adds the modules the battery's own stages need (not its sub-batteries') to the collection.
         public static void GetBatteryDependencies(string batteryName, ICollection<ModuleType> modules)
         {
             foreach (BatteryStageInfo stage in GetStages(batteryName))

@@ -9,31 +9,17 @@ using RALNOFEN.Web;
 
 namespace Serialization
 {
-    /// <summary>
-    /// Parameter groups stored as JSON files in one folder of the data folder, one file per name,
-    /// and known by name once read. Files downloaded from the server carry "Standard": true, which
-    /// locks them against saves that are not forced.
-    /// </summary>
-    internal class GroupStore<T> where T : class, IPropertyGroup
+    // One JSON file per name in a data folder; downloaded files carry "Standard": true, which locks
+    // them against unforced saves.
+    internal class GroupStore<T>(string folder, Func<T, string> getName) where T : class, IPropertyGroup
     {
         private const string StandardKey = "Standard";
-        private readonly string folder;
-        private readonly Func<T, string> getName;
         private Dictionary<string, JsonObject> stored;
         private string storedRoot;
 
-        public GroupStore(string folder, Func<T, string> getName)
-        {
-            this.folder = folder;
-            this.getName = getName;
-        }
-
         public static string FileName(string name) => FilePath.SanitizeForFilename(name, '_', "Unnamed") + ".json";
 
-        /// <summary>
-        /// The stored JSON by name, read from the folder on first use (and when the data folder
-        /// changes) and by DeserializeAll.
-        /// </summary>
+        // Read on first use, when the data folder changes, and by DeserializeAll.
         public Dictionary<string, JsonObject> Stored
         {
             get
@@ -52,14 +38,16 @@ namespace Serialization
             storedRoot = DataManagement.DataRoot;
             foreach (string path in Directory.GetFiles(DataManagement.PathForDataFile(folder, ""), "*.json"))
             {
-                JsonObject json = JsonReader.Parse(File.ReadAllText(path)).AsJsonObject;
+                JsonObject json = Read(path);
                 stored[getName(PropertyGroups.Deserialize<T>(json))] = json;
             }
         }
 
-        /// <summary>
-        /// A fresh copy of the stored group, or null when there is none.
-        /// </summary>
+        private static JsonObject Read(string path) => JsonReader.Parse(File.ReadAllText(path)).AsJsonObject;
+
+        private void Write(string fileName, JsonObject json) =>
+            File.WriteAllText(DataManagement.PathForDataFile(folder, fileName), json.ToString(true));
+
         public T Get(string name) => name != null && Stored.TryGetValue(name, out JsonObject json) ? PropertyGroups.Deserialize<T>(json) : null;
 
         public SaveDataResult Save(T group, bool force)
@@ -77,24 +65,18 @@ namespace Serialization
             {
                 json[StandardKey] = true;
             }
-            File.WriteAllText(DataManagement.PathForDataFile(folder, FileName(name)), json.ToString(true));
+            Write(FileName(name), json);
             stored[name] = json;
             return old == null ? SaveDataResult.SavedNew : SaveDataResult.Overwritten;
         }
 
-        /// <summary>
-        /// True when the group differs from the stored one, or none is stored.
-        /// </summary>
         public bool HasUnsavedChanges(T group)
         {
             T old = Get(getName(group));
             return old == null || PropertyGroups.Serialize(old).ToString() != PropertyGroups.Serialize(group).ToString();
         }
 
-        /// <summary>
-        /// Copies the named files from the server's folder, marked standard, then reports success,
-        /// or an error naming the files the server lacks. DeserializeAll makes them known.
-        /// </summary>
+        // Copies the named files from the server, marked standard; DeserializeAll makes them known.
         public void Download(IEnumerable<string> fileNames, Action onSuccess, Action<int, string> onError)
         {
             List<string> missing = new List<string>();
@@ -106,9 +88,9 @@ namespace Serialization
                     missing.Add(fileName);
                     continue;
                 }
-                JsonObject json = JsonReader.Parse(File.ReadAllText(source)).AsJsonObject;
+                JsonObject json = Read(source);
                 json[StandardKey] = true;
-                File.WriteAllText(DataManagement.PathForDataFile(folder, fileName), json.ToString(true));
+                Write(fileName, json);
             }
 
             if (missing.Count > 0)

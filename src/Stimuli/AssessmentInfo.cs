@@ -7,9 +7,6 @@ using RALNOFEN.Scripting;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// A complete assessment: what task runs, the stimuli it plays and the testing switches.
-    /// </summary>
     [PropertyChoiceTitle("Assessment", "")]
     [StringFieldDisplay("Name", "Name", "")]
     public class AssessmentInfo : CommonPropertyGroup
@@ -42,35 +39,17 @@ namespace Stimuli
 
         private readonly Random random = new Random();
 
-        /// <summary>
-        /// Builds whichever parts are missing, e.g. in a group read from a file written without
-        /// them.
-        /// </summary>
+        // The constructor already builds every part.
         public void BuildPartialPropertyGroup()
         {
-            AssessmentInfo full = new AssessmentInfo();
-            TaskConfiguration = TaskConfiguration ?? full.TaskConfiguration;
-            StimulusCollection = StimulusCollection ?? full.StimulusCollection;
-            TestingFeatures = TestingFeatures ?? full.TestingFeatures;
-            ((IPropertyGroup)TaskConfiguration).SetParent(this);
-            ((IPropertyGroup)StimulusCollection).SetParent(this);
-            ((IPropertyGroup)TestingFeatures).SetParent(this);
         }
 
         public AssessmentInfo Clone() => PropertyGroups.Clone(this);
 
-        /// <summary>
-        /// Every randomizer of the assessment draws from one generator for the run.
-        /// </summary>
-        public void InitializeParameters(GlobalRuntimeContext scriptContext)
-        {
-            InitializeRandomizers(() => random);
-        }
+        // Every randomizer of the assessment draws from one generator for the run.
+        public void InitializeParameters(GlobalRuntimeContext scriptContext) => InitializeRandomizers(() => random);
 
-        /// <summary>
-        /// A value that an earlier stage put in the context under the title of one of the
-        /// assessment's fields (e.g. "TaskConfiguration > Algorithm > Max Trials") replaces it.
-        /// </summary>
+        // A context value under a field's title (e.g. "TaskConfiguration > Algorithm > Max Trials") replaces it.
         public void InitializeScripts(GlobalRuntimeContext scriptContext)
         {
             foreach (PropertyField field in PropertyGroups.GetFields(this))
@@ -82,19 +61,10 @@ namespace Stimuli
             }
         }
 
-        public void InitializeAssessment()
-        {
-            InitiatePhase(GenerationPhase.Task);
-        }
+        public void InitializeAssessment() => InitiatePhase(GenerationPhase.Task);
 
-        /// <summary>
-        /// Draws the randomized values that change with this phase. StimulusCollection.InitiatePhase
-        /// forwards here, so this must not call it back.
-        /// </summary>
-        public void InitiatePhase(GenerationPhase phase)
-        {
-            PropertyGroups.InitiatePhase(this, phase);
-        }
+        // StimulusCollection.InitiatePhase forwards here, so this must not call it back.
+        public void InitiatePhase(GenerationPhase phase) => PropertyGroups.InitiatePhase(this, phase);
 
         public string GetControlledParameterDisplay() =>
             string.Join("\n", PropertyGroups.ControlledValues(this).Select(x => $"{x.Key}: {x.Value:0.###}"));
@@ -109,10 +79,7 @@ namespace Stimuli
             return parameters;
         }
 
-        /// <summary>
-        /// Writes the final controlled values to the context, under "<Name>.<title>", and returns
-        /// them for the log.
-        /// </summary>
+        // The final controlled values go to the context under "<Name>.<title>".
         public JsonArray PopulateOutputs(GlobalRuntimeContext scriptContext)
         {
             JsonArray outputs = new JsonArray();
@@ -124,10 +91,7 @@ namespace Stimuli
             return outputs;
         }
 
-        /// <summary>
-        /// A run's state lives in the engine's clone, which the engine then drops; nothing else is
-        /// held to release.
-        /// </summary>
+        // A run's state lives in the engine's clone, which the engine then drops.
         public void Cleanup()
         {
         }

@@ -22,9 +22,7 @@ namespace Stimuli
         {
         }
 
-        /// <summary>
-        /// Keeps copies of the stages, so later edits of the given ones do not change this battery.
-        /// </summary>
+        // Keeps copies, so later edits of the given stages do not change this battery.
         public BatteryInfo(string name, string description, IEnumerable<BatteryStageInfo> stages)
         {
             Name = name;
@@ -32,7 +30,7 @@ namespace Stimuli
             foreach (BatteryStageInfo stage in stages)
             {
                 BatteryStageInfo copy = PropertyGroups.Clone(stage);
-                ((IPropertyGroup)copy).SetParent(this);
+                copy.SetParent(this);
                 Stages.Add(copy);
             }
         }

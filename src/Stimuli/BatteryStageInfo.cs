@@ -2,15 +2,8 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// One stage of a battery. Assessment stages are edited in the assessment editor, every other
-    /// kind in the standard stage editor.
-    /// </summary>
     public abstract class BatteryStageInfo : CommonPropertyGroup
     {
-        /// <summary>
-        /// Label of the stage's button in the battery editor.
-        /// </summary>
         public virtual string DisplayText => GetType().Name.Replace("StageInfo", "");
 
         public virtual bool IsTestable => true;
@@ -20,10 +13,6 @@ namespace Stimuli
         public virtual bool UsesStandardEditor => true;
     }
 
-    /// <summary>
-    /// An engine's options, held by a battery in a ConfigurationStageInfo and read through
-    /// BatteryManager.GetConfiguration.
-    /// </summary>
     public interface IBatteryStageConfiguration
     {
         string BatteryStageName { get; }
@@ -42,7 +31,7 @@ namespace Stimuli
         public LocalAssessmentStageInfo(AssessmentInfo assessment)
         {
             AssessmentInfo = assessment;
-            ((IPropertyGroup)assessment).SetParent(this);
+            assessment.SetParent(this);
         }
 
         public LocalAssessmentStageInfo(string assessmentName)
@@ -55,9 +44,6 @@ namespace Stimuli
         public override bool UsesStandardEditor => false;
     }
 
-    /// <summary>
-    /// Refers by name to an assessment stored in the shared assessments.
-    /// </summary>
     [PropertyChoiceTitle("Shared Assessment", "")]
     [StringFieldDisplay("AssessmentName", "Assessment Name", "")]
     public class SharedAssessmentStageInfo : BatteryStageInfo
@@ -74,9 +60,6 @@ namespace Stimuli
             AssessmentName = assessmentName;
         }
 
-        /// <summary>
-        /// A fresh copy of the stored assessment, or null when it is missing.
-        /// </summary>
         public AssessmentInfo GetAssessment() => Serialization.AssessmentSerialization.GetAssessment(AssessmentName);
 
         public override string DisplayText => "Shared Assessment: " + AssessmentName;
@@ -84,9 +67,7 @@ namespace Stimuli
         public override bool UsesStandardEditor => false;
     }
 
-    /// <summary>
-    /// Runs the stages of another stored battery in its place.
-    /// </summary>
+    // Runs the stages of another stored battery in its place.
     [PropertyChoiceTitle("Battery", "")]
     [StringFieldDisplay("BatteryName", "Battery Name", "")]
     public class SubBatteryStageInfo : BatteryStageInfo
@@ -133,9 +114,7 @@ namespace Stimuli
         public override string DisplayText => $"Break: {Duration} s";
     }
 
-    /// <summary>
-    /// Holds one engine's options for the whole battery; running it does nothing.
-    /// </summary>
+    // Holds one engine's options for the whole battery (BatteryManager.GetConfiguration); running it does nothing.
     [PropertyChoiceTitle("Configuration", "")]
     public class ConfigurationStageInfo : BatteryStageInfo
     {
@@ -149,50 +128,23 @@ namespace Stimuli
         public override bool IsTestable => false;
     }
 
-    /// <summary>
-    /// Request from the add panel: add a stored shared assessment, by reference or as a local copy.
-    /// </summary>
-    public class AddSharedAssessmentStageInfo : BatteryStageInfo
+    // Requests from the add panel.
+    public class AddSharedAssessmentStageInfo(string assessmentName, bool copyAsLocal) : BatteryStageInfo
     {
-        public string AssessmentName { get; }
-        public bool CopyAsLocal { get; }
-
-        public AddSharedAssessmentStageInfo(string assessmentName, bool copyAsLocal)
-        {
-            AssessmentName = assessmentName;
-            CopyAsLocal = copyAsLocal;
-        }
+        public string AssessmentName { get; } = assessmentName;
+        public bool CopyAsLocal { get; } = copyAsLocal;
 
         public AssessmentInfo GetAssessment() => Serialization.AssessmentSerialization.GetAssessment(AssessmentName);
     }
 
-    /// <summary>
-    /// Request from the add panel: a new assessment, local to the battery or shared.
-    /// </summary>
-    public class NewAssessmentStageInfo : BatteryStageInfo
+    public class NewAssessmentStageInfo(string assessmentName, bool addAsLocal) : BatteryStageInfo
     {
-        public string AssessmentName { get; }
-        public bool AddAsLocal { get; }
-
-        public NewAssessmentStageInfo(string assessmentName, bool addAsLocal)
-        {
-            AssessmentName = assessmentName;
-            AddAsLocal = addAsLocal;
-        }
+        public string AssessmentName { get; } = assessmentName;
+        public bool AddAsLocal { get; } = addAsLocal;
     }
 
-    /// <summary>
-    /// Request from the add panel: a copy of an existing stage.
-    /// </summary>
-    public class CloneBatteryStageInfo : BatteryStageInfo
+    public class CloneBatteryStageInfo(BatteryStageInfo source) : BatteryStageInfo
     {
-        private readonly BatteryStageInfo source;
-
-        public CloneBatteryStageInfo(BatteryStageInfo source)
-        {
-            this.source = source;
-        }
-
         public BatteryStageInfo GetBatteryStageInfo() => PropertyGroups.Clone(source);
     }
 }

@@ -13,9 +13,6 @@ namespace Stimuli
         public double GetDuration() => Duration;
     }
 
-    /// <summary>
-    /// Draws each interval uniformly between the two bounds.
-    /// </summary>
     [PropertyChoiceTitle("Roving", "")]
     [DoubleFieldDisplay("LowerBound", "Intertrial Interval Lower Bound", 0.5, 0.0, 60.0, "s")]
     [DoubleFieldDisplay("UpperBound", "Intertrial Interval Upper Bound", 1.5, 0.0, 60.0, "s")]

@@ -7,16 +7,10 @@ using UnityEngine;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// Downloaded stimulus modules: the server's Modules/&lt;ModuleType&gt;/ folder is copied to
-    /// &lt;data&gt;/Modules/&lt;ModuleType&gt;/.
-    /// </summary>
+    // Downloaded modules: the server's Modules/<ModuleType>/ folder is copied to <data>/Modules/<ModuleType>/.
     public static class ModuleLibrary
     {
-        public static string GetPath(ModuleType module)
-        {
-            return Path.Combine(Application.persistentDataPath, "Modules", module.ToString());
-        }
+        private static string GetPath(ModuleType module) => Path.Combine(Application.persistentDataPath, "Modules", module.ToString());
 
         public static bool IsAvailable(ModuleType module)
         {
@@ -24,31 +18,25 @@ namespace Stimuli
             return Directory.Exists(folder) && Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).Any();
         }
 
-        /// <summary>
-        /// Throws when the server lacks the module.
-        /// </summary>
-        public static Task Download(ModuleType module)
+        // Throws when the server lacks the module.
+        public static async Task Download(ModuleType module)
         {
             string source = Path.Combine(ServerFolder.Path, "Modules", module.ToString());
             string target = GetPath(module);
-            return Task.Run(() =>
+            await Task.Yield();
+            if (!Directory.Exists(source))
             {
-                if (!Directory.Exists(source))
-                {
-                    throw new Exception($"Module {module} is missing on the server.");
-                }
-                foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-                {
-                    string destination = Path.Combine(target, Path.GetRelativePath(source, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(destination));
-                    File.Copy(file, destination, true);
-                }
-            });
+                throw new Exception($"Module {module} is missing on the server.");
+            }
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string destination = Path.Combine(target, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                File.Copy(file, destination, true);
+            }
         }
 
-        /// <summary>
-        /// One of the module's recordings, drawn at random, as mono scaled to the level.
-        /// </summary>
+        // One of the module's recordings, drawn at random, as mono scaled to the level.
         public static float[] ReadRandomWav(ModuleType module, System.Random random, double level)
         {
             string[] files = Directory.GetFiles(GetPath(module), "*.wav", SearchOption.AllDirectories);

@@ -4,9 +4,7 @@ using UnityEngine;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// What the open-interval task reads; times in seconds.
-    /// </summary>
+    // Times in seconds.
     public interface IOpenIntervalTask
     {
         double GetPreStimulusInterval();
@@ -20,10 +18,7 @@ namespace Stimuli
         IBinaryOutcomeAlgorithm GetAlgorithm();
     }
 
-    /// <summary>
-    /// Open interval: after a (possibly roving) wait the stimulus plays and the listener presses as
-    /// soon as it is heard; presses before it are false alarms. Times are entered in ms.
-    /// </summary>
+    // Times are entered in ms.
     [PropertyChoiceTitle("Open Interval", "")]
     [DoubleFieldDisplay("ResponseTime", "Response Time", 2000.0, 0.0, 60000.0, "ms")]
     [DoubleFieldDisplay("FeedbackDuration", "Feedback Duration", 250.0, 0.0, 10000.0, "ms")]
@@ -51,26 +46,14 @@ namespace Stimuli
         [DisplayInputField("FalseAlarmsForgiven")]
         public int FalseAlarmsForgiven { get; set; }
 
-        /// <summary>
-        /// The wait before each stimulus.
-        /// </summary>
         [AppendSelection(typeof(RovingIntertrialInterval), typeof(FixedIntertrialInterval))]
         public IIntertrialInterval PreStimulusInterval { get; set; }
 
-        public override TaskType GetTaskType()
-        {
-            return TaskType.OpenInterval;
-        }
+        public override TaskType GetTaskType() => TaskType.OpenInterval;
 
-        IBinaryOutcomeAlgorithm IOpenIntervalTask.GetAlgorithm()
-        {
-            return Algorithm;
-        }
+        IBinaryOutcomeAlgorithm IOpenIntervalTask.GetAlgorithm() => Algorithm;
 
-        double IOpenIntervalTask.GetPreStimulusInterval()
-        {
-            return PreStimulusInterval.GetDuration();
-        }
+        double IOpenIntervalTask.GetPreStimulusInterval() => PreStimulusInterval.GetDuration();
 
         double IOpenIntervalTask.ResponseTimeInterval => 0.001 * ResponseTime;
 
@@ -78,14 +61,9 @@ namespace Stimuli
 
         double IOpenIntervalTask.ErrorTextDuration => 0.001 * ErrorTextDuration;
 
-        int IOpenIntervalTask.GetFalseAlarmsForgiven()
-        {
-            return FalseAlarmsForgiven;
-        }
+        int IOpenIntervalTask.GetFalseAlarmsForgiven() => FalseAlarmsForgiven;
 
-        void IOpenIntervalTask.NotifyStats(int trials, double averageResponseTimeMs, int falseAlarms)
-        {
+        void IOpenIntervalTask.NotifyStats(int trials, double averageResponseTimeMs, int falseAlarms) =>
             Debug.Log($"Open interval: {trials} trials, average response time {averageResponseTimeMs:0} ms, {falseAlarms} false alarms");
-        }
     }
 }

@@ -6,61 +6,41 @@ using RALNOFEN.Audio;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// Renders the sound of a StimulusCollection in the background: one clip per interval of a set,
-    /// the collection's stimuli mixed and then transformed.
-    /// </summary>
-    public class StimulusCollectionRenderer
+    // Renders one clip per interval, the collection's stimuli mixed and then transformed, on the
+    // frame after BuildSet, off the caller's stack.
+    public class StimulusCollectionRenderer(StimulusCollection collection, int maxCount)
     {
-        /// <summary>
-        /// Why the last set could not be rendered; null when it could.
-        /// </summary>
+        // Why the last set could not be rendered; null when it could.
         public string errorReport = null;
         public List<Exception> cachedExceptions = new List<Exception>();
 
-        private readonly StimulusCollection collection;
-        private readonly int maxCount;
         private readonly Random random = new Random();
         private List<IBGCStream> clips = new List<IBGCStream>();
-        private volatile bool allSoundsReady = true;
-
-        public StimulusCollectionRenderer(StimulusCollection collection, int maxCount)
-        {
-            this.collection = collection;
-            this.maxCount = maxCount;
-        }
+        private bool allSoundsReady = true;
 
         public bool AllSoundsReady => allSoundsReady;
 
-        /// <summary>
-        /// Starts rendering one clip per entry (true for a target interval); AllSoundsReady turns
-        /// true when the clips or the error are ready. The error fields describe the last set.
-        /// </summary>
-        public void BuildSet(bool[] targets)
+        // One clip per entry (true for a target interval); AllSoundsReady turns true when clips or error are ready.
+        public async void BuildSet(bool[] targets)
         {
             allSoundsReady = false;
             errorReport = null;
             cachedExceptions.Clear();
-            Task.Run(() =>
+            await Task.Yield();
+            try
             {
-                try
-                {
-                    clips = targets.Select(Render).ToList();
-                }
-                catch (Exception ex)
-                {
-                    clips = new List<IBGCStream>();
-                    cachedExceptions.Add(ex);
-                    errorReport = ex.Message;
-                }
-                allSoundsReady = true;
-            });
+                clips = targets.Select(Render).ToList();
+            }
+            catch (Exception ex)
+            {
+                clips = new List<IBGCStream>();
+                cachedExceptions.Add(ex);
+                errorReport = ex.Message;
+            }
+            allSoundsReady = true;
         }
 
-        public IEnumerable<IBGCStream> GetClips()
-        {
-            return clips;
-        }
+        public IEnumerable<IBGCStream> GetClips() => clips;
 
         private IBGCStream Render(bool target, int index)
         {
@@ -81,8 +61,7 @@ namespace Stimuli
             List<(float[], int)> sounds = new List<(float[], int)>();
             foreach (StimulusBase stimulus in collection.Stimuli)
             {
-                float[] samples = stimulus.Render(target, random, out int stimulusChannels);
-                sounds.Add((samples, stimulusChannels));
+                sounds.Add((stimulus.Render(target, random, out int stimulusChannels), stimulusChannels));
             }
             float[] mix = Synth.Mix(sounds, out int channels);
             mix = collection.TransformCollection.Apply(mix, ref channels);

@@ -7,31 +7,16 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// Synthesis shared by the stimuli: mono buffers at SamplingRate, levels in dB where a full-scale
-    /// RMS of 1.0 is FullScaleDb.
-    /// </summary>
+    // Synthesis shared by the stimuli: mono buffers at SamplingRate; a full-scale RMS of 1.0 is 100 dB.
     public static class Synth
     {
         public const int SamplingRate = 44100;
-        public const double FullScaleDb = 100.0;
 
-        public static int Samples(double seconds)
-        {
-            return Math.Max(0, (int)Math.Round(seconds * SamplingRate));
-        }
+        public static int Samples(double seconds) => Math.Max(0, (int)Math.Round(seconds * SamplingRate));
 
-        /// <summary>
-        /// RMS amplitude of a level, e.g. 80 dB gives 0.1.
-        /// </summary>
-        public static double Amplitude(double level)
-        {
-            return Math.Pow(10.0, (level - FullScaleDb) / 20.0);
-        }
+        public static double Amplitude(double level) => Math.Pow(10.0, (level - 100.0) / 20.0);
 
-        /// <summary>
-        /// A unit-amplitude tone whose frequency (Hz) may change with time (s).
-        /// </summary>
+        // A unit-amplitude tone whose frequency (Hz) may change with time (s).
         public static float[] Tone(Func<double, double> frequency, double seconds)
         {
             float[] samples = new float[Samples(seconds)];
@@ -44,9 +29,6 @@ namespace Stimuli
             return samples;
         }
 
-        /// <summary>
-        /// Unit-amplitude sum of equal sines.
-        /// </summary>
         public static float[] Sines(IEnumerable<double> frequencies, double seconds)
         {
             float[] samples = new float[Samples(seconds)];
@@ -61,26 +43,13 @@ namespace Stimuli
             return samples;
         }
 
-        public static float[] Noise(Random random, double seconds)
-        {
-            float[] samples = new float[Samples(seconds)];
-            for (int i = 0; i < samples.Length; i++)
-            {
-                samples[i] = (float)(2.0 * random.NextDouble() - 1.0);
-            }
-            return samples;
-        }
+        public static float[] Noise(Random random, double seconds) =>
+            Enumerable.Range(0, Samples(seconds)).Select(i => (float)(2.0 * random.NextDouble() - 1.0)).ToArray();
 
-        /// <summary>
-        /// Scales the samples in place so that their RMS matches the level; silence stays silent.
-        /// </summary>
+        // Scales the samples in place so that their RMS matches the level; silence stays silent.
         public static float[] Scale(float[] samples, double level)
         {
-            double sum = 0.0;
-            foreach (float sample in samples)
-            {
-                sum += sample * sample;
-            }
+            double sum = samples.Sum(x => (double)(x * x));
             if (sum > 0.0)
             {
                 float gain = (float)(Amplitude(level) / Math.Sqrt(sum / samples.Length));
@@ -92,11 +61,10 @@ namespace Stimuli
             return samples;
         }
 
-        /// <summary>
-        /// Raised-cosine onset and offset ramps of 5 ms, in place.
-        /// </summary>
-        public static float[] Ramp(float[] samples)
+        // Scaled to the level, with raised-cosine onset and offset ramps of 5 ms, in place.
+        public static float[] Shape(float[] samples, double level)
         {
+            Scale(samples, level);
             int length = Math.Min(Samples(0.005), samples.Length / 2);
             for (int i = 0; i < length; i++)
             {
@@ -107,17 +75,6 @@ namespace Stimuli
             return samples;
         }
 
-        /// <summary>
-        /// Level-scaled, ramped sound.
-        /// </summary>
-        public static float[] Shape(float[] samples, double level)
-        {
-            return Ramp(Scale(samples, level));
-        }
-
-        /// <summary>
-        /// The items one after another with a silent gap between each two.
-        /// </summary>
         public static float[] Train(int count, double gapSeconds, Func<int, float[]> item)
         {
             List<float> samples = new List<float>();
@@ -132,10 +89,7 @@ namespace Stimuli
             return samples.ToArray();
         }
 
-        /// <summary>
-        /// Sum of sounds as (samples, channels): mono ones go to every channel of the result, which
-        /// has the most channels of them and the length of the longest.
-        /// </summary>
+        // Mono sounds go to every channel of the result, which has the most channels and the longest length.
         public static float[] Mix(IList<(float[] Samples, int Channels)> sounds, out int channels)
         {
             channels = sounds.Max(x => x.Channels);
@@ -158,9 +112,6 @@ namespace Stimuli
             return mix;
         }
 
-        /// <summary>
-        /// Interleaves two mono sounds as left and right; the shorter one is padded with silence.
-        /// </summary>
         public static float[] Stereo(float[] left, float[] right)
         {
             float[] samples = new float[2 * Math.Max(left.Length, right.Length)];
@@ -175,21 +126,12 @@ namespace Stimuli
             return samples;
         }
 
-        public static List<ValueNamePair> EnumChoices(Type enumType)
-        {
-            List<ValueNamePair> choices = new List<ValueNamePair>();
-            foreach (object value in Enum.GetValues(enumType))
-            {
-                choices.Add(new ValueNamePair((int)value, value.ToString()));
-            }
-            return choices;
-        }
+        public static List<ValueNamePair> EnumChoices(Type enumType) =>
+            Enum.GetValues(enumType).Cast<object>().Select(x => new ValueNamePair((int)x, x.ToString())).ToList();
 
         #region WAV
 
-        /// <summary>
-        /// Reads 8/16-bit PCM or 32-bit float WAV, resampled to SamplingRate.
-        /// </summary>
+        // Reads 8/16-bit PCM or 32-bit float WAV, resampled to SamplingRate.
         public static float[] ReadWav(string path, out int channels)
         {
             using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
@@ -228,9 +170,7 @@ namespace Stimuli
             }
         }
 
-        /// <summary>
-        /// Linear interpolation from the given rate to SamplingRate.
-        /// </summary>
+        // Linear interpolation from the given rate to SamplingRate.
         private static float[] Resample(float[] samples, int channels, int rate)
         {
             if (rate == SamplingRate)

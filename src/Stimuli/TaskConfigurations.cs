@@ -11,9 +11,6 @@ using RALNOFEN.Parameters.Algorithms.StagedStaircase;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// Base of the task configurations whose trials are scored right or wrong for one algorithm.
-    /// </summary>
     public abstract class BinaryTaskConfiguration : StimulusPropertyGroup, ITaskConfiguration
     {
         [AppendSelection(
@@ -29,16 +26,10 @@ namespace Stimuli
 
         public abstract TaskType GetTaskType();
 
-        IAlgorithm ITaskConfiguration.GetAlgorithm()
-        {
-            return Algorithm;
-        }
+        IAlgorithm ITaskConfiguration.GetAlgorithm() => Algorithm;
     }
 
-    /// <summary>
-    /// Swipe task: the target sound is answered by a swipe in the target direction, the standard
-    /// sound by a swipe the other way, along the chosen orientation.
-    /// </summary>
+    // The target sound is answered by a swipe in the target direction, the standard by one the other way.
     [PropertyChoiceTitle("REABX Swipe", "")]
     [EnumDropdownDisplay("Orientation", "Orientation", (int)SwipeOrientation.LeftRight, "OrientationChoices")]
     public class SwipeTask : BinaryTaskConfiguration
@@ -51,14 +42,11 @@ namespace Stimuli
 
         public override TaskType GetTaskType() => TaskType.REABX;
 
-        public static List<ValueNamePair> OrientationChoices()
+        public static List<ValueNamePair> OrientationChoices() => new List<ValueNamePair>
         {
-            return new List<ValueNamePair>()
-            {
-                new ValueNamePair((int)SwipeOrientation.LeftRight, SwipeOrientation.LeftRight.ToDisplayName()),
-                new ValueNamePair((int)SwipeOrientation.UpDown, SwipeOrientation.UpDown.ToDisplayName())
-            };
-        }
+            new ValueNamePair((int)SwipeOrientation.LeftRight, SwipeOrientation.LeftRight.ToDisplayName()),
+            new ValueNamePair((int)SwipeOrientation.UpDown, SwipeOrientation.UpDown.ToDisplayName())
+        };
     }
 
     [PropertyChoiceTitle("Dichotic Sentence Identification", "")]
@@ -73,9 +61,6 @@ namespace Stimuli
         public override TaskType GetTaskType() => TaskType.DigitSequence;
     }
 
-    /// <summary>
-    /// Dial task: the value heard is answered on a dial running from the minimum to the maximum.
-    /// </summary>
     [PropertyChoiceTitle("Dial", "")]
     [IntFieldDisplay("Minimum", "Minimum Value", 1, -1000, 1000)]
     [IntFieldDisplay("Maximum", "Maximum Value", 10, -1000, 1000)]
@@ -96,9 +81,7 @@ namespace Stimuli
         public override TaskType GetTaskType() => TaskType.YesNo;
     }
 
-    /// <summary>
-    /// Custom selection: one of the options (comma-separated) is the answer of each trial.
-    /// </summary>
+    // One of the options (comma-separated) is the answer of each trial.
     [PropertyChoiceTitle("Custom Selection", "")]
     [StringFieldDisplay("Options", "Options", "A,B,C")]
     public class CustomSelectionTask : BinaryTaskConfiguration

@@ -3,9 +3,6 @@ using RALNOFEN.Parameters.Algorithms;
 
 namespace Stimuli
 {
-    /// <summary>
-    /// Base of the groups that configure stimuli and tasks.
-    /// </summary>
     public abstract class StimulusPropertyGroup : CommonPropertyGroup
     {
     }
@@ -36,9 +33,7 @@ namespace Stimuli
         IBinaryOutcomeAlgorithm GetAlgorithm();
     }
 
-    /// <summary>
-    /// Timing of the interval tasks, in seconds.
-    /// </summary>
+    // Times in seconds.
     public interface IIntervalTaskParameters
     {
         IntervalStyle IntervalStyle { get; }
@@ -49,9 +44,7 @@ namespace Stimuli
         IBinaryOutcomeAlgorithm GetAlgorithm();
     }
 
-    /// <summary>
-    /// Stored as integers: keep the values.
-    /// </summary>
+    // Stored as integers: keep the values.
     public enum IntervalStyle
     {
         Sterile = 0,
@@ -61,10 +54,7 @@ namespace Stimuli
 
     public interface IIntertrialInterval
     {
-        /// <summary>
-        /// Seconds.
-        /// </summary>
-        double GetDuration();
+        double GetDuration(); // seconds
     }
 
     public interface ISwipeTargetDirection
@@ -72,9 +62,7 @@ namespace Stimuli
         SwipeTargetDirection GetTargetSwipeDirection();
     }
 
-    /// <summary>
-    /// Stored as integers: keep the values.
-    /// </summary>
+    // Stored as integers: keep the values.
     public enum SwipeTargetDirection
     {
         Right = 0,
@@ -91,9 +79,6 @@ namespace Stimuli
 
     public interface ISimulusDuration
     {
-        /// <summary>
-        /// Seconds.
-        /// </summary>
-        double GetStimulusDuration(bool target);
+        double GetStimulusDuration(bool target); // seconds
     }
 }

@@ -3,10 +3,7 @@ using UnityEngine;
 
 namespace Study
 {
-    /// <summary>
-    /// A protocol element that runs one stored battery; the battery reports back to the protocol
-    /// when it ends.
-    /// </summary>
+    // Runs one stored battery, which reports back to the protocol when it ends.
     public class BatterySessionElement : RALNOFEN.Study.SessionElement
     {
         public string batteryName;

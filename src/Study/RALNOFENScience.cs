@@ -2,11 +2,8 @@ using RALNOFEN.Users;
 
 namespace Study
 {
-    /// <summary>
-    /// The study settings of the logged-in user, kept in PlayerData under the keys named here
-    /// (MenuManager reads "PushLogs", "Organization" and "Study" back for the log upload). The
-    /// Get...(UserData) forms read the same values of any user.
-    /// </summary>
+    // The logged-in user's study settings in PlayerData (MenuManager reads "PushLogs", "Organization"
+    // and "Study" back for the log upload); the Get...(UserData) forms read those of any user.
     public static class RALNOFENScience
     {
         public static string ProtocolSet
@@ -43,9 +40,6 @@ namespace Study
             set => PlayerData.SetBool("AllDownloaded", value);
         }
 
-        /// <summary>
-        /// Set when the user's protocol has run to its end.
-        /// </summary>
         public static bool StudyFinished
         {
             set => PlayerData.SetBool("StudyFinished", value);
@@ -53,10 +47,7 @@ namespace Study
 
         public static bool GetStudyFinished(UserData user) => user.GetBool("StudyFinished", false);
 
-        /// <summary>
-        /// When the user may run the next session (epoch seconds; 0 for at once), as the study's
-        /// condition sets it.
-        /// </summary>
+        // When the user may run the next session (epoch seconds; 0 for at once).
         public static int GetLockoutRelease(UserData user) => user.GetInt("LockoutRelease", 0);
     }
 }

@@ -3,10 +3,6 @@ using UnityEngine.UI;
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// Custom selection task: the participant picks the option heard among the configured ones,
-/// shown on the buttons "Option1Button".. in order; buttons beyond the options are hidden.
-/// </summary>
 public class CustomSelectionTaskEngine : TrialTaskEngine
 {
     private string[] options;

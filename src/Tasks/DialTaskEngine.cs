@@ -1,9 +1,6 @@
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// Dial task: the value heard is set on the dial (typed) and submitted.
-/// </summary>
 public class DialTaskEngine : TrialTaskEngine
 {
     private DialTask task;

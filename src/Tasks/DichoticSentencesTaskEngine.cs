@@ -1,11 +1,6 @@
-using System;
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// Dichotic sentence identification: two different sentences play at once, one in each ear, and
-/// the participant picks both from the sentence buttons ("Sentence1Button".."Sentence6Button").
-/// </summary>
 public class DichoticSentencesTaskEngine : TrialTaskEngine
 {
     public const int SentenceCount = 6;
@@ -23,9 +18,6 @@ public class DichoticSentencesTaskEngine : TrialTaskEngine
         return (Pair($"Sentence{left}", $"Sentence{right}"), singleTarget);
     }
 
-    /// <summary>
-    /// The response is complete with the second, different sentence.
-    /// </summary>
     protected override string CollectResponse(string clicked)
     {
         if (firstPick == null || firstPick == clicked)

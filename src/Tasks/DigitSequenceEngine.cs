@@ -1,9 +1,6 @@
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// Digit sequence task: the digits heard are typed in order and submitted.
-/// </summary>
 public class DigitSequenceEngine : TrialTaskEngine
 {
     public const int DigitCount = 3;

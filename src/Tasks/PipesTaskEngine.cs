@@ -1,9 +1,6 @@
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// CRM pipes task: the same call-sign sentences, answered with the colour and number heard.
-/// </summary>
 public class PipesTaskEngine : TrialTaskEngine
 {
     protected override IBinaryOutcomeAlgorithm ReadConfiguration(ITaskConfiguration configuration) =>

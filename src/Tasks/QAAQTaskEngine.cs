@@ -1,9 +1,6 @@
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// Four-interval task: the target plays in interval 2 or 3 and the participant picks which.
-/// </summary>
 public class QAAQTaskEngine : TrialTaskEngine
 {
     private IIntervalTaskParameters task;

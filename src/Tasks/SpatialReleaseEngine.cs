@@ -1,10 +1,6 @@
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// CRM grid task: a call-sign sentence ("Ready Baron, go to blue one now") is answered on a grid
-/// of colour-by-number buttons, named e.g. "Blue1Button".
-/// </summary>
 public class SpatialReleaseEngine : TrialTaskEngine
 {
     public static readonly string[] Colors = { "Blue", "Red", "White", "Green" };

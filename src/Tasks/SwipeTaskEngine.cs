@@ -2,11 +2,6 @@ using UnityEngine.UI;
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// Swipe (REABX) task: the target sound is answered by a swipe in the target direction, the
-/// standard sound by a swipe the opposite way. Only the two directions of the configured
-/// orientation are offered.
-/// </summary>
 public class SwipeTaskEngine : TrialTaskEngine
 {
     private SwipeTask task;

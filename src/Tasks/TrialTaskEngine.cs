@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-
 using UnityEngine;
 using UnityEngine.UI;
-
 using LightJson;
-
 using RALNOFEN.Audio;
 using RALNOFEN.UI.Panels;
 using RALNOFEN.Scripting;
@@ -18,12 +15,6 @@ using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 using Stimuli.PreBuiltNoise;
 
-/// <summary>
-/// The trial loop of the assessment engines: each trial builds the stimulus set for its target,
-/// plays it, takes one response on the panel, scores it and submits it to the configuration's
-/// algorithm, until the algorithm is done. A subclass says which configuration it runs, what a
-/// trial's target is and how a response is scored.
-/// </summary>
 public abstract class TrialTaskEngine : ModePanel
 {
     private enum TaskState
@@ -39,18 +30,11 @@ public abstract class TrialTaskEngine : ModePanel
 
     #region Field Declarations
 
-    [Header("Engine References")]
     [SerializeField] private RALNOFENClipPlayer clipPlayer;
 
-    [Header("Task Displays")]
     [SerializeField] private Text instructionsText;
     [SerializeField] private Text feedbackText;
 
-    /// <summary>
-    /// A button answers with its GameObject name less "Button", e.g. "Interval2Button" gives
-    /// "Interval2"; the submit button answers with the response field's text.
-    /// </summary>
-    [Header("Control Elements")]
     [SerializeField] private Button[] responseButtons;
     [SerializeField] private InputField responseField;
     [SerializeField] private Button submitButton;
@@ -64,8 +48,7 @@ public abstract class TrialTaskEngine : ModePanel
     private GlobalRuntimeContext scriptContext;
     private IBinaryOutcomeAlgorithm algorithm;
     private StimulusCollectionRenderer stim;
-    private List<IBGCStream> clips;
-    private int clipIndex;
+    private Queue<IBGCStream> clips;
 
     private TaskState taskState = TaskState.Idle;
     private float stateTimer;
@@ -80,23 +63,12 @@ public abstract class TrialTaskEngine : ModePanel
 
     #region Engine Rules
 
-    /// <summary>
-    /// Keeps the engine's configuration and returns its algorithm, or null when the assessment's
-    /// configuration is not one this engine runs.
-    /// </summary>
     protected abstract IBinaryOutcomeAlgorithm ReadConfiguration(ITaskConfiguration configuration);
 
-    /// <summary>
-    /// Chooses the next trial's target (in the responses' own terms) and the target flags of its
-    /// stimulus set.
-    /// </summary>
     protected abstract (string target, bool[] targets) NextTrial();
 
     protected virtual bool Score(string response, string target) => response == target;
 
-    /// <summary>
-    /// The response of a click, or null while the response is incomplete.
-    /// </summary>
     protected virtual string CollectResponse(string clicked) => clicked;
 
     protected virtual string Instructions => "";
@@ -133,7 +105,6 @@ public abstract class TrialTaskEngine : ModePanel
     {
         this.scriptContext = scriptContext;
 
-        // The assessment is cloned so that running it never changes the caller's copy.
         assessment = assessmentInfo.Clone();
         assessment.InitializeParameters(scriptContext);
 
@@ -178,7 +149,6 @@ public abstract class TrialTaskEngine : ModePanel
         switch (taskState)
         {
             case TaskState.PreTrial:
-                // Rendering may still run while the pre-trial delay passes.
                 if (!stim.AllSoundsReady)
                 {
                     break;
@@ -192,8 +162,7 @@ public abstract class TrialTaskEngine : ModePanel
                 }
                 else if (stim.cachedExceptions.Count == 0)
                 {
-                    clips = stim.GetClips().ToList();
-                    clipIndex = 0;
+                    clips = new Queue<IBGCStream>(stim.GetClips());
                     presentationTime = Epoch.Time;
                     SetResponseActive(RespondDuringPlayback);
                     taskState = TaskState.Playing;
@@ -201,14 +170,12 @@ public abstract class TrialTaskEngine : ModePanel
                 break;
 
             case TaskState.Playing:
-                if (clipIndex < clips.Count)
+                if (clips.Count > 0)
                 {
-                    // Each interval lasts at least the minimum stimulus interval, and the
-                    // interstimulus interval follows every interval but the last.
-                    IBGCStream clip = clips[clipIndex++];
+                    IBGCStream clip = clips.Dequeue();
                     clipPlayer.PlayStream(clip);
                     stateTimer = Time.time + (float)Math.Max(clip.Duration, MinimumStimulusInterval) +
-                        (clipIndex < clips.Count ? (float)InterStimulusInterval : 0f);
+                        (clips.Count > 0 ? (float)InterStimulusInterval : 0f);
                 }
                 else
                 {
@@ -239,7 +206,6 @@ public abstract class TrialTaskEngine : ModePanel
 
     private void StartTrial()
     {
-        // The algorithm is asked before every trial, so the task ends here.
         if (algorithm.IsDone())
         {
             LogManager.LogAssessment(assessmentName, taskStartTime, assessment.PopulateOutputs(scriptContext));
@@ -349,14 +315,6 @@ public abstract class TrialTaskEngine : ModePanel
         BatteryManager.AbortBattery();
     }
 
-    public override void FocusAcquired()
-    {
-    }
-
-    /// <summary>
-    /// Releases everything BeginTask built; cleaning up here rather than on quit keeps it from
-    /// touching the next stage the battery has already started.
-    /// </summary>
     public override void FocusLost()
     {
         taskState = TaskState.Idle;

@@ -1,10 +1,6 @@
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
-/// <summary>
-/// Yes/no task: a trial plays the target or the standard, and the participant says whether the
-/// target was heard.
-/// </summary>
 public class YesNoTaskEngine : TrialTaskEngine
 {
     protected override IBinaryOutcomeAlgorithm ReadConfiguration(ITaskConfiguration configuration) =>

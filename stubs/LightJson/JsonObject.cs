@@ -5,27 +5,16 @@ using LightJson.Serialization;
 
 namespace LightJson
 {
-    /// <summary>Keys in the order they were added.</summary>
     public sealed class JsonObject : IEnumerable<KeyValuePair<string, JsonValue>>
     {
         private readonly Dictionary<string, JsonValue> properties = new Dictionary<string, JsonValue>();
 
-        public int Count => properties.Count;
-
-        /// <summary>A missing key reads as JsonValue.Null; setting adds or replaces.</summary>
         public JsonValue this[string key]
         {
             get => properties.TryGetValue(key, out JsonValue value) ? value : JsonValue.Null;
             set => properties[key] = value;
         }
 
-        public JsonObject Add(string key, JsonValue value)
-        {
-            properties.Add(key, value);
-            return this;
-        }
-
-        public bool Remove(string key) => properties.Remove(key);
         public bool ContainsKey(string key) => properties.ContainsKey(key);
         public IEnumerator<KeyValuePair<string, JsonValue>> GetEnumerator() => properties.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -38,13 +27,7 @@ namespace LightJson
         private readonly List<JsonValue> items = new List<JsonValue>();
 
         public int Count => items.Count;
-
-        /// <summary>An index out of range reads as JsonValue.Null.</summary>
-        public JsonValue this[int index]
-        {
-            get => index >= 0 && index < items.Count ? items[index] : JsonValue.Null;
-            set => items[index] = value;
-        }
+        public JsonValue this[int index] => index >= 0 && index < items.Count ? items[index] : JsonValue.Null;
 
         public JsonArray Add(JsonValue value)
         {

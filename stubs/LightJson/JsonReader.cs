@@ -7,7 +7,6 @@ using System.Text;
 
 namespace LightJson.Serialization
 {
-    /// <summary>Parses JSON text; malformed text throws a FormatException.</summary>
     public sealed class JsonReader
     {
         private readonly string text;
@@ -122,7 +121,7 @@ namespace LightJson.Serialization
             throw Error();
         }
 
-        /// <summary>Skips whitespace and returns the next character, or '\0' at the end.</summary>
+        // Skips whitespace; '\0' at the end.
         private char Next()
         {
             while (position < text.Length && char.IsWhiteSpace(text[position]))
@@ -136,7 +135,6 @@ namespace LightJson.Serialization
         private FormatException Error() => new FormatException("Invalid JSON at position " + position.ToString(CultureInfo.InvariantCulture));
     }
 
-    /// <summary>Writes JSON text: strings escaped, numbers in invariant round-trip form.</summary>
     internal static class JsonWriter
     {
         public static string Serialize(JsonValue value, bool pretty)
@@ -146,7 +144,7 @@ namespace LightJson.Serialization
             return builder.ToString();
         }
 
-        /// <summary>indent is null for compact output, else a newline and the current indentation.</summary>
+        // indent is null for compact output, else a newline and the current indentation.
         private static void Write(StringBuilder builder, JsonValue value, string indent)
         {
             if (value.IsJsonObject || value.IsJsonArray)

@@ -5,70 +5,66 @@ using LightJson.Serialization;
 
 namespace LightJson
 {
-    public enum JsonValueType
-    {
-        Null,
-        Boolean,
-        Number,
-        String,
-        Object,
-        Array
-    }
-
     public readonly struct JsonValue
     {
-        private readonly double number;
-        private readonly object reference;
+        // null, bool, double, string, JsonObject or JsonArray.
+        private readonly object value;
 
         public static readonly JsonValue Null = default;
 
-        private JsonValue(JsonValueType type, double number, object reference)
+        private JsonValue(object value)
         {
-            Type = type;
-            this.number = number;
-            this.reference = reference;
+            this.value = value;
         }
 
-        public JsonValueType Type { get; }
-        public bool IsNull => Type == JsonValueType.Null;
-        public bool IsBoolean => Type == JsonValueType.Boolean;
-        public bool IsNumber => Type == JsonValueType.Number;
-        public bool IsString => Type == JsonValueType.String;
-        public bool IsJsonObject => Type == JsonValueType.Object;
-        public bool IsJsonArray => Type == JsonValueType.Array;
+        public bool IsNull => value == null;
+        public bool IsBoolean => value is bool;
+        public bool IsNumber => value is double;
+        public bool IsString => value is string;
+        public bool IsJsonObject => value is JsonObject;
+        public bool IsJsonArray => value is JsonArray;
 
-        public bool AsBoolean => Type == JsonValueType.String ? ((string)reference).Length > 0 : number != 0 || reference != null;
-
-        /// <summary>A fractional number is truncated.</summary>
-        public int AsInteger => (int)Math.Clamp(AsNumber, int.MinValue, int.MaxValue);
-
-        public double AsNumber => Type == JsonValueType.String
-            ? double.TryParse((string)reference, NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed) ? parsed : 0
-            : number;
-
-        public string AsString => Type switch
+        public bool AsBoolean => value switch
         {
-            JsonValueType.Boolean => number != 0 ? "true" : "false",
-            JsonValueType.Number => number.ToString("R", CultureInfo.InvariantCulture),
-            _ => reference as string
+            bool flag => flag,
+            double number => number != 0,
+            string text => text.Length > 0,
+            _ => value != null
         };
 
-        public JsonObject AsJsonObject => reference as JsonObject;
-        public JsonArray AsJsonArray => reference as JsonArray;
+        // A fractional number is truncated.
+        public int AsInteger => (int)Math.Clamp(AsNumber, int.MinValue, int.MaxValue);
+
+        public double AsNumber => value switch
+        {
+            double number => number,
+            bool flag => flag ? 1 : 0,
+            string text when double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed) => parsed,
+            _ => 0
+        };
+
+        public string AsString => value switch
+        {
+            bool flag => flag ? "true" : "false",
+            double number => number.ToString("R", CultureInfo.InvariantCulture),
+            _ => value as string
+        };
+
+        public JsonObject AsJsonObject => value as JsonObject;
+        public JsonArray AsJsonArray => value as JsonArray;
 
         public JsonValue this[string key]
         {
-            get => (reference as JsonObject ?? throw new InvalidOperationException("Not a JsonObject"))[key];
-            set => (reference as JsonObject ?? throw new InvalidOperationException("Not a JsonObject"))[key] = value;
+            get => AsJsonObject[key];
+            set => AsJsonObject[key] = value;
         }
 
-        public static implicit operator JsonValue(bool value) => new JsonValue(JsonValueType.Boolean, value ? 1 : 0, null);
-        public static implicit operator JsonValue(double value) => new JsonValue(JsonValueType.Number, value, null);
-        public static implicit operator JsonValue(string value) => value == null ? Null : new JsonValue(JsonValueType.String, 0, value);
-        public static implicit operator JsonValue(JsonObject value) => value == null ? Null : new JsonValue(JsonValueType.Object, 0, value);
-        public static implicit operator JsonValue(JsonArray value) => value == null ? Null : new JsonValue(JsonValueType.Array, 0, value);
+        public static implicit operator JsonValue(bool value) => new JsonValue(value);
+        public static implicit operator JsonValue(double value) => new JsonValue(value);
+        public static implicit operator JsonValue(string value) => new JsonValue(value);
+        public static implicit operator JsonValue(JsonObject value) => new JsonValue(value);
+        public static implicit operator JsonValue(JsonArray value) => new JsonValue(value);
 
-        public static explicit operator bool(JsonValue value) => value.AsBoolean;
         public static explicit operator int(JsonValue value) => value.AsInteger;
         public static explicit operator double(JsonValue value) => value.AsNumber;
         public static explicit operator string(JsonValue value) => value.AsString;
@@ -78,6 +74,5 @@ namespace LightJson
         public static JsonValue Parse(string text) => JsonReader.Parse(text);
 
         public override string ToString() => JsonWriter.Serialize(this, false);
-        public string ToString(bool pretty) => JsonWriter.Serialize(this, pretty);
     }
 }

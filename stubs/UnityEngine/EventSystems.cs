@@ -5,12 +5,11 @@ namespace UnityEngine.EventSystems
     {
         private static EventSystem instance;
 
-        /// <summary>Never null: made on first use (again after EngineLoop.Reset).</summary>
         public static EventSystem current => instance != null ? instance : instance = new GameObject("EventSystem").AddComponent<EventSystem>();
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
+        public void SetSelectedGameObject(GameObject selected)
+        {
+        }
     }
 
     public class PointerEventData
@@ -19,8 +18,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        /// <summary>Touch index, or negative for the mouse.</summary>
         public int pointerId { get; set; } = -1;
-        public Vector2 position { get; set; }
     }
 }

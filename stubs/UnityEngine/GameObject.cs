@@ -20,7 +20,7 @@ namespace UnityEngine
             EngineLoop.Register(this);
         }
 
-        /// <summary>Always a RectTransform, so it is also what GetComponent&lt;RectTransform&gt;() returns.</summary>
+        // Always a RectTransform, so it is also what GetComponent<RectTransform>() returns.
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => active;
@@ -53,13 +53,12 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        /// <summary>Self first, then descendants depth-first; without an argument inactive objects are searched too, as callers rely on.</summary>
+        // Without an argument inactive objects are searched too, as callers rely on.
         public T GetComponentInChildren<T>(bool includeInactive = true) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Walk().Where(o => includeInactive || o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToArray();
 
-        /// <summary>This object and its descendants, depth-first in sibling order.</summary>
         internal IEnumerable<GameObject> Walk() =>
             new[] { this }.Concat(transform.children.ToArray().SelectMany(child => child.gameObject.Walk()));
 
@@ -76,12 +75,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// Instantiate: copies the hierarchy with names, active states and components. Fields are copied as the
-    /// engine's serialization would: values, arrays, lists and [Serializable] classes, with references into
-    /// the copied hierarchy pointing at the copies. Other references (delegates, events, dictionaries) keep
-    /// the new instance's initial value, so click listeners are not shared.
-    /// </summary>
+    // Instantiate copies fields as the engine's serialization would (values, arrays, lists, [Serializable] classes),
+    // references into the copied hierarchy pointing at the copies; other references keep the new instance's value.
     internal static class Cloner
     {
         private const BindingFlags Instance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

@@ -1,10 +1,9 @@
 // Stand-in for the engine: the base object, components and attributes.
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>A destroyed object compares equal to null, as in the engine.</summary>
+    // A destroyed object compares equal to null, as in the engine.
     public class Object
     {
         internal bool destroyed;
@@ -27,9 +26,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(source, parent)[original];
         }
 
-        public static T FindObjectOfType<T>() where T : Object => EngineLoop.All<T>().FirstOrDefault(c => (c as Component).gameObject.activeInHierarchy);
-
-        /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object obj)
         {
             if (!IsNull(obj))

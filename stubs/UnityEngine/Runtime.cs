@@ -13,7 +13,6 @@ namespace UnityEngine
         Exception
     }
 
-    /// <summary>Writes to stderr and raises Application.logMessageReceived.</summary>
     public static class Debug
     {
         public static void Log(object message) => Write(message, LogType.Log);
@@ -36,9 +35,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        /// <summary>Virtual seconds, advanced by EngineLoop.Step.</summary>
+        // Virtual seconds, advanced by EngineLoop.Step.
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; } = 1f / 30f;
         public static int frameCount { get; internal set; }
     }
 
@@ -50,7 +48,6 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>APP_DATA_PATH, or the folder "data" in the working directory; created on use.</summary>
         public static string persistentDataPath
         {
             get
@@ -64,18 +61,16 @@ namespace UnityEngine
             logMessageReceived?.Invoke(condition, stackTrace, type);
     }
 
-    /// <summary>A portrait phone screen.</summary>
     public static class Screen
     {
         public static int width => 1080;
         public static int height => 1920;
         public static float dpi => 160f;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { refreshRate = 60 };
     }
 
     public static class Input
     {
-        /// <summary>No touches headless.</summary>
         public static Touch[] touches { get; } = new Touch[0];
     }
 }

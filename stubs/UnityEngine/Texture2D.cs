@@ -1,5 +1,6 @@
-// Stand-in for the engine: textures held in memory, with PNG encoding and decoding.
+// Stand-in for the engine: textures held in memory, with PNG encoding.
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -8,8 +9,8 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4
+        RGB24,
+        RGBA32
     }
 
     public class Texture : Object
@@ -18,24 +19,17 @@ namespace UnityEngine
         public int height { get; protected set; }
     }
 
-    /// <summary>Pixels row by row from the bottom, as the engine stores them.</summary>
+    // Pixels row by row from the bottom, as the engine stores them.
     public class Texture2D : Texture
     {
         private Color[] pixels;
 
         public Texture2D(int width, int height, TextureFormat textureFormat = TextureFormat.RGBA32, bool mipChain = false)
         {
-            SetSize(width, height);
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
         }
-
-        private void SetSize(int newWidth, int newHeight)
-        {
-            width = newWidth;
-            height = newHeight;
-            pixels = new Color[newWidth * newHeight];
-        }
-
-        public Color GetPixel(int x, int y) => pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -52,10 +46,9 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>The headless screen shows nothing: the texture becomes opaque black.</summary>
+        // The headless screen shows nothing.
         public void ReadPixels(Rect source, int destX, int destY) => Array.Fill(pixels, Color.black);
 
-        /// <summary>An 8-bit RGBA PNG, rows unfiltered.</summary>
         public byte[] EncodeToPNG()
         {
             byte[] raw = new byte[height * (width * 4 + 1)];
@@ -80,8 +73,8 @@ namespace UnityEngine
             }
 
             byte[] header = new byte[13];
-            WriteInt(header, 0, width);
-            WriteInt(header, 4, height);
+            BinaryPrimitives.WriteInt32BigEndian(header, width);
+            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
             header[8] = 8;
             header[9] = 6;
             MemoryStream png = new MemoryStream();
@@ -92,60 +85,10 @@ namespace UnityEngine
             return png.ToArray();
         }
 
-        /// <summary>Reads PNGs as EncodeToPNG writes them (8-bit RGBA, unfiltered) and takes their size.</summary>
-        public bool LoadImage(byte[] data)
-        {
-            MemoryStream idat = new MemoryStream();
-            int offset = 8;
-            while (offset + 8 <= data.Length)
-            {
-                int length = ReadInt(data, offset);
-                string type = Encoding.ASCII.GetString(data, offset + 4, 4);
-                if (type == "IHDR")
-                {
-                    if (data[offset + 16] != 8 || data[offset + 17] != 6)
-                    {
-                        return false;
-                    }
-
-                    SetSize(ReadInt(data, offset + 8), ReadInt(data, offset + 12));
-                }
-                else if (type == "IDAT")
-                {
-                    idat.Write(data, offset + 8, length);
-                }
-
-                offset += length + 12;
-            }
-
-            idat.Position = 0;
-            byte[] raw = new byte[height * (width * 4 + 1)];
-            using (ZLibStream zlib = new ZLibStream(idat, CompressionMode.Decompress))
-            {
-                zlib.ReadExactly(raw);
-            }
-
-            int index = 0;
-            for (int y = height - 1; y >= 0; y--)
-            {
-                if (raw[index++] != 0)
-                {
-                    return false;
-                }
-
-                for (int x = 0; x < width; x++, index += 4)
-                {
-                    pixels[y * width + x] = new Color(raw[index] / 255f, raw[index + 1] / 255f, raw[index + 2] / 255f, raw[index + 3] / 255f);
-                }
-            }
-
-            return true;
-        }
-
         private static void WriteChunk(Stream stream, string type, byte[] body)
         {
             byte[] chunk = new byte[body.Length + 12];
-            WriteInt(chunk, 0, body.Length);
+            BinaryPrimitives.WriteInt32BigEndian(chunk, body.Length);
             Encoding.ASCII.GetBytes(type, 0, 4, chunk, 4);
             body.CopyTo(chunk, 8);
             uint crc = 0xFFFFFFFF;
@@ -158,19 +101,8 @@ namespace UnityEngine
                 }
             }
 
-            WriteInt(chunk, body.Length + 8, (int)~crc);
+            BinaryPrimitives.WriteUInt32BigEndian(chunk.AsSpan(body.Length + 8), ~crc);
             stream.Write(chunk);
         }
-
-        private static void WriteInt(byte[] buffer, int offset, int value)
-        {
-            for (int i = 0; i < 4; i++)
-            {
-                buffer[offset + i] = (byte)(value >> (24 - 8 * i));
-            }
-        }
-
-        private static int ReadInt(byte[] buffer, int offset) =>
-            buffer[offset] << 24 | buffer[offset + 1] << 16 | buffer[offset + 2] << 8 | buffer[offset + 3];
     }
 }

@@ -34,6 +34,9 @@ namespace App.Tests
         /// <summary>A new data folder and server copy; the server file named may be replaced.</summary>
         public static void Fresh(string serverJson = null)
         {
+            // What a new process would not keep: a running battery and a logged-in user.
+            BatteryManager.AbortBattery();
+            RALNOFEN.Users.PlayerData.LogOut();
             string root = Directory.CreateTempSubdirectory("app-test").FullName;
             CopyFolder(checkoutServer, Path.Combine(root, "server"));
             Environment.SetEnvironmentVariable("APP_DATA_PATH", Path.Combine(root, "data"));

@@ -1,26 +1,22 @@
-using LightJson;
 using RALNOFEN.Parameters;
-using Stimuli;
+using ACT.Utility;
 
 namespace ACT.Drawing
 {
     [MultiLineStringFieldDisplay("Instructions", "Instructions", "")]
     [BoolDisplay("ShowContinueArrow", "Show Continue Arrow", false)]
-    public abstract class DrawingBaseStageInfo : BatteryStageInfo
+    public abstract class DrawingBaseStageInfo : ACTStageInfo
     {
         [DisplayInputField("Instructions")]
         public string Instructions { get; set; }
 
         [DisplayInputField("ShowContinueArrow")]
         public bool ShowContinueArrow { get; set; }
-
-        public JsonObject Serialize() => PropertyGroups.Serialize(this);
     }
 
     [PropertyChoiceTitle("Drawing: Instructions", "DrawingInstructions")]
     public class DrawingInstructionsStageInfo : DrawingBaseStageInfo
     {
-        public override string DisplayText => "Drawing: Instructions";
     }
 
     // TimeLimit 0 means none
@@ -39,7 +35,7 @@ namespace ACT.Drawing
         [DisplayInputField("TimeLimit")]
         public double TimeLimit { get; set; }
 
-        public override string DisplayText => "Drawing: Copy " + ExampleDrawing;
+        public override string DisplayText => base.DisplayText + " " + ExampleDrawing;
     }
 
     [PropertyChoiceTitle("Drawing: Freehand", "DrawingFreehand")]
@@ -56,7 +52,5 @@ namespace ACT.Drawing
 
         [DisplayInputField("TimeLimit")]
         public double TimeLimit { get; set; }
-
-        public override string DisplayText => "Drawing: Freehand";
     }
 }

@@ -3,9 +3,6 @@ using LightJson;
 
 namespace ACT.Drawing
 {
-    /// <summary>
-    /// The per-event log of a copy or freehand drawing stage.
-    /// </summary>
     public class DrawingTaskLog : TaskEventLog
     {
         public DrawingTaskLog() : base("DrawingEvents")

@@ -5,29 +5,25 @@ using UnityEngine;
 
 namespace ACT.Drawing
 {
-    /// <summary>
-    /// Statistics of one drawing: touches, lifts, pauses (the pen held still for PauseTime ms or
-    /// more) and the raw pointer samples of the strokes with their pressure.
-    /// </summary>
     public class DrawingTaskSummaryData
     {
         public const double PauseTime = 250;
 
-        private int touches = 0;
-        private int lifts = 0;
-        private int pauses = 0;
-        private double pauseDuration = 0;
-        private double lastMoveTime = 0;
+        private int touches;
+        private int lifts;
+        private int pauses;
+        private double pauseDuration;
+        private double lastMoveTime;
 
-        private bool inStroke = false;
+        private bool inStroke;
         private Vector2Int lastPoint;
-        private double strokeStartTime = 0;
-        private double strokeDuration = 0;
-        private double distance = 0;
-        private int samples = 0;
-        private int pressureSamples = 0;
-        private double pressureSum = 0;
-        private double maxPressure = 0;
+        private double strokeStartTime;
+        private double strokeDuration;
+        private double distance;
+        private int samples;
+        private int pressureSamples;
+        private double pressureSum;
+        private double maxPressure;
 
         public void InitPause(int x, int y) => lastMoveTime = Epoch.Time;
 
@@ -62,7 +58,6 @@ namespace ACT.Drawing
             lastPoint = point;
             samples++;
 
-            // Mouse input has no pressure
             if (pressure > 0)
             {
                 pressureSamples++;

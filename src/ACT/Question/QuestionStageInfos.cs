@@ -1,14 +1,13 @@
 using System.Collections.Generic;
-using LightJson;
 using RALNOFEN.Parameters;
 using RALNOFEN.Scripting;
-using Stimuli;
+using ACT.Utility;
 
 namespace ACT.Question
 {
     [StringFieldDisplay("TitleText", "Title", "Question")]
     [BoolDisplay("ShowContinueArrow", "Show Continue Arrow", false)]
-    public abstract class QuestionBaseStageInfo : BatteryStageInfo
+    public abstract class QuestionBaseStageInfo : ACTStageInfo
     {
         [DisplayInputField("TitleText")]
         public string TitleText { get; set; }
@@ -17,19 +16,8 @@ namespace ACT.Question
         public bool ShowContinueArrow { get; set; }
 
         public override string DisplayText => "Question: " + TitleText;
-
-        public virtual void InitializeParameters(GlobalRuntimeContext scriptContext)
-        {
-        }
-
-        public virtual void PopulateScriptContextOutputs(GlobalRuntimeContext scriptContext)
-        {
-        }
-
-        public JsonObject Serialize() => PropertyGroups.Serialize(this);
     }
 
-    // The title of the chosen answer goes to the script variable AnswerVariableName
     [PropertyChoiceTitle("Question: Single", "QuestionSingle")]
     [MultiLineStringFieldDisplay("QuestionText", "Question", "")]
     [StringFieldDisplay("AnswerVariableName", "Answer Variable", "Answer")]
@@ -47,10 +35,7 @@ namespace ACT.Question
 
         public string AnswerVariable { get; set; }
 
-        public override void InitializeParameters(GlobalRuntimeContext scriptContext)
-        {
-            AnswerVariable = null;
-        }
+        public override void InitializeParameters(GlobalRuntimeContext scriptContext) => AnswerVariable = null;
 
         public override void PopulateScriptContextOutputs(GlobalRuntimeContext scriptContext)
         {
@@ -61,7 +46,6 @@ namespace ACT.Question
         }
     }
 
-    // Questions sharing one set of answers, shown one at a time or (GridLayout) as a grid
     [PropertyChoiceTitle("Question: Multiple", "QuestionMulti")]
     [BoolDisplay("GridLayout", "Grid Layout", false)]
     [MultiLineStringFieldDisplay("GridInstructions", "Grid Instructions", "")]

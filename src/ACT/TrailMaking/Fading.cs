@@ -6,9 +6,6 @@ using UnityEngine.UI;
 
 namespace ACT.TrailMaking
 {
-    /// <summary>
-    /// A colour fading from start to end over fadeTimeMs of Epoch time (the virtual clock).
-    /// </summary>
     public abstract class FadingElement
     {
         private Color start;
@@ -37,14 +34,12 @@ namespace ACT.TrailMaking
 
         protected abstract void Apply(Color color);
 
-        /// <returns>false once the end colour is reached</returns>
         public bool Update()
         {
             Apply(Current);
             return Progress < 1f;
         }
 
-        // The rest of the fade takes at most fadeTimeMs, from the current colour
         public void ApplyFasterFadeTime(long fadeTimeMs)
         {
             if (startTime + fadeTime - Epoch.Time > fadeTimeMs)
@@ -56,9 +51,6 @@ namespace ACT.TrailMaking
         }
     }
 
-    /// <summary>
-    /// Recolours a stroke by drawing the lines between its points again; the list is kept as given.
-    /// </summary>
     public class FadingPath : FadingElement
     {
         private readonly DrawingImageClient client;
@@ -73,7 +65,6 @@ namespace ACT.TrailMaking
 
         protected override void Apply(Color color)
         {
-            // One dash as long as the line draws it solid
             for (int i = 1; i < path.Count; i++)
             {
                 client.DrawDottedLine(path[i - 1], path[i], color, float.MaxValue, 0);
@@ -100,10 +91,8 @@ namespace ACT.TrailMaking
 
         public void Add(FadingElement element) => elements.Add(element);
 
-        // Runs the fades and drops those that are done
         public void Update() => elements.RemoveAll(element => !element.Update());
 
-        // Existing fades only get faster
         public void ApplyFasterFadeTime(long fadeTimeMs) => elements.ForEach(element => element.ApplyFasterFadeTime(fadeTimeMs));
 
         public void Clear() => elements.Clear();

@@ -7,20 +7,14 @@ using UnityEngine;
 
 namespace ACT.TrailMaking
 {
-    /// <summary>
-    /// The demonstration pen: draws the trail through the first demoNodeCount circles (all for 0),
-    /// one line every timeBetweenNodes ms, reporting each point through OnPointChanged. With
-    /// demonstrateError it goes half way, to the nearest wrong circle and back, then on.
-    /// </summary>
     public class SampleDrawer
     {
         private readonly DrawingImageClient client;
         private readonly double timeBetweenNodes;
         private readonly List<Vector2Int> points = new List<Vector2Int>();
-        // For each line, the index after its last point
         private readonly List<int> lineEnds = new List<int>();
-        private double startTime = 0;
-        private int drawnCount = 0;
+        private double startTime;
+        private int drawnCount;
 
         public Action<int, int> OnPointChanged { get; set; }
 
@@ -44,7 +38,6 @@ namespace ACT.TrailMaking
             {
                 Vector2Int start = ToPixels(circles[nodes[i - 1]].position);
                 Vector2Int end = ToPixels(circles[nodes[i]].position);
-                // Each line starts where the last one ended
                 int skip = i == 1 ? 0 : 1;
                 BezierCurves.PlotLine(start.x, start.y, end.x, end.y, (x, y) =>
                 {
@@ -62,7 +55,6 @@ namespace ACT.TrailMaking
             return new Vector2Int(Mathf.RoundToInt(position.x * client.ImageWidth), Mathf.RoundToInt(position.y * client.ImageHeight));
         }
 
-        /// <returns>false once the whole demonstration is drawn</returns>
         public bool Update()
         {
             if (startTime == 0)
@@ -88,7 +80,6 @@ namespace ACT.TrailMaking
             return drawnCount < points.Count;
         }
 
-        // Starts again from the first node on the next Update
         public void Reset()
         {
             startTime = 0;

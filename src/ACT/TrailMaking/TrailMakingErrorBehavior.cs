@@ -9,10 +9,6 @@ namespace ACT.TrailMaking
         TooManyErrors
     }
 
-    /// <summary>
-    /// A task stage stops TimeLimit seconds after the first circle, or once help has been given
-    /// ErrorLimit times (0: never).
-    /// </summary>
     [DoubleFieldDisplay("TimeLimit", "Time Limit", 0, 0, 3600, "s")]
     [IntFieldDisplay("ErrorLimit", "Help Limit", 0, 0, 100)]
     public abstract class TrailMakingErrorBehavior : CommonPropertyGroup
@@ -23,7 +19,6 @@ namespace ACT.TrailMaking
         [DisplayInputField("ErrorLimit")]
         public int ErrorLimit { get; set; }
 
-        /// <param name="wasErrorBased">true when the stop is on errors but the task may still be finished</param>
         public virtual TrailMakingStopType ShouldStop(double secondsSinceFirstCorrectCircle, int errorCount, out bool wasErrorBased)
         {
             wasErrorBased = false;
@@ -39,10 +34,6 @@ namespace ACT.TrailMaking
         }
     }
 
-    /// <summary>
-    /// Stops the task for good. ErrorVariable (whether it stopped on errors) goes to the script
-    /// variable ErrorVariableName.
-    /// </summary>
     [PropertyChoiceTitle("Stop", "Stop")]
     [BoolDisplay("SafeArea", "Safe Area", false)]
     [BoolDisplay("SafeTimer", "Safe Timer", false)]
@@ -71,7 +62,6 @@ namespace ACT.TrailMaking
         }
     }
 
-    // On too many errors the summary so far is saved, but the trail may still be finished
     [PropertyChoiceTitle("Continue After Errors", "Continue")]
     public class TrailMakingErrorBehaviorContinue : TrailMakingErrorBehavior
     {

@@ -1,25 +1,14 @@
-using LightJson;
 using RALNOFEN.Parameters;
 using RALNOFEN.Scripting;
-using Stimuli;
+using ACT.Utility;
 
 namespace ACT.TrailMaking
 {
     [BoolDisplay("ShowContinueArrow", "Show Continue Arrow", false)]
-    public abstract class TrailMakingBaseStageInfo : BatteryStageInfo
+    public abstract class TrailMakingBaseStageInfo : ACTStageInfo
     {
         [DisplayInputField("ShowContinueArrow")]
         public bool ShowContinueArrow { get; set; }
-
-        public virtual void InitializeParameters(GlobalRuntimeContext scriptContext)
-        {
-        }
-
-        public virtual void PopulateScriptContextOutputs(GlobalRuntimeContext scriptContext)
-        {
-        }
-
-        public JsonObject Serialize() => PropertyGroups.Serialize(this);
     }
 
     [PropertyChoiceTitle("Trail Making: Instructions", "TrailMakingInstructions")]
@@ -28,11 +17,8 @@ namespace ACT.TrailMaking
     {
         [DisplayInputField("Instructions")]
         public string Instructions { get; set; }
-
-        public override string DisplayText => "Trail Making: Instructions";
     }
 
-    // GridType is the label of one of CircleGrid's grids
     [StringFieldDisplay("GridType", "Grid", CircleGrid.SampleA)]
     [MultiLineStringFieldDisplay("Instructions", "Short Instructions", "")]
     [BoolDisplay("PlaySound", "Play Sound", false)]
@@ -52,7 +38,6 @@ namespace ACT.TrailMaking
         public bool ShowStartEnd { get; set; }
     }
 
-    // The trail drawn by itself (see SampleDrawer)
     [PropertyChoiceTitle("Trail Making: Demonstration", "TrailMakingDemonstration")]
     [DoubleFieldDisplay("TimeBetweenNodes", "Time Between Nodes", 1000, 100, 10000, "ms")]
     [IntFieldDisplay("DemoNodeCount", "Demonstrated Nodes", 4, 0, 100)]
@@ -72,7 +57,7 @@ namespace ACT.TrailMaking
         [DisplayInputField("Loop")]
         public bool Loop { get; set; }
 
-        public override string DisplayText => "Trail Making: Demonstration " + GridType;
+        public override string DisplayText => base.DisplayText + " " + GridType;
     }
 
     [PropertyChoiceTitle("Trail Making: Task", "TrailMakingTask")]
@@ -102,7 +87,7 @@ namespace ACT.TrailMaking
         [AppendSelection(typeof(TrailMakingErrorBehaviorStop), typeof(TrailMakingErrorBehaviorContinue))]
         public TrailMakingErrorBehavior TrailMakingErrorBehavior { get; set; }
 
-        public override string DisplayText => "Trail Making: Task " + GridType;
+        public override string DisplayText => base.DisplayText + " " + GridType;
 
         public override void PopulateScriptContextOutputs(GlobalRuntimeContext scriptContext)
         {

@@ -3,10 +3,6 @@ using LightJson;
 
 namespace ACT.TrailMaking
 {
-    /// <summary>
-    /// The per-event log of a trail making task stage. The first entry holds the circle info; the
-    /// pointer and circle events are what a reconstruction replays.
-    /// </summary>
     public class TrailMakingTaskLog : TaskEventLog
     {
         public TrailMakingTaskLog() : base("TrailMakingEvents")

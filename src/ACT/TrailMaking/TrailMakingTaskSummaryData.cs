@@ -4,29 +4,25 @@ using RALNOFEN.Utility;
 
 namespace ACT.TrailMaking
 {
-    /// <summary>
-    /// The drawing statistics of a trail making task plus its circles (times in ms). A restart keeps
-    /// the counts; the timing starts again at the new first circle.
-    /// </summary>
     public class TrailMakingTaskSummaryData : DrawingTaskSummaryData
     {
         private readonly double startTime = Epoch.Time;
 
-        private int correct = 0;
-        private int errors = 0;
-        private int helps = 0;
-        private int resets = 0;
-        private int insideCircleSamples = 0;
-        private double betweenCirclesDistance = 0;
+        private int correct;
+        private int errors;
+        private int helps;
+        private int resets;
+        private int insideCircleSamples;
+        private double betweenCirclesDistance;
 
-        private double firstCorrectTime = 0;
-        private double latestCorrectTime = 0;
-        private double finalCorrectTime = 0;
-        private int intervals = 0;
-        private int letters = 0;
+        private double firstCorrectTime;
+        private double latestCorrectTime;
+        private double finalCorrectTime;
+        private int intervals;
+        private int letters;
 
-        private bool insideCorrectCircle = false;
-        private double insideCorrectCircleTime = 0;
+        private bool insideCorrectCircle;
+        private double insideCorrectCircleTime;
 
         public double TimeSinceFirstCorrectCircle =>
             firstCorrectTime == 0 ? 0 : (finalCorrectTime > 0 ? finalCorrectTime : Epoch.Time) - firstCorrectTime;
@@ -61,7 +57,6 @@ namespace ACT.TrailMaking
             insideCorrectCircle = true;
         }
 
-        // Called for every point drawn outside the circles: only the first after an entry counts.
         public void RecordExitedCorrectCircle(int x, int y)
         {
             if (insideCorrectCircle)
@@ -79,7 +74,6 @@ namespace ACT.TrailMaking
 
         public void IncrementReset() => resets++;
 
-        // Called right after the first circle's entry
         public void FirstCorrectCircle()
         {
             firstCorrectTime = latestCorrectTime;
@@ -115,7 +109,6 @@ namespace ACT.TrailMaking
                 new JsonObject { ["StageInfo"] = stageSerialized, ["Summary"] = Summary });
         }
 
-        // The summary so far, when the task stops on errors but may still be finished
         public void SaveIntermediateSummary()
         {
             LogManager.LogStage("TrailMakingIntermediateSummary", startTime, new JsonObject { ["Summary"] = Summary });

@@ -2,16 +2,12 @@ using UnityEngine;
 
 namespace ACT.Utility
 {
-    /// <summary>
-    /// Moves an object up and down from wherever it is placed, by up to bounceLength; one way takes
-    /// 1 / bounceSpeed seconds.
-    /// </summary>
     public class Bouncer
     {
         private readonly GameObject target;
         private readonly float bounceLength;
         private readonly float bounceSpeed;
-        private float lastOffset = 0;
+        private float lastOffset;
 
         public Bouncer(GameObject target, float bounceLength, float bounceSpeed)
         {

@@ -3,10 +3,6 @@ using UnityEngine;
 
 namespace ACT.Utility
 {
-    /// <summary>
-    /// A panel laid out in portrait. Setting AllowPortraitAcquired arms one call of PortraitAcquired,
-    /// made in a later frame once the panel is shown and the screen is in portrait.
-    /// </summary>
     public abstract class PortraitModePanel : ModePanel
     {
         protected bool AllowPortraitAcquired { get; set; } = false;

@@ -4,20 +4,13 @@ using RALNOFEN.Utility;
 
 namespace ACT.Utility
 {
-    /// <summary>
-    /// The per-event log of a drawing stage, kept as {"data": [start, events...]} and written to the
-    /// user's log folder when closed. Each entry has its Epoch time "t"; events have an "Event" name.
-    /// </summary>
     public abstract class TaskEventLog
     {
         private readonly string filePrefix;
         private JsonArray data = new JsonArray();
-        private string filePath = null;
+        private string filePath;
 
-        protected TaskEventLog(string filePrefix)
-        {
-            this.filePrefix = filePrefix;
-        }
+        protected TaskEventLog(string filePrefix) => this.filePrefix = filePrefix;
 
         protected void LogFirst(JsonObject first)
         {
@@ -50,9 +43,6 @@ namespace ACT.Utility
 
         public void LogEnd() => LogEvent("End");
 
-        /// <summary>
-        /// Writes the file (when save is set) and ends the log; later calls do nothing.
-        /// </summary>
         public void CloseFile(bool save)
         {
             if (save && filePath != null && data.Count > 0)

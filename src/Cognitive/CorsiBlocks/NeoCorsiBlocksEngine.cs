@@ -9,17 +9,11 @@ using UnityEngine.UI;
 
 namespace Cognitive.CorsiBlocks
 {
-    /// <summary>
-    /// Lights a sequence of blocks one by one, then takes the same number of block presses. A
-    /// sequence repeated right makes the next one longer; the task stops after the set number of
-    /// wrong sequences in a row, or after the longest span. The longest span repeated is stored.
-    /// </summary>
     public class NeoCorsiBlocksEngine : StageEnginePanel
     {
-        [SerializeField] private Text statusText = null;
-        [SerializeField] private Button[] blockButtons = null;
+        [SerializeField] private Text statusText;
+        [SerializeField] private Button[] blockButtons;
 
-        private static readonly System.Random random = new System.Random();
         private static readonly Color litColor = new Color(1f, 0.9f, 0.2f);
 
         private CorsiBlocksStageInfo stage;
@@ -76,7 +70,6 @@ namespace Cognitive.CorsiBlocks
                 return;
             }
 
-            // Each block stays lit for BlockTime; the next lights as it goes out.
             SetBlocks(false);
             shownIndex++;
             if (shownIndex < sequence.Count)
@@ -130,7 +123,6 @@ namespace Cognitive.CorsiBlocks
             NextSequence();
         }
 
-        // All blocks unlit, and pressable or not.
         private void SetBlocks(bool interactable)
         {
             foreach (Button block in blockButtons)

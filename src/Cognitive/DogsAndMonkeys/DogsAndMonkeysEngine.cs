@@ -9,19 +9,13 @@ using UnityEngine.UI;
 
 namespace Cognitive.DogsAndMonkeys
 {
-    /// <summary>
-    /// Go/no-go rounds: a dog or a monkey is shown for the response window; a tap is right for a
-    /// dog and wrong for a monkey. The number of rounds right is stored.
-    /// </summary>
     public class DogsAndMonkeysEngine : StageEnginePanel
     {
         private const float InterTrialInterval = 0.5f;
 
-        [SerializeField] private Text instructionsText = null;
-        [SerializeField] private Text stimulusText = null;
-        [SerializeField] private Button tapButton = null;
-
-        private static readonly System.Random random = new System.Random();
+        [SerializeField] private Text instructionsText;
+        [SerializeField] private Text stimulusText;
+        [SerializeField] private Button tapButton;
 
         private DogsAndMonkeysStageInfo stage;
         private List<bool> monkeyRounds;

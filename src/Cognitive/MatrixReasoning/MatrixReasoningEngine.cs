@@ -8,14 +8,10 @@ using UnityEngine.UI;
 
 namespace Cognitive.MatrixReasoning
 {
-    /// <summary>
-    /// Shows the items one by one with their answer choices; each choice is scored against the
-    /// item's key and the number right is stored.
-    /// </summary>
     public class MatrixReasoningEngine : StageEnginePanel
     {
-        [SerializeField] private Text itemText = null;
-        [SerializeField] private Button[] choiceButtons = null;
+        [SerializeField] private Text itemText;
+        [SerializeField] private Button[] choiceButtons;
 
         private MatrixReasoningStageInfo stage;
         private int itemIndex;

@@ -3,9 +3,7 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli.Clicks
 {
-    /// <summary>
-    /// One 100 us rectangular click at the start of a 50 ms interval; the level is peak-equivalent.
-    /// </summary>
+    // One 100 us rectangular click at the start of a 50 ms interval; the level is peak-equivalent.
     [PropertyChoiceTitle("Single Click", "")]
     public class SingleClickStimulus : LeveledStimulus
     {
@@ -27,9 +25,6 @@ namespace Stimuli.Clicks
         }
     }
 
-    /// <summary>
-    /// Clicks at a fixed rate for the whole duration.
-    /// </summary>
     [PropertyChoiceTitle("Sequential Clicks", "")]
     [DoubleFieldDisplay("Rate", "Click Rate", 10.0, 0.1, 1000.0, "Hz")]
     public class SequentialClicksStimulus : TimedStimulus
@@ -37,10 +32,9 @@ namespace Stimuli.Clicks
         [DisplayInputField("Rate")]
         public double Rate { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
+        protected override float[] Render(bool target, Random random, double seconds)
         {
-            channels = 1;
-            float[] samples = new float[Synth.Samples(Seconds(target))];
+            float[] samples = new float[Synth.Samples(seconds)];
             for (double t = 0.0; Synth.Samples(t) < samples.Length; t += 1.0 / Rate)
             {
                 SingleClickStimulus.AddClick(samples, Synth.Samples(t), Level);

@@ -5,9 +5,6 @@ using UnityEngine;
 
 namespace Stimuli.Custom
 {
-    /// <summary>
-    /// Plays a WAV file as recorded; a relative path is taken from the data folder.
-    /// </summary>
     [PropertyChoiceTitle("Custom Import", "")]
     [StringFieldDisplay("Path", "WAV File", "")]
     public class CustomImportStimulus : StimulusBase
@@ -17,14 +14,9 @@ namespace Stimuli.Custom
 
         private string FullPath => Path.Combine(Application.persistentDataPath, FilePath);
 
-        public override bool GetHasRequiredModules()
-        {
-            return File.Exists(FullPath);
-        }
+        public override bool GetHasRequiredModules() => File.Exists(FullPath);
 
-        public override float[] Render(bool target, System.Random random, out int channels)
-        {
-            return Synth.ReadWav(FullPath, out channels);
-        }
+        public override float[] Render(bool target, System.Random random, out int channels) =>
+            Synth.ReadWav(FullPath, out channels);
     }
 }

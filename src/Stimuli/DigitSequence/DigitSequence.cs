@@ -6,20 +6,11 @@ namespace Stimuli.DigitSequence
 {
     public static class DigitSequenceLibrary
     {
-        public static Task DownloadDigits()
-        {
-            return ModuleLibrary.Download(ModuleType.Digits);
-        }
+        public static Task DownloadDigits() => ModuleLibrary.Download(ModuleType.Digits);
 
-        public static bool GetDigitsAvailable()
-        {
-            return ModuleLibrary.IsAvailable(ModuleType.Digits);
-        }
+        public static bool GetDigitsAvailable() => ModuleLibrary.IsAvailable(ModuleType.Digits);
     }
 
-    /// <summary>
-    /// Spoken digits drawn at random, one after another with 250 ms between them.
-    /// </summary>
     [PropertyChoiceTitle("Digit Sequence", "")]
     [IntFieldDisplay("Digits", "Digit Count", 3, 1, 20)]
     public class DigitSequenceStimulus : LeveledStimulus
@@ -27,10 +18,7 @@ namespace Stimuli.DigitSequence
         [DisplayInputField("Digits")]
         public int Digits { get; set; }
 
-        public override bool GetHasRequiredModules()
-        {
-            return DigitSequenceLibrary.GetDigitsAvailable();
-        }
+        public override bool GetHasRequiredModules() => DigitSequenceLibrary.GetDigitsAvailable();
 
         public override float[] Render(bool target, Random random, out int channels)
         {

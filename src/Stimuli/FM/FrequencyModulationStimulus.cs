@@ -3,10 +3,6 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli.FM
 {
-    /// <summary>
-    /// A tone whose frequency swings sinusoidally by the depth around the carrier in the target,
-    /// and a steady carrier in the standard.
-    /// </summary>
     [PropertyChoiceTitle("Frequency Modulation", "")]
     [DoubleFieldDisplay("Frequency", "Carrier Frequency", 1000.0, 20.0, 20000.0, "Hz")]
     [DoubleFieldDisplay("Rate", "Modulation Rate", 2.0, 0.0, 1000.0, "Hz")]
@@ -22,11 +18,10 @@ namespace Stimuli.FM
         [DisplayInputField("Depth")]
         public double Depth { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
+        protected override float[] Render(bool target, Random random, double seconds)
         {
-            channels = 1;
             double depth = target ? Depth : 0.0;
-            return Synth.Shape(Synth.Tone(t => Frequency + depth * Math.Sin(2.0 * Math.PI * Rate * t), Seconds(target)), Level);
+            return Synth.Shape(Synth.Tone(t => Frequency + depth * Math.Sin(2.0 * Math.PI * Rate * t), seconds), Level);
         }
     }
 }

@@ -3,9 +3,6 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli.GapDetection
 {
-    /// <summary>
-    /// White noise with a silent gap in its middle in the target only.
-    /// </summary>
     [PropertyChoiceTitle("Gap Detection", "")]
     [DoubleFieldDisplay("Gap", "Gap Duration", 20.0, 0.0, 1000.0, "ms")]
     public class GapDetectionStimulus : TimedStimulus
@@ -13,10 +10,9 @@ namespace Stimuli.GapDetection
         [DisplayInputField("Gap")]
         public double Gap { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
+        protected override float[] Render(bool target, Random random, double seconds)
         {
-            channels = 1;
-            float[] samples = Synth.Shape(Synth.Noise(random, Seconds(target)), Level);
+            float[] samples = Synth.Shape(Synth.Noise(random, seconds), Level);
             if (target)
             {
                 int gap = Math.Min(Synth.Samples(0.001 * Gap), samples.Length);

@@ -3,10 +3,6 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli.Glide
 {
-    /// <summary>
-    /// A tone gliding exponentially from the start to the end frequency in the target; the standard
-    /// stays at the start frequency.
-    /// </summary>
     [PropertyChoiceTitle("Glide", "")]
     [DoubleFieldDisplay("StartFrequency", "Start Frequency", 1000.0, 20.0, 20000.0, "Hz")]
     [DoubleFieldDisplay("EndFrequency", "End Frequency", 2000.0, 20.0, 20000.0, "Hz")]
@@ -18,10 +14,8 @@ namespace Stimuli.Glide
         [DisplayInputField("EndFrequency")]
         public double EndFrequency { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
+        protected override float[] Render(bool target, Random random, double seconds)
         {
-            channels = 1;
-            double seconds = Seconds(target);
             double end = target ? EndFrequency : StartFrequency;
             return Synth.Shape(Synth.Tone(t => StartFrequency * Math.Pow(end / StartFrequency, t / seconds), seconds), Level);
         }

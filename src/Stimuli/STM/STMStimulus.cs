@@ -3,11 +3,8 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli.STM
 {
-    /// <summary>
-    /// Spectro-temporally modulated noise: random-phase tones spaced evenly in log frequency over 5
-    /// octaves from 250 Hz, each with the envelope 1 + m sin(2 pi (rate t + density octave) + phase).
-    /// The target carries the ripple, the standard is the same noise unmodulated (m = 0).
-    /// </summary>
+    // Random-phase tones evenly spaced over 5 octaves from 250 Hz, each with the envelope
+    // 1 + m sin(2 pi (rate t + density octave) + phase); the standard is unmodulated (m = 0).
     public abstract class RippleStimulus : TimedStimulus
     {
         [DisplayInputField("Rate")]
@@ -19,17 +16,13 @@ namespace Stimuli.STM
         [DisplayInputField("Depth")]
         public double Depth { get; set; }
 
-        /// <summary>
-        /// The modulation depth m of the target.
-        /// </summary>
-        protected abstract double GetDepth();
+        protected abstract double GetDepth(); // m of the target
 
-        public override float[] Render(bool target, Random random, out int channels)
+        protected override float[] Render(bool target, Random random, double seconds)
         {
             const int components = 160;
-            channels = 1;
             double depth = target ? GetDepth() : 0.0;
-            float[] samples = new float[Synth.Samples(Seconds(target))];
+            float[] samples = new float[Synth.Samples(seconds)];
             double ripplePhase = 2.0 * Math.PI * random.NextDouble();
             for (int k = 0; k < components; k++)
             {
@@ -53,24 +46,16 @@ namespace Stimuli.STM
     [DoubleFieldDisplay("Depth", "Modulation Depth", 1.0, 0.0, 1.0, "")]
     public class STMStimulus : RippleStimulus
     {
-        protected override double GetDepth()
-        {
-            return Depth;
-        }
+        protected override double GetDepth() => Depth;
     }
 
-    /// <summary>
-    /// The same ripple with its depth in dB (20 log m, 0 dB being full modulation).
-    /// </summary>
+    // The depth in dB (20 log m, 0 dB being full modulation).
     [PropertyChoiceTitle("STM (Depth in dB)", "")]
     [DoubleFieldDisplay("Rate", "Temporal Rate", 4.0, -64.0, 64.0, "Hz")]
     [DoubleFieldDisplay("Density", "Spectral Density", 2.0, 0.0, 16.0, "cyc/oct")]
     [DoubleFieldDisplay("Depth", "Modulation Depth", 0.0, -40.0, 0.0, "dB")]
     public class ChiSTMStimulus : RippleStimulus
     {
-        protected override double GetDepth()
-        {
-            return Math.Pow(10.0, Depth / 20.0);
-        }
+        protected override double GetDepth() => Math.Pow(10.0, Depth / 20.0);
     }
 }

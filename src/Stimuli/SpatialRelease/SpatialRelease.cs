@@ -6,9 +6,7 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli.SpatialRelease
 {
-    /// <summary>
-    /// The eight talkers of the coordinate response corpus, one module each; stored as integers.
-    /// </summary>
+    // The eight talkers of the coordinate response corpus, one module each; stored as integers.
     public enum Talker
     {
         Male0 = 0,
@@ -23,39 +21,18 @@ namespace Stimuli.SpatialRelease
 
     public static class SpatialReleaseLibrary
     {
-        public static Task DownloadCRMTalker(Talker talker)
-        {
-            return ModuleLibrary.Download(GetModule(talker));
-        }
+        public static Task DownloadCRMTalker(Talker talker) => ModuleLibrary.Download(GetModule(talker));
 
-        public static bool GetCRMTalkerAvailable(Talker talker)
-        {
-            return ModuleLibrary.IsAvailable(GetModule(talker));
-        }
+        public static bool GetCRMTalkerAvailable(Talker talker) => ModuleLibrary.IsAvailable(GetModule(talker));
 
-        public static bool GetAllTalkersAvailable()
-        {
-            return Enum.GetValues<Talker>().All(GetCRMTalkerAvailable);
-        }
+        public static float[] GetSentence(Talker talker, Random random, double level) =>
+            ModuleLibrary.ReadRandomWav(GetModule(talker), random, level);
 
-        /// <summary>
-        /// One sentence of the talker, drawn at random, at the level.
-        /// </summary>
-        public static float[] GetSentence(Talker talker, Random random, double level)
-        {
-            return ModuleLibrary.ReadRandomWav(GetModule(talker), random, level);
-        }
-
-        private static ModuleType GetModule(Talker talker)
-        {
-            return ModuleType.CoordinateResponse_0 + (int)talker;
-        }
+        private static ModuleType GetModule(Talker talker) => ModuleType.CoordinateResponse_0 + (int)talker;
     }
 
-    /// <summary>
-    /// A coordinate response stimulus: it needs all eight talker modules. Talker and ratio are bound
-    /// where a subclass displays them.
-    /// </summary>
+    // By default the talker's sentence with two other talkers as maskers at the level less the ratio:
+    // one masker in each ear in the target, both in both ears (co-located) in the standard.
     public abstract class CRMStimulusBase : LeveledStimulus
     {
         [DisplayInputField("Talker")]
@@ -64,22 +41,11 @@ namespace Stimuli.SpatialRelease
         [DisplayInputField("TMR")]
         public double TargetToMaskerRatio { get; set; }
 
-        public override bool GetHasRequiredModules()
-        {
-            return SpatialReleaseLibrary.GetAllTalkersAvailable();
-        }
+        public override bool GetHasRequiredModules() => Enum.GetValues<Talker>().All(SpatialReleaseLibrary.GetCRMTalkerAvailable);
 
-        public static List<ValueNamePair> TalkerChoices()
-        {
-            return Synth.EnumChoices(typeof(Talker));
-        }
+        public static List<ValueNamePair> TalkerChoices() => Synth.EnumChoices(typeof(Talker));
 
-        /// <summary>
-        /// The talker's sentence in both ears with two other talkers as maskers at the level less
-        /// the target-to-masker ratio: one masker in each ear (spatially separated) in the target,
-        /// both in both ears (co-located with the talker) in the standard.
-        /// </summary>
-        protected float[] RenderMasked(bool target, Random random, out int channels)
+        public override float[] Render(bool target, Random random, out int channels)
         {
             Talker[] maskers = Enum.GetValues<Talker>().Where(x => x != Talker).OrderBy(x => random.Next()).ToArray();
             float[] first = SpatialReleaseLibrary.GetSentence(maskers[0], random, Level - TargetToMaskerRatio);
@@ -104,29 +70,15 @@ namespace Stimuli.SpatialRelease
     [DoubleFieldDisplay("TMR", "Target-to-Masker Ratio", 0.0, -40.0, 40.0, "dB")]
     public class SpatialReleaseStimulus : CRMStimulusBase
     {
-        public override float[] Render(bool target, Random random, out int channels)
-        {
-            return RenderMasked(target, random, out channels);
-        }
     }
 
-    /// <summary>
-    /// The spatial release stimulus as the pipes task plays it.
-    /// </summary>
     [PropertyChoiceTitle("Spatial Release Pipes", "")]
     [EnumDropdownDisplay("Talker", "Target Talker", 0, "TalkerChoices")]
     [DoubleFieldDisplay("TMR", "Target-to-Masker Ratio", 0.0, -40.0, 40.0, "dB")]
     public class SpatialReleasePipesStimulus : CRMStimulusBase
     {
-        public override float[] Render(bool target, Random random, out int channels)
-        {
-            return RenderMasked(target, random, out channels);
-        }
     }
 
-    /// <summary>
-    /// One sentence of the talker.
-    /// </summary>
     [PropertyChoiceTitle("CRM Sentence", "")]
     [EnumDropdownDisplay("Talker", "Talker", 0, "TalkerChoices")]
     public class CRMSentenceStimulus : CRMStimulusBase
@@ -138,9 +90,6 @@ namespace Stimuli.SpatialRelease
         }
     }
 
-    /// <summary>
-    /// Babble: sentences of several different talkers at once.
-    /// </summary>
     [PropertyChoiceTitle("CRM Babble", "")]
     [IntFieldDisplay("Talkers", "Talker Count", 4, 1, 8)]
     public class CRMBabble : CRMStimulusBase

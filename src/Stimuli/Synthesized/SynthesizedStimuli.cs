@@ -5,9 +5,6 @@ using RALNOFEN.Parameters;
 
 namespace Stimuli.Synthesized
 {
-    /// <summary>
-    /// A sum of equal-amplitude sines at the listed frequencies (comma-separated, in Hz).
-    /// </summary>
     [PropertyChoiceTitle("Waveform Composition", "")]
     [StringFieldDisplay("Frequencies", "Frequencies (Hz)", "500, 1000, 2000")]
     public class WaveformCompositionStimulus : TimedStimulus
@@ -15,18 +12,11 @@ namespace Stimuli.Synthesized
         [DisplayInputField("Frequencies")]
         public string Frequencies { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
-        {
-            channels = 1;
-            double[] frequencies = Frequencies.Split(',', StringSplitOptions.RemoveEmptyEntries)
-                .Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-            return Synth.Shape(Synth.Sines(frequencies, Seconds(target)), Level);
-        }
+        protected override float[] Render(bool target, Random random, double seconds) =>
+            Synth.Shape(Synth.Sines(Frequencies.Split(',', StringSplitOptions.RemoveEmptyEntries)
+                .Select(x => double.Parse(x, CultureInfo.InvariantCulture)), seconds), Level);
     }
 
-    /// <summary>
-    /// Tones packed at every multiple of the fundamental up to the Nyquist frequency.
-    /// </summary>
     [PropertyChoiceTitle("Nyquist Packed Tones", "")]
     [DoubleFieldDisplay("Fundamental", "Fundamental Frequency", 200.0, 20.0, 20000.0, "Hz")]
     public class NyquestPackedTonesStimulus : TimedStimulus
@@ -34,27 +24,17 @@ namespace Stimuli.Synthesized
         [DisplayInputField("Fundamental")]
         public double Fundamental { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
-        {
-            channels = 1;
-            int count = (int)(0.5 * Synth.SamplingRate / Fundamental);
-            return Synth.Shape(Synth.Sines(Enumerable.Range(1, count).Select(k => k * Fundamental), Seconds(target)), Level);
-        }
+        protected override float[] Render(bool target, Random random, double seconds) =>
+            Synth.Shape(Synth.Sines(Enumerable.Range(1, (int)(0.5 * Synth.SamplingRate / Fundamental)).Select(k => k * Fundamental), seconds), Level);
     }
 
     [PropertyChoiceTitle("White Noise", "")]
     public class WhiteNoiseStimulus : TimedStimulus
     {
-        public override float[] Render(bool target, Random random, out int channels)
-        {
-            channels = 1;
-            return Synth.Shape(Synth.Noise(random, Seconds(target)), Level);
-        }
+        protected override float[] Render(bool target, Random random, double seconds) =>
+            Synth.Shape(Synth.Noise(random, seconds), Level);
     }
 
-    /// <summary>
-    /// Pure-tone pulses, each as long as the duration and followed by as much silence.
-    /// </summary>
     [PropertyChoiceTitle("Pulsed Pure Tone", "")]
     [DoubleFieldDisplay("Frequency", "Frequency", 1000.0, 20.0, 20000.0, "Hz")]
     [IntFieldDisplay("Pulses", "Pulse Count", 3, 1, 50)]
@@ -66,11 +46,7 @@ namespace Stimuli.Synthesized
         [DisplayInputField("Pulses")]
         public int Pulses { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
-        {
-            channels = 1;
-            double seconds = Seconds(target);
-            return Synth.Train(Pulses, seconds, i => Synth.Shape(Synth.Sines(new[] { Frequency }, seconds), Level));
-        }
+        protected override float[] Render(bool target, Random random, double seconds) =>
+            Synth.Train(Pulses, seconds, i => Synth.Shape(Synth.Sines(new[] { Frequency }, seconds), Level));
     }
 }

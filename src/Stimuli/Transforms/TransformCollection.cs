@@ -10,9 +10,7 @@ namespace Stimuli.Transforms
         Right
     }
 
-    /// <summary>
-    /// Applied to the mixed stimuli: optionally scale the mix to a level, and play it to one ear.
-    /// </summary>
+    // Applied to the mixed stimuli: optionally scale the mix to a level, and play it to one ear.
     [PropertyChoiceTitle("Transforms", "")]
     [BoolDisplay("RegulateLevel", "Regulate Level", false)]
     [DoubleFieldDisplay("Level", "Level", 65.0, 0.0, 100.0, "dB")]
@@ -28,10 +26,7 @@ namespace Stimuli.Transforms
         [DisplayInputField("Ear")]
         public Ear Ear { get; set; }
 
-        public bool HasLevelRegulation()
-        {
-            return RegulateLevel;
-        }
+        public bool HasLevelRegulation() => RegulateLevel;
 
         public float[] Apply(float[] samples, ref int channels)
         {
@@ -54,9 +49,6 @@ namespace Stimuli.Transforms
             return result;
         }
 
-        public static List<ValueNamePair> EarChoices()
-        {
-            return Synth.EnumChoices(typeof(Ear));
-        }
+        public static List<ValueNamePair> EarChoices() => Synth.EnumChoices(typeof(Ear));
     }
 }

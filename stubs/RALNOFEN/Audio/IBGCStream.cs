@@ -1,28 +1,28 @@
 // Stand-in for the helper library: audio streams of float samples.
+using System;
+
 namespace RALNOFEN.Audio
 {
     public interface IBGCStream
     {
         int Channels { get; }
 
-        /// <summary>Samples of all channels together.</summary>
+        // Samples of all channels together.
         int TotalSamples { get; }
 
-        /// <summary>Samples of one channel.</summary>
         int ChannelSamples { get; }
 
         float SamplingRate { get; }
 
-        /// <summary>Length in seconds.</summary>
+        // Seconds.
         double Duration => ChannelSamples / (double)SamplingRate;
 
-        /// <returns>the count of samples copied into data</returns>
         int Read(float[] data, int offset, int count);
 
         void Reset();
     }
 
-    /// <summary>A stream over interleaved samples held in memory.</summary>
+    // Interleaved samples held in memory.
     public class SampleStream : IBGCStream
     {
         private int position;
@@ -46,15 +46,12 @@ namespace RALNOFEN.Audio
 
         public int Read(float[] data, int offset, int count)
         {
-            int copied = System.Math.Min(count, Samples.Length - position);
-            System.Array.Copy(Samples, position, data, offset, copied);
+            int copied = Math.Min(count, Samples.Length - position);
+            Array.Copy(Samples, position, data, offset, copied);
             position += copied;
             return copied;
         }
 
-        public void Reset()
-        {
-            position = 0;
-        }
+        public void Reset() => position = 0;
     }
 }

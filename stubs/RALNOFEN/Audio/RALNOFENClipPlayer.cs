@@ -9,7 +9,6 @@ namespace RALNOFEN.Audio
         private bool looping;
         private float startTime;
 
-        /// <summary>The stream last played, kept after it ends or stops until Clear.</summary>
         public IBGCStream CurrentStream { get; private set; }
 
         public bool IsPlaying => playing && (looping || Time.time - startTime < CurrentStream.Duration);
@@ -22,11 +21,7 @@ namespace RALNOFEN.Audio
             playing = true;
         }
 
-        /// <summary>Stops at once; without a sound card there is no fade-out to wait for.</summary>
-        public void Stop(bool immediate = true)
-        {
-            playing = false;
-        }
+        public void Stop(bool immediate = true) => playing = false;
 
         public void Clear()
         {

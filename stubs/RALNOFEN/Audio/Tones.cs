@@ -6,7 +6,6 @@ namespace RALNOFEN.Audio
 {
     public enum NoteProgression
     {
-        /// <summary>Successive notes climb a major scale.</summary>
         Scale
     }
 
@@ -16,17 +15,14 @@ namespace RALNOFEN.Audio
 
         private static readonly int[] majorScale = { 0, 2, 4, 5, 7, 9, 11 };
 
-        /// <summary>The note-th step of the progression above C of the octave (octave 1 is middle C).</summary>
+        // The note-th step of the major scale above C of the octave (octave 1 is middle C).
         public static double Frequency(int note, NoteProgression progression, int octave)
         {
             int semitones = 12 * (note / 7) + majorScale[note % 7];
             return 130.8128 * Math.Pow(2.0, octave + semitones / 12.0);
         }
 
-        /// <summary>
-        /// The fundamentals together, each with partials 1..harmonics at amplitude 1/k, with 10 ms
-        /// ramps at both ends.
-        /// </summary>
+        // The fundamentals together, each with partials 1..harmonics at amplitude 1/k, with 10 ms ramps.
         public static float[] Render(double[] frequencies, int harmonics, double duration)
         {
             int count = (int)(duration * SamplingRate);
@@ -55,7 +51,6 @@ namespace RALNOFEN.Audio
         public static IBGCStream Stream(float[] samples) => new SampleStream(samples, 1, SamplingRate);
     }
 
-    /// <summary>One note with its harmonics.</summary>
     public class HarmonicComplex
     {
         public readonly IBGCStream stream;
@@ -67,11 +62,9 @@ namespace RALNOFEN.Audio
         }
     }
 
-    /// <summary>A consonant triad on the note when correct, a dissonant cluster when not.</summary>
+    // A consonant triad on the note when correct, a dissonant cluster when not.
     public class FeedbackChords
     {
-        private const double Duration = 0.3;
-
         public readonly IBGCStream stream;
 
         public FeedbackChords(bool correct, int note, NoteProgression progression, int octave, int harmonics)
@@ -80,19 +73,13 @@ namespace RALNOFEN.Audio
             double[] chord = correct
                 ? new[] { root, ToneSynthesis.Frequency(note + 2, progression, octave), ToneSynthesis.Frequency(note + 4, progression, octave) }
                 : new[] { root, root * Math.Pow(2.0, 1 / 12.0), root * Math.Pow(2.0, 6 / 12.0) };
-            stream = ToneSynthesis.Stream(ToneSynthesis.Render(chord, harmonics, Duration));
+            stream = ToneSynthesis.Stream(ToneSynthesis.Render(chord, harmonics, 0.3));
         }
     }
 
-    /// <summary>A short rising arpeggio.</summary>
     public class Fanfare
     {
-        public readonly IBGCStream stream;
-
-        private Fanfare(IBGCStream stream)
-        {
-            this.stream = stream;
-        }
+        public IBGCStream stream;
 
         public static Fanfare LevelCompleteFanfare()
         {
@@ -102,7 +89,7 @@ namespace RALNOFEN.Audio
                 .SelectMany((note, i) => ToneSynthesis.Render(
                     new[] { ToneSynthesis.Frequency(note, NoteProgression.Scale, 1) }, 3, durations[i]))
                 .ToArray();
-            return new Fanfare(ToneSynthesis.Stream(samples));
+            return new Fanfare { stream = ToneSynthesis.Stream(samples) };
         }
     }
 }

@@ -6,11 +6,8 @@ using UnityEngine.UI;
 
 namespace RALNOFEN.Drawing
 {
-    /// <summary>
-    /// Coordinates are texture pixels. Pointer input comes through FakePointerDown/Drag/Up (the
-    /// host's drag command and log playback); each event is reported raw, and a stroke that
-    /// OnDragBegin accepts is drawn (or erased) along the path while AllowDrawing is on.
-    /// </summary>
+    // Coordinates are texture pixels. Pointer input comes through FakePointerDown/Drag/Up; each event is reported
+    // raw, and a stroke that OnDragBegin accepts is drawn (or erased) while AllowDrawing is on.
     public class DrawingImageClient : MonoBehaviour
     {
         public enum DrawModeEnum
@@ -38,14 +35,11 @@ namespace RALNOFEN.Drawing
         private bool dragging;
         private Vector2Int lastPoint;
 
-        /// <summary>The image set by SetAsActiveImage, which the host's drag command draws on.</summary>
         public static DrawingImageClient ActiveImage { get; private set; }
 
-        /// <summary>Returns false to refuse the stroke.</summary>
         public Func<int, int, bool> OnDragBegin;
         public Action<int, int> OnDrag;
         public Action<int, int> OnDragEnd;
-        /// <summary>Every Down, Drag and Up, even outside strokes; the event data is null here.</summary>
         public Action<RawDragEventType, PointerEventData, int, int> OnRawDragEvent;
 
         public DrawModeEnum DrawMode { get; set; }
@@ -57,7 +51,6 @@ namespace RALNOFEN.Drawing
             set => drawColor = value;
         }
 
-        /// <summary>A zero size goes back to the default size. The image is cleared.</summary>
         public Vector2Int OverrideDrawingTextureSize
         {
             set
@@ -79,51 +72,31 @@ namespace RALNOFEN.Drawing
                 {
                     ClearImage();
                 }
-
                 return texture;
             }
         }
 
         #region Settings
 
-        public void SetDrawRadius(SizeUnit unit, float radius)
-        {
-            drawRadius = DrawingMath.ConvertToPixels(unit, radius, Screen.dpi);
-        }
+        public void SetDrawRadius(SizeUnit unit, float radius) => drawRadius = DrawingMath.ConvertToPixels(unit, radius, Screen.dpi);
 
-        public void SetEraseRadius(SizeUnit unit, float radius)
-        {
-            eraseRadius = DrawingMath.ConvertToPixels(unit, radius, Screen.dpi);
-        }
+        public void SetEraseRadius(SizeUnit unit, float radius) => eraseRadius = DrawingMath.ConvertToPixels(unit, radius, Screen.dpi);
 
-        public void SetAsActiveImage()
-        {
-            ActiveImage = this;
-        }
+        public void SetAsActiveImage() => ActiveImage = this;
 
         #endregion Settings
         #region Drawing
 
-        /// <summary>Replaces the image with a blank (transparent) one.</summary>
         public void ClearImage()
         {
             texture = new Texture2D(textureSize.x, textureSize.y);
-            texture.SetPixels(new Color[textureSize.x * textureSize.y]);
-            texture.Apply();
             rawImage.texture = texture;
         }
 
-        /// <summary>Paints a dot of the pen radius, or erases one of the eraser radius in Erase mode.</summary>
         public void DrawOnImage(int x, int y)
         {
-            if (DrawMode == DrawModeEnum.Draw)
-            {
-                Stamp(x, y, drawRadius, drawColor);
-            }
-            else
-            {
-                Stamp(x, y, eraseRadius, new Color(0f, 0f, 0f, 0f));
-            }
+            bool draw = DrawMode == DrawModeEnum.Draw;
+            Stamp(x, y, draw ? drawRadius : eraseRadius, draw ? drawColor : default);
         }
 
         public void DrawDottedLine(Vector2Int from, Vector2Int to, Color color, float dashSize, float gapSize)
@@ -159,7 +132,7 @@ namespace RALNOFEN.Drawing
             }
         }
 
-        /// <summary>The smallest rectangle holding every painted pixel, or null when nothing is painted.</summary>
+        // The smallest rectangle holding every painted pixel, or null when nothing is painted.
         public Texture2D GetCroppedTexture()
         {
             if (texture == null)
@@ -196,7 +169,6 @@ namespace RALNOFEN.Drawing
 
             Texture2D result = new Texture2D(croppedWidth, croppedHeight);
             result.SetPixels(cropped);
-            result.Apply();
             return result;
         }
 
@@ -207,13 +179,11 @@ namespace RALNOFEN.Drawing
         {
             Vector2Int point = ToPixel(position);
             OnRawDragEvent?.Invoke(RawDragEventType.Down, null, point.x, point.y);
-
             lastPoint = point;
             dragging = AllowDrawing && (OnDragBegin == null || OnDragBegin(point.x, point.y));
-            if (dragging && AllowDrawing)
+            if (dragging)
             {
                 DrawOnImage(point.x, point.y);
-                Texture.Apply();
             }
         }
 
@@ -230,7 +200,6 @@ namespace RALNOFEN.Drawing
             if (AllowDrawing)
             {
                 BezierCurves.PlotLine(start.x, start.y, end.x, end.y, DrawOnImage);
-                Texture.Apply();
             }
 
             lastPoint = end;
@@ -248,7 +217,6 @@ namespace RALNOFEN.Drawing
             }
         }
 
-        /// <summary>Ends the stroke in progress (OnDragEnd at its last point); later drags draw nothing until the next down.</summary>
         public void EndCurrentDrag()
         {
             if (dragging)
@@ -258,10 +226,7 @@ namespace RALNOFEN.Drawing
             }
         }
 
-        private static Vector2Int ToPixel(Vector2 position)
-        {
-            return new Vector2Int(Mathf.RoundToInt(position.x), Mathf.RoundToInt(position.y));
-        }
+        private static Vector2Int ToPixel(Vector2 position) => new Vector2Int(Mathf.RoundToInt(position.x), Mathf.RoundToInt(position.y));
 
         #endregion Pointer
     }

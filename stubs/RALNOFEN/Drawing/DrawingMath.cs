@@ -12,15 +12,12 @@ namespace RALNOFEN.Drawing
 
     public static class DrawingMath
     {
-        public static float ConvertToPixels(SizeUnit unit, float value, float dpi)
-        {
-            return unit == SizeUnit.Pixels ? value : value * dpi / 2.54f;
-        }
+        public static float ConvertToPixels(SizeUnit unit, float value, float dpi) => unit == SizeUnit.Pixels ? value : value * dpi / 2.54f;
     }
 
     public static class BezierCurves
     {
-        /// <summary>Calls plot for every pixel of the straight line, both ends included (Bresenham).</summary>
+        // Every pixel of the straight line, both ends included (Bresenham).
         public static void PlotLine(int x0, int y0, int x1, int y1, Action<int, int> plot)
         {
             int dx = Math.Abs(x1 - x0);

@@ -5,7 +5,7 @@ namespace RALNOFEN.Extensions
 {
     public static class RectTransformExtensions
     {
-        /// <summary>True when the child's vertical extent lies within the viewport's (centred pivots).</summary>
+        // Vertically only; pivots are centred.
         public static bool IsChildFullyVisible(this RectTransform viewport, RectTransform child)
         {
             float viewportTop = viewport.position.y + viewport.rect.height / 2f;

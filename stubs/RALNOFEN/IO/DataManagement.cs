@@ -11,7 +11,6 @@ namespace RALNOFEN.IO
     {
         public static string DataRoot => Application.persistentDataPath;
 
-        /// <summary><DataRoot>/<dataDir>/<fileName>; the folder is created when asked.</summary>
         public static string PathForDataFile(string dataDir, string fileName, bool create = true)
         {
             string folder = Path.Combine(DataRoot, dataDir);
@@ -19,14 +18,12 @@ namespace RALNOFEN.IO
             {
                 Directory.CreateDirectory(folder);
             }
-
             return Path.Combine(folder, fileName);
         }
     }
 
     public static class FileWriter
     {
-        /// <returns>false when building or writing the JSON failed</returns>
         public static bool WriteJson(string path, Func<JsonObject> build)
         {
             try
@@ -46,16 +43,10 @@ namespace RALNOFEN.IO
     {
         private const string InvalidCharacters = "\\/:*?\"<>|";
 
-        /// <summary>
-        /// Replaces characters no file system accepts; a name with nothing usable left gives fallback.
-        /// </summary>
+        // A name with nothing usable left gives fallback.
         public static string SanitizeForFilename(string name, char replacement, string fallback)
         {
-            string result = new string((name ?? "")
-                .Select(c => c < ' ' || InvalidCharacters.IndexOf(c) >= 0 ? replacement : c)
-                .ToArray())
-                .Trim();
-
+            string result = new string((name ?? "").Select(c => c < ' ' || InvalidCharacters.IndexOf(c) >= 0 ? replacement : c).ToArray()).Trim();
             return result.Trim('.', ' ', replacement).Length == 0 ? fallback : result;
         }
     }

@@ -8,16 +8,13 @@ namespace RALNOFEN.IO
     {
         private static string FilePath => DataManagement.PathForDataFile("", "Settings.json");
 
-        public static bool GetBool(string key)
-        {
-            return File.Exists(FilePath) && JsonValue.Parse(File.ReadAllText(FilePath))[key].AsBoolean;
-        }
+        private static JsonObject Read() => File.Exists(FilePath) ? JsonValue.Parse(File.ReadAllText(FilePath)).AsJsonObject : new JsonObject();
+
+        public static bool GetBool(string key) => Read()[key].AsBoolean;
 
         public static void SetBool(string key, bool value)
         {
-            JsonObject settings = File.Exists(FilePath)
-                ? JsonValue.Parse(File.ReadAllText(FilePath)).AsJsonObject
-                : new JsonObject();
+            JsonObject settings = Read();
             settings[key] = value;
             File.WriteAllText(FilePath, settings.ToString(true));
         }

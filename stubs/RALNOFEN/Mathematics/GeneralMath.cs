@@ -3,9 +3,6 @@ namespace RALNOFEN.Mathematics
 {
     public static class GeneralMath
     {
-        public static float Clamp(float value, float min, float max)
-        {
-            return value < min ? min : value > max ? max : value;
-        }
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     }
 }

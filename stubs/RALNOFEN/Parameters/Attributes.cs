@@ -9,9 +9,7 @@ namespace RALNOFEN.Parameters
         Title
     }
 
-    /// <summary>
-    /// Title of a group when it is one of the choices of a selection or list.
-    /// </summary>
+    // Title of a group when it is one of the choices of a selection or list.
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class PropertyChoiceTitleAttribute : Attribute
     {
@@ -35,9 +33,7 @@ namespace RALNOFEN.Parameters
         }
     }
 
-    /// <summary>
-    /// Binds a property to the class-level display attribute with the same field name.
-    /// </summary>
+    // Binds a property to the class-level display attribute with the same field name.
     [AttributeUsage(AttributeTargets.Property)]
     public class DisplayInputFieldAttribute : Attribute
     {
@@ -49,40 +45,34 @@ namespace RALNOFEN.Parameters
         }
     }
 
-    /// <summary>
-    /// Class-level description of one bound value: title and default.
-    /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
     public abstract class FieldDisplayAttribute : Attribute
     {
         public string FieldName { get; }
         public string DisplayTitle { get; }
-        public abstract object Default { get; }
-        public virtual string Postfix => "";
+        public object Default { get; }
+        public string Postfix { get; }
 
-        protected FieldDisplayAttribute(string fieldName, string displayTitle)
+        protected FieldDisplayAttribute(string fieldName, string displayTitle, object initial, string postfix = "")
         {
             FieldName = fieldName;
             DisplayTitle = displayTitle;
+            Default = initial;
+            Postfix = postfix;
         }
     }
 
     public class DoubleFieldDisplayAttribute : FieldDisplayAttribute
     {
-        public double Initial { get; }
         public double Min { get; }
         public double Max { get; }
-        public override object Default => Initial;
-        public override string Postfix { get; }
 
         public DoubleFieldDisplayAttribute(string fieldName, string displayTitle, double initial,
             double min, double max, string postfix)
-            : base(fieldName, displayTitle)
+            : base(fieldName, displayTitle, initial, postfix)
         {
-            Initial = initial;
             Min = min;
             Max = max;
-            Postfix = postfix;
         }
     }
 
@@ -97,13 +87,11 @@ namespace RALNOFEN.Parameters
 
     public class StringFieldDisplayAttribute : FieldDisplayAttribute
     {
-        public string Initial { get; }
-        public override object Default => Initial;
+        public string Initial => (string)Default;
 
         public StringFieldDisplayAttribute(string fieldName, string displayTitle, string initial)
-            : base(fieldName, displayTitle)
+            : base(fieldName, displayTitle, initial)
         {
-            Initial = initial;
         }
     }
 
@@ -117,38 +105,26 @@ namespace RALNOFEN.Parameters
 
     public class BoolDisplayAttribute : FieldDisplayAttribute
     {
-        public bool Initial { get; }
-        public override object Default => Initial;
-
         public BoolDisplayAttribute(string fieldName, string displayTitle, bool initial)
-            : base(fieldName, displayTitle)
+            : base(fieldName, displayTitle, initial)
         {
-            Initial = initial;
         }
     }
 
-    /// <summary>
-    /// Enum value stored as its integer; the choices come from a public static
-    /// List&lt;ValueNamePair&gt; method of the decorated class or one of its bases.
-    /// </summary>
+    // An enum stored as its integer; the choices come from a public static List<ValueNamePair> method of the class.
     public class EnumDropdownDisplayAttribute : FieldDisplayAttribute
     {
-        public int InitialValue { get; }
         public string ChoiceListMethodName { get; }
-        public override object Default => InitialValue;
 
         public EnumDropdownDisplayAttribute(string fieldName, string displayTitle, int initialValue,
             string choiceListMethodName)
-            : base(fieldName, displayTitle)
+            : base(fieldName, displayTitle, initialValue)
         {
-            InitialValue = initialValue;
             ChoiceListMethodName = choiceListMethodName;
         }
     }
 
-    /// <summary>
-    /// The group types offered for a property; a new group gets the first one.
-    /// </summary>
+    // The group types offered for a property; a new group gets the first one.
     [AttributeUsage(AttributeTargets.Property)]
     public class AppendSelectionAttribute : Attribute
     {
@@ -160,17 +136,11 @@ namespace RALNOFEN.Parameters
         }
     }
 
-    /// <summary>
-    /// The group types that can be added to a [PropertyGroupList] list.
-    /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
     public class AppendAdditionAttribute : Attribute
     {
-        public Type[] Types { get; }
-
         public AppendAdditionAttribute(params Type[] types)
         {
-            Types = types;
         }
     }
 
@@ -185,9 +155,6 @@ namespace RALNOFEN.Parameters
         }
     }
 
-    /// <summary>
-    /// Moves a property in the display order; others have order 0.
-    /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
     public class OverrideDefaultOrderingAttribute : Attribute
     {

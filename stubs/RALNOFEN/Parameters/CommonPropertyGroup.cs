@@ -1,13 +1,9 @@
 // Stand-in for the helper library: the base of every parameter group.
 using System;
-using System.Collections.Generic;
 
 namespace RALNOFEN.Parameters
 {
-    /// <summary>
-    /// Phases that can start while a task runs, from finest to coarsest; a randomizing value is drawn
-    /// again when a phase at least as coarse as its generation frequency starts.
-    /// </summary>
+    // From finest to coarsest.
     public enum GenerationPhase
     {
         Instance = 0,
@@ -23,10 +19,7 @@ namespace RALNOFEN.Parameters
         void InitializeRandomizers(Func<Random> randomizerGetter);
     }
 
-    /// <summary>
-    /// A new group is fully built: bound values at their defaults, each selection holding its first
-    /// type, each list empty.
-    /// </summary>
+    // A new group is fully built: bound values at their defaults, each selection holding its first type, each list empty.
     public abstract class CommonPropertyGroup : IPropertyGroup
     {
         private IPropertyGroup parent;
@@ -36,10 +29,7 @@ namespace RALNOFEN.Parameters
             PropertyGroups.Build(this);
         }
 
-        public virtual IPropertyGroup GetParent()
-        {
-            return parent;
-        }
+        public virtual IPropertyGroup GetParent() => parent;
 
         public virtual void SetParent(IPropertyGroup parent)
         {
@@ -48,9 +38,9 @@ namespace RALNOFEN.Parameters
 
         public virtual void InitializeRandomizers(Func<Random> randomizerGetter)
         {
-            foreach (KeyValuePair<string, IPropertyGroup> child in PropertyGroups.GetChildren(this))
+            foreach ((string _, IPropertyGroup child) in PropertyGroups.GetChildren(this))
             {
-                child.Value.InitializeRandomizers(randomizerGetter);
+                child.InitializeRandomizers(randomizerGetter);
             }
         }
     }

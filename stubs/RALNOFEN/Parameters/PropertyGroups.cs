@@ -11,9 +11,7 @@ using LightJson;
 
 namespace RALNOFEN.Parameters
 {
-    /// <summary>
-    /// One editable value of a group; setting Text parses it, and text that does not parse is ignored.
-    /// </summary>
+    // One editable value of a group; text that does not parse is ignored.
     public class PropertyField
     {
         private readonly IPropertyGroup group;
@@ -23,8 +21,8 @@ namespace RALNOFEN.Parameters
 
         public string Text
         {
-            get { return PropertyGroups.Format(group, member); }
-            set { PropertyGroups.Parse(group, member, value); }
+            get => PropertyGroups.Format(group, member);
+            set => PropertyGroups.Parse(group, member, value);
         }
 
         internal PropertyField(IPropertyGroup group, PropertyGroups.GroupMember member, string title)
@@ -35,10 +33,7 @@ namespace RALNOFEN.Parameters
         }
     }
 
-    /// <summary>
-    /// The persistent state of a group is its bound values ([DisplayInputField]), its selections
-    /// ([AppendSelection]) and its lists ([PropertyGroupList]); everything here works on those.
-    /// </summary>
+    // A group's persistent state is its bound values ([DisplayInputField]), selections ([AppendSelection]) and lists ([PropertyGroupList]).
     public static class PropertyGroups
     {
         internal class GroupMember
@@ -64,15 +59,7 @@ namespace RALNOFEN.Parameters
             foreach (GroupMember member in GetMembers(group.GetType()))
             {
                 object value = member.Property.GetValue(group);
-                if (member.Display != null)
-                {
-                    json[member.Key] = ToJson(value);
-                }
-                else if (member.Choices != null)
-                {
-                    json[member.Key] = value == null ? JsonValue.Null : Serialize((IPropertyGroup)value);
-                }
-                else
+                if (member.Display == null && member.Choices == null)
                 {
                     JsonArray items = new JsonArray();
                     foreach (IPropertyGroup item in (IEnumerable)value)
@@ -81,31 +68,28 @@ namespace RALNOFEN.Parameters
                     }
                     json[member.Key] = items;
                 }
+                else
+                {
+                    json[member.Key] = value is IPropertyGroup child ? Serialize(child) : ToJson(value);
+                }
             }
             return json;
         }
 
-        /// <summary>
-        /// Builds the group named by "Type", then overwrites what the data holds; missing keys keep
-        /// their defaults.
-        /// </summary>
+        // Missing keys keep their defaults.
         public static IPropertyGroup Deserialize(JsonValue json)
         {
-            JsonObject data = json.AsJsonObject;
-            IPropertyGroup group = (IPropertyGroup)Activator.CreateInstance(FindType(data["Type"].AsString));
-            foreach (GroupMember member in GetMembers(group.GetType()))
+            IPropertyGroup group = (IPropertyGroup)Activator.CreateInstance(FindType(json["Type"].AsString));
+            foreach (GroupMember member in GetMembers(group.GetType()).Where(x => json.AsJsonObject.ContainsKey(x.Key)))
             {
-                if (!data.ContainsKey(member.Key))
-                {
-                    continue;
-                }
-
-                JsonValue value = data[member.Key];
+                JsonValue value = json[member.Key];
                 if (member.Display != null)
                 {
                     if (!value.IsNull)
                     {
-                        member.Property.SetValue(group, FromJson(value, member.Property.PropertyType));
+                        member.Property.SetValue(group, member.Property.PropertyType == typeof(string) ? value.AsString :
+                            member.Property.PropertyType == typeof(bool) ? value.AsBoolean :
+                            ToPropertyType(value.AsNumber, member.Property.PropertyType));
                     }
                 }
                 else if (member.Choices != null)
@@ -127,63 +111,28 @@ namespace RALNOFEN.Parameters
             return group;
         }
 
-        public static T Deserialize<T>(JsonValue json) where T : class, IPropertyGroup
-        {
-            return (T)Deserialize(json);
-        }
+        public static T Deserialize<T>(JsonValue json) where T : class, IPropertyGroup => (T)Deserialize(json);
 
-        public static T Clone<T>(T group) where T : class, IPropertyGroup
-        {
-            return (T)Deserialize(Serialize(group));
-        }
+        public static T Clone<T>(T group) where T : class, IPropertyGroup => (T)Deserialize(Serialize(group));
 
-        private static JsonValue ToJson(object value)
+        internal static JsonValue ToJson(object value) => value switch
         {
-            switch (value)
-            {
-                case null: return JsonValue.Null;
-                case string text: return text;
-                case bool flag: return flag;
-                case Enum choice: return Convert.ToInt32(choice);
-                default: return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-            }
-        }
+            null => JsonValue.Null,
+            JsonValue json => json,
+            string text => text,
+            bool flag => flag,
+            IConvertible => Convert.ToDouble(value, CultureInfo.InvariantCulture),
+            _ => value.ToString()
+        };
 
-        private static object FromJson(JsonValue value, Type type)
-        {
-            if (type == typeof(string))
-            {
-                return value.AsString;
-            }
-            if (type == typeof(bool))
-            {
-                return value.AsBoolean;
-            }
-            return ToPropertyType(value.AsNumber, type);
-        }
-
-        private static Type FindType(string fullName)
-        {
-            if (!types.TryGetValue(fullName, out Type type))
-            {
-                type = AppDomain.CurrentDomain.GetAssemblies()
-                    .Select(assembly => assembly.GetType(fullName))
-                    .FirstOrDefault(found => found != null);
-                if (type == null)
-                {
-                    throw new TypeLoadException("Unknown parameter group type: " + fullName);
-                }
-                types[fullName] = type;
-            }
-            return type;
-        }
+        // A type by its FullName, from any loaded assembly.
+        internal static Type FindType(string fullName) => types.GetOrAdd(fullName, name =>
+            AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(name)).FirstOrDefault(found => found != null) ??
+            throw new TypeLoadException("Unknown type: " + name));
 
         #endregion Serialization
         #region Display
 
-        /// <summary>
-        /// "Title: value unit" per bound value; selections and list items follow indented.
-        /// </summary>
         public static string Describe(IPropertyGroup group)
         {
             StringBuilder builder = new StringBuilder();
@@ -223,46 +172,20 @@ namespace RALNOFEN.Parameters
             }
         }
 
-        /// <summary>
-        /// Editor rows for every bound value of the group and of its nested groups; nested titles are
-        /// prefixed with their path ("Algorithm > Reversals To End").
-        /// </summary>
-        public static List<PropertyField> GetFields(IPropertyGroup group)
-        {
-            List<PropertyField> fields = new List<PropertyField>();
-            foreach (KeyValuePair<string, IPropertyGroup> node in Walk(group, ""))
-            {
-                foreach (GroupMember member in GetMembers(node.Value.GetType()).Where(x => x.Display != null))
-                {
-                    fields.Add(new PropertyField(node.Value, member, Join(node.Key, member.Display.DisplayTitle)));
-                }
-            }
-            return fields;
-        }
+        // Nested titles are prefixed with their path ("Algorithm > Reversals To End").
+        public static List<PropertyField> GetFields(IPropertyGroup group) =>
+            Walk(group, "").SelectMany(node => GetMembers(node.group.GetType()).Where(x => x.Display != null)
+                .Select(member => new PropertyField(node.group, member, Join(node.path, member.Display.DisplayTitle)))).ToList();
 
-        /// <summary>
-        /// Path and current (target) value of every controlled property in the tree.
-        /// </summary>
-        public static IEnumerable<KeyValuePair<string, double>> ControlledValues(IPropertyGroup root)
-        {
-            foreach (KeyValuePair<string, IPropertyGroup> node in Walk(root, ""))
-            {
-                if (node.Value is ControlledSimpleDoubleProperty controlled)
-                {
-                    string title = node.Key == "" ? GetTitle(controlled.GetType()) : node.Key;
-                    yield return new KeyValuePair<string, double>(title, controlled.GetValue());
-                }
-            }
-        }
+        public static IEnumerable<KeyValuePair<string, double>> ControlledValues(IPropertyGroup root) =>
+            Walk(root, "").Where(node => node.group is ControlledSimpleDoubleProperty).Select(node => new KeyValuePair<string, double>(
+                node.path == "" ? GetTitle(node.group.GetType()) : node.path, ((ControlledSimpleDoubleProperty)node.group).GetValue()));
 
-        /// <summary>
-        /// Tells every randomizing value in the tree that a phase starts.
-        /// </summary>
         public static void InitiatePhase(IPropertyGroup root, GenerationPhase phase)
         {
-            foreach (KeyValuePair<string, IPropertyGroup> node in Walk(root, ""))
+            foreach ((string _, IPropertyGroup group) in Walk(root, ""))
             {
-                (node.Value as RandomizingDoubleProperty)?.InitiatePhase(phase);
+                (group as RandomizingDoubleProperty)?.InitiatePhase(phase);
             }
         }
 
@@ -272,8 +195,7 @@ namespace RALNOFEN.Parameters
             if (member.Display is EnumDropdownDisplayAttribute dropdown)
             {
                 int number = Convert.ToInt32(value);
-                ValueNamePair choice = GetChoices(group, dropdown).FirstOrDefault(x => x.Value == number);
-                return choice != null ? choice.Name : number.ToString(CultureInfo.InvariantCulture);
+                return GetChoices(group, dropdown).FirstOrDefault(x => x.Value == number)?.Name ?? number.ToString(CultureInfo.InvariantCulture);
             }
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
@@ -281,65 +203,41 @@ namespace RALNOFEN.Parameters
         internal static void Parse(IPropertyGroup group, GroupMember member, string text)
         {
             text = (text ?? "").Trim();
-            object value;
-            switch (member.Display)
+            object value = text;
+            if (member.Display is EnumDropdownDisplayAttribute dropdown)
             {
-                case EnumDropdownDisplayAttribute dropdown:
-                    ValueNamePair choice = GetChoices(group, dropdown).FirstOrDefault(x =>
-                        string.Equals(x.Name, text, StringComparison.OrdinalIgnoreCase) ||
-                        x.Value.ToString(CultureInfo.InvariantCulture) == text);
-                    if (choice == null)
-                    {
-                        return;
-                    }
-                    value = choice.Value;
-                    break;
-                case DoubleFieldDisplayAttribute number:
-                    if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed))
-                    {
-                        return;
-                    }
-                    value = Math.Min(number.Max, Math.Max(number.Min, parsed));
-                    break;
-                case BoolDisplayAttribute _:
-                    if (!bool.TryParse(text, out bool flag))
-                    {
-                        return;
-                    }
-                    value = flag;
-                    break;
-                default:
-                    value = text;
-                    break;
+                value = GetChoices(group, dropdown).FirstOrDefault(x => string.Equals(x.Name, text, StringComparison.OrdinalIgnoreCase) ||
+                    x.Value.ToString(CultureInfo.InvariantCulture) == text)?.Value;
             }
-            member.Property.SetValue(group, ToPropertyType(value, member.Property.PropertyType));
+            else if (member.Display is DoubleFieldDisplayAttribute number)
+            {
+                value = double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed)
+                    ? Math.Min(number.Max, Math.Max(number.Min, parsed)) : null;
+            }
+            else if (member.Display is BoolDisplayAttribute)
+            {
+                value = bool.TryParse(text, out bool flag) ? flag : null;
+            }
+
+            if (value != null)
+            {
+                member.Property.SetValue(group, ToPropertyType(value, member.Property.PropertyType));
+            }
         }
 
-        private static List<ValueNamePair> GetChoices(IPropertyGroup group, EnumDropdownDisplayAttribute dropdown)
-        {
-            MethodInfo method = group.GetType().GetMethod(dropdown.ChoiceListMethodName,
-                BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
-            return (List<ValueNamePair>)method.Invoke(null, null);
-        }
+        private static List<ValueNamePair> GetChoices(IPropertyGroup group, EnumDropdownDisplayAttribute dropdown) =>
+            (List<ValueNamePair>)group.GetType().GetMethod(dropdown.ChoiceListMethodName,
+                BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).Invoke(null, null);
 
-        private static string GetTitle(Type type)
-        {
-            return type.GetCustomAttribute<PropertyChoiceTitleAttribute>(false)?.Title ??
-                type.GetCustomAttribute<PropertyGroupTitleAttribute>(false)?.Title ??
-                type.Name;
-        }
+        private static string GetTitle(Type type) => type.GetCustomAttribute<PropertyChoiceTitleAttribute>(false)?.Title ??
+            type.GetCustomAttribute<PropertyGroupTitleAttribute>(false)?.Title ?? type.Name;
 
-        private static string Join(string path, string name)
-        {
-            return path == "" ? name : path + " > " + name;
-        }
+        private static string Join(string path, string name) => path == "" ? name : path + " > " + name;
 
         #endregion Display
         #region Structure
 
-        /// <summary>
-        /// Called by the CommonPropertyGroup constructor: defaults, first selections, empty lists.
-        /// </summary>
+        // Defaults, first selections, empty lists.
         internal static void Build(IPropertyGroup group)
         {
             foreach (GroupMember member in GetMembers(group.GetType()))
@@ -359,11 +257,8 @@ namespace RALNOFEN.Parameters
             }
         }
 
-        /// <summary>
-        /// The selected groups and list items directly below a group, each with its name: selections
-        /// are named by their property, list items by their title.
-        /// </summary>
-        internal static IEnumerable<KeyValuePair<string, IPropertyGroup>> GetChildren(IPropertyGroup group)
+        // Selections are named by their property, list items by their title.
+        internal static IEnumerable<(string name, IPropertyGroup group)> GetChildren(IPropertyGroup group)
         {
             foreach (GroupMember member in GetMembers(group.GetType()).Where(x => x.Display == null))
             {
@@ -372,12 +267,12 @@ namespace RALNOFEN.Parameters
                 {
                     foreach (IPropertyGroup item in (IEnumerable)value)
                     {
-                        yield return new KeyValuePair<string, IPropertyGroup>(GetTitle(item.GetType()), item);
+                        yield return (GetTitle(item.GetType()), item);
                     }
                 }
                 else if (value != null)
                 {
-                    yield return new KeyValuePair<string, IPropertyGroup>(member.Property.Name, (IPropertyGroup)value);
+                    yield return (member.Property.Name, (IPropertyGroup)value);
                 }
             }
         }
@@ -391,20 +286,9 @@ namespace RALNOFEN.Parameters
             return group;
         }
 
-        /// <summary>
-        /// The group and every group below it, each with its path.
-        /// </summary>
-        internal static IEnumerable<KeyValuePair<string, IPropertyGroup>> Walk(IPropertyGroup group, string path)
-        {
-            yield return new KeyValuePair<string, IPropertyGroup>(path, group);
-            foreach (KeyValuePair<string, IPropertyGroup> child in GetChildren(group))
-            {
-                foreach (KeyValuePair<string, IPropertyGroup> node in Walk(child.Value, Join(path, child.Key)))
-                {
-                    yield return node;
-                }
-            }
-        }
+        // The group and every group below it, each with its path.
+        internal static IEnumerable<(string path, IPropertyGroup group)> Walk(IPropertyGroup group, string path) =>
+            GetChildren(group).SelectMany(child => Walk(child.group, Join(path, child.name))).Prepend((path, group));
 
         private static void SetChild(IPropertyGroup group, PropertyInfo property, IPropertyGroup child)
         {
@@ -412,28 +296,14 @@ namespace RALNOFEN.Parameters
             property.SetValue(group, child);
         }
 
-        private static object ToPropertyType(object value, Type type)
-        {
-            if (type.IsEnum)
-            {
-                return Enum.ToObject(type, Convert.ToInt32(value));
-            }
-            if (value == null || type.IsInstanceOfType(value))
-            {
-                return value;
-            }
-            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-        }
+        private static object ToPropertyType(object value, Type type) =>
+            type.IsEnum ? Enum.ToObject(type, Convert.ToInt32(value)) :
+            value == null || type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 
-        private static List<GroupMember> GetMembers(Type type)
-        {
-            return members.GetOrAdd(type, FindMembers);
-        }
+        private static List<GroupMember> GetMembers(Type type) => members.GetOrAdd(type, FindMembers);
 
-        /// <summary>
-        /// Bound values first (a [DisplayInputField] whose key has no display attribute on the class
-        /// or its bases is not bound), then selections and lists in [OverrideDefaultOrdering] order.
-        /// </summary>
+        // Bound values (a key with no display attribute on the class or its bases is not bound) first, then
+        // selections and lists in [OverrideDefaultOrdering] order.
         private static List<GroupMember> FindMembers(Type type)
         {
             List<FieldDisplayAttribute> displays = new List<FieldDisplayAttribute>();
@@ -442,34 +312,24 @@ namespace RALNOFEN.Parameters
                 displays.AddRange(current.GetCustomAttributes<FieldDisplayAttribute>(false));
             }
 
-            List<KeyValuePair<int, GroupMember>> found = new List<KeyValuePair<int, GroupMember>>();
+            List<(int order, GroupMember member)> found = new List<(int, GroupMember)>();
             foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                GroupMember member = new GroupMember { Property = property };
-                DisplayInputFieldAttribute input = property.GetCustomAttribute<DisplayInputFieldAttribute>();
-                if (input != null)
+                string key = property.GetCustomAttribute<DisplayInputFieldAttribute>()?.FieldName;
+                GroupMember member = new GroupMember
                 {
-                    member.Display = displays.FirstOrDefault(x => x.FieldName == input.FieldName);
-                    if (member.Display == null)
-                    {
-                        continue;
-                    }
-                }
-                else
+                    Property = property,
+                    Display = displays.FirstOrDefault(x => key != null && x.FieldName == key),
+                    Choices = key == null ? property.GetCustomAttribute<AppendSelectionAttribute>()?.Types : null,
+                    ListName = key == null ? property.GetCustomAttribute<PropertyGroupListAttribute>()?.FieldName : null
+                };
+                if (member.Display != null || member.Choices != null || member.ListName != null)
                 {
-                    member.Choices = property.GetCustomAttribute<AppendSelectionAttribute>()?.Types;
-                    member.ListName = property.GetCustomAttribute<PropertyGroupListAttribute>()?.FieldName;
-                    if (member.Choices == null && member.ListName == null)
-                    {
-                        continue;
-                    }
+                    found.Add((member.Display != null ? int.MinValue :
+                        property.GetCustomAttribute<OverrideDefaultOrderingAttribute>()?.Order ?? 0, member));
                 }
-
-                int order = member.Display != null ? int.MinValue :
-                    property.GetCustomAttribute<OverrideDefaultOrderingAttribute>()?.Order ?? 0;
-                found.Add(new KeyValuePair<int, GroupMember>(order, member));
             }
-            return found.OrderBy(x => x.Key).Select(x => x.Value).ToList();
+            return found.OrderBy(x => x.order).Select(x => x.member).ToList();
         }
 
         #endregion Structure

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 namespace RALNOFEN.Parameters
 {
-    /// <summary>
-    /// A value driven by an algorithm through its step index (0 until an algorithm moves it).
-    /// </summary>
+    // A value driven by an algorithm through its step index.
     public abstract class ControlledSimpleDoubleProperty : CommonPropertyGroup
     {
         [DisplayInputField("BaseValue")]
@@ -35,11 +33,7 @@ namespace RALNOFEN.Parameters
 
         public int Step { get; set; }
 
-        /// <summary>
-        /// Step s lies |s| steps from BaseValue, toward ConvergenceValue for s > 0 and away from it
-        /// for s &lt; 0; step i (from 0) is BaseStepSize * BaseMajorFactor^floor(i / StepsToMajorFactor)
-        /// long, and the result is clamped to [Min, Max].
-        /// </summary>
+        // Step i (from 0) is BaseStepSize * BaseMajorFactor^floor(i / StepsToMajorFactor) long, toward ConvergenceValue.
         public double GetValue()
         {
             double offset = 0.0;
@@ -49,20 +43,13 @@ namespace RALNOFEN.Parameters
             }
 
             double direction = ConvergenceValue >= BaseValue ? 1.0 : -1.0;
-            double value = BaseValue + Math.Sign(Step) * direction * offset;
-            return Math.Min(Max, Math.Max(Min, value));
+            return Math.Min(Max, Math.Max(Min, BaseValue + Math.Sign(Step) * direction * offset));
         }
     }
 
-    /// <summary>
-    /// Controlled value for the target; the standard keeps StandardValue.
-    /// </summary>
     public abstract class ControlledDoubleProperty : ControlledSimpleDoubleProperty
     {
-        public double GetValue(bool target)
-        {
-            return target ? GetValue() : StandardValue;
-        }
+        public double GetValue(bool target) => target ? GetValue() : StandardValue;
     }
 
     public abstract class SimpleDoubleValueStore : CommonPropertyGroup
@@ -73,10 +60,7 @@ namespace RALNOFEN.Parameters
         [DisplayInputField("StandardValue")]
         public double StandardValue { get; set; }
 
-        public double GetValue(bool target)
-        {
-            return target ? Value : StandardValue;
-        }
+        public double GetValue(bool target) => target ? Value : StandardValue;
     }
 
     public abstract class SimpleValueStore<T> : CommonPropertyGroup
@@ -85,11 +69,7 @@ namespace RALNOFEN.Parameters
         public T Value { get; set; }
     }
 
-    /// <summary>
-    /// A value drawn again whenever a phase at least as coarse as GenerationFrequency starts (every
-    /// read for Instance): CentralValue moved uniformly within RovingRadius, scaled by
-    /// RovingRadialFactor^u for u uniform in [-1, 1], clamped to [LowerBound, UpperBound].
-    /// </summary>
+    // Drawn again when a phase at least as coarse as GenerationFrequency starts (every read for Instance).
     public abstract class RandomizingDoubleProperty : CommonPropertyGroup
     {
         [DisplayInputField("GenerationFrequency")]
@@ -120,7 +100,7 @@ namespace RALNOFEN.Parameters
             {
                 if (!drawn || GenerationFrequency == GenerationPhase.Instance)
                 {
-                    randomizer = randomizer ?? new Random();
+                    randomizer ??= new Random();
                     double roved = CentralValue + RovingRadius * (2.0 * randomizer.NextDouble() - 1.0);
                     roved *= Math.Pow(RovingRadialFactor, 2.0 * randomizer.NextDouble() - 1.0);
                     value = Math.Min(UpperBound, Math.Max(LowerBound, roved));
@@ -145,14 +125,11 @@ namespace RALNOFEN.Parameters
             }
         }
 
-        public static List<ValueNamePair> GenFreq123()
+        public static List<ValueNamePair> GenFreq123() => new List<ValueNamePair>
         {
-            return new List<ValueNamePair>()
-            {
-                new ValueNamePair((int)GenerationPhase.Interval, "Every Interval"),
-                new ValueNamePair((int)GenerationPhase.Trial, "Every Trial"),
-                new ValueNamePair((int)GenerationPhase.Task, "Every Task")
-            };
-        }
+            new ValueNamePair((int)GenerationPhase.Interval, "Every Interval"),
+            new ValueNamePair((int)GenerationPhase.Trial, "Every Trial"),
+            new ValueNamePair((int)GenerationPhase.Task, "Every Task")
+        };
     }
 }

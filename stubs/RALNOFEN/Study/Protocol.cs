@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LightJson;
+using RALNOFEN.Parameters;
 
 namespace RALNOFEN.Study
 {
@@ -16,10 +17,7 @@ namespace RALNOFEN.Study
         UncaughtEnding
     }
 
-    /// <summary>
-    /// {"protocolKey": optional, "sessions": [{"id": 1, "elements": [{"id": 1, "Type": "<FullName of a
-    /// SessionElement type>", ...its own values}]}]}
-    /// </summary>
+    // {"protocolKey": optional, "sessions": [{"id": 1, "elements": [{"id": 1, "Type": "<SessionElement type>", ...}]}]}
     public class Protocol
     {
         public readonly List<ProtocolSession> sessions;
@@ -58,7 +56,6 @@ namespace RALNOFEN.Study
         public SessionElement Element;
     }
 
-    /// <summary>One step of a session; the app's element types override Deserialize and Execute.</summary>
     public class SessionElement
     {
         public int id;
@@ -71,16 +68,9 @@ namespace RALNOFEN.Study
         {
         }
 
-        /// <summary>Builds the element of the type named by "Type", found in any loaded assembly.</summary>
         public static SessionElement Create(JsonObject data)
         {
-            string typeName = data["Type"].AsString;
-            Type type = AppDomain.CurrentDomain.GetAssemblies()
-                .Select(assembly => assembly.GetType(typeName))
-                .FirstOrDefault(found => found != null)
-                ?? throw new ArgumentException($"Unknown session element type \"{typeName}\"");
-
-            SessionElement element = (SessionElement)Activator.CreateInstance(type);
+            SessionElement element = (SessionElement)Activator.CreateInstance(PropertyGroups.FindType(data["Type"].AsString));
             element.id = data["id"].AsInteger;
             element.Deserialize(data);
             return element;

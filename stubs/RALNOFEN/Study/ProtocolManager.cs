@@ -8,10 +8,7 @@ using RALNOFEN.Users;
 
 namespace RALNOFEN.Study
 {
-    /// <summary>
-    /// The cursor (SessionNumber, ElementNumber: the element to run next) is kept in the logged-in
-    /// user's values, so a restart resumes where the user left off.
-    /// </summary>
+    // The cursor (SessionNumber, ElementNumber: the element to run next) is kept in the logged-in user's values.
     public static class ProtocolManager
     {
         public static Protocol currentProtocol;
@@ -28,25 +25,19 @@ namespace RALNOFEN.Study
             set => PlayerData.SetInt("ProtocolElementNumber", value);
         }
 
-        /// <summary>Some but not all elements of the current session are done.</summary>
         public static bool SessionInProgress =>
             currentProtocol != null && SessionNumber < currentProtocol.sessions.Count && ElementNumber > 0;
 
         private static List<SessionElementEntry> CurrentElements =>
             currentProtocol.sessions[SessionNumber].Session.sessionElements;
 
-        /// <summary>
-        /// Loads <data folder>/Protocols/<protocolSet>.json and sets the cursor. KeyError when the
-        /// file names a different "protocolKey"; UncaughtEnding when the element is past the end of
-        /// its session.
-        /// </summary>
+        // Loads <data folder>/Protocols/<protocolSet>.json and sets the cursor.
         public static ProtocolStatus TryUpdateProtocol(string protocolSet, string protocolKey, int sessionNumber, int elementNumber)
         {
             currentProtocol = null;
-            JsonObject data;
             try
             {
-                data = JsonValue.Parse(File.ReadAllText(DataManagement.PathForDataFile("Protocols", protocolSet + ".json"))).AsJsonObject;
+                JsonObject data = JsonValue.Parse(File.ReadAllText(DataManagement.PathForDataFile("Protocols", protocolSet + ".json"))).AsJsonObject;
                 if (!string.IsNullOrEmpty(protocolKey) && data["protocolKey"].IsString && data["protocolKey"].AsString != protocolKey)
                 {
                     return ProtocolStatus.KeyError;
@@ -61,15 +52,10 @@ namespace RALNOFEN.Study
 
             SessionNumber = sessionNumber;
             ElementNumber = elementNumber;
-            if (sessionNumber >= currentProtocol.sessions.Count)
-            {
-                return ProtocolStatus.ProtocolFinished;
-            }
-
-            return elementNumber < CurrentElements.Count ? ProtocolStatus.FileLoaded : ProtocolStatus.UncaughtEnding;
+            return sessionNumber >= currentProtocol.sessions.Count ? ProtocolStatus.ProtocolFinished :
+                elementNumber < CurrentElements.Count ? ProtocolStatus.FileLoaded : ProtocolStatus.UncaughtEnding;
         }
 
-        /// <summary>Runs the element at the cursor; the cursor moves on in CompleteElement.</summary>
         public static ProtocolStatus ExecuteNextElement(bool resuming)
         {
             if (currentProtocol == null)
@@ -91,11 +77,7 @@ namespace RALNOFEN.Study
             return ProtocolStatus.FileLoaded;
         }
 
-        /// <summary>
-        /// Called when the running element has ended: moves the cursor on and saves it. After the
-        /// session's last element the next session waits for the next start (SessionFinished, or
-        /// ProtocolFinished after the last one); otherwise the next element runs.
-        /// </summary>
+        // After the session's last element the next session waits for the next start; otherwise the next element runs.
         public static ProtocolStatus CompleteElement()
         {
             ElementNumber++;

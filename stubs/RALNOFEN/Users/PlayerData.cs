@@ -8,7 +8,6 @@ using RALNOFEN.IO;
 
 namespace RALNOFEN.Users
 {
-    /// <summary>What the log upload needs to know about one user.</summary>
     public class MigrationData
     {
         public string UserName;
@@ -21,14 +20,12 @@ namespace RALNOFEN.Users
     {
         private static UserData current;
 
-        /// <summary>The logged-in user, or null.</summary>
         public static string UserName => current?.UserName;
 
         public static string UsersFolder => Directory.CreateDirectory(Path.Combine(DataManagement.DataRoot, "Users")).FullName;
 
         public static class GlobalData
         {
-            /// <summary>Device lock, kept in the device settings; unlocked until set.</summary>
             public static bool IsLocked
             {
                 get => SettingsFile.GetBool("IsLocked");
@@ -38,17 +35,11 @@ namespace RALNOFEN.Users
 
         #region Users
 
-        public static List<string> GetUserNames()
-        {
-            return Directory.GetFiles(UsersFolder, "*.json")
-                .Select(Path.GetFileNameWithoutExtension)
-                .OrderBy(name => name, StringComparer.Ordinal)
-                .ToList();
-        }
+        public static List<string> GetUserNames() =>
+            Directory.GetFiles(UsersFolder, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(name => name, StringComparer.Ordinal).ToList();
 
         public static bool AddUser(string userName) => AddUser(userName, userName);
 
-        /// <returns>false when the user already exists</returns>
         public static bool AddUser(string userName, string loggingName)
         {
             UserData user = new UserData(userName);
@@ -57,41 +48,35 @@ namespace RALNOFEN.Users
                 return false;
             }
 
-            user.SetString("UserName", userName);
-            user.SetString("LoggingName", loggingName);
+            user.SetJsonValue("UserName", userName);
+            user.SetJsonValue("LoggingName", loggingName);
             user.Serialize();
             return true;
         }
 
-        public static IEnumerable<UserData> GetAllUserData()
-        {
-            return GetUserNames().Select(name =>
-            {
-                UserData user = new UserData(name);
-                user.Deserialize();
-                return user;
-            }).ToList();
-        }
+        public static IEnumerable<UserData> GetAllUserData() => GetUserNames().Select(Load).ToList();
 
-        /// <summary>Calls beforeLoad, then loads the user's values; false if there is no such user.</summary>
-        public static bool LogIn(string userName, Action beforeLoad)
+        private static UserData Load(string userName)
         {
             UserData user = new UserData(userName);
-            if (!File.Exists(user.FilePath))
+            user.Deserialize();
+            return user;
+        }
+
+        // Calls beforeLoad, then loads the user's values.
+        public static bool LogIn(string userName, Action beforeLoad)
+        {
+            if (!File.Exists(new UserData(userName).FilePath))
             {
                 return false;
             }
 
             beforeLoad?.Invoke();
-            user.Deserialize();
-            current = user;
+            current = Load(userName);
             return true;
         }
 
-        public static void LogOut()
-        {
-            current = null;
-        }
+        public static void LogOut() => current = null;
 
         public static void DeleteUserData(string userName)
         {
@@ -102,11 +87,7 @@ namespace RALNOFEN.Users
             }
         }
 
-        /// <summary>Writes the logged-in user's values to the user's file.</summary>
-        public static void Save()
-        {
-            current?.Serialize();
-        }
+        public static void Save() => current?.Serialize();
 
         #endregion Users
         #region Values of the logged-in user
@@ -117,32 +98,24 @@ namespace RALNOFEN.Users
 
         public static int GetInt(string key, int defaultValue = 0) => current?.GetInt(key, defaultValue) ?? defaultValue;
 
-        public static void SetString(string key, string value) => current?.SetString(key, value);
+        public static void SetString(string key, string value) => current?.SetJsonValue(key, value);
 
-        public static void SetBool(string key, bool value) => current?.SetBool(key, value);
+        public static void SetBool(string key, bool value) => current?.SetJsonValue(key, value);
 
-        public static void SetInt(string key, int value) => current?.SetInt(key, value);
+        public static void SetInt(string key, int value) => current?.SetJsonValue(key, value);
 
         public static void SetJsonValue(string key, JsonValue value) => current?.SetJsonValue(key, value);
 
         #endregion Values of the logged-in user
 
-        /// <summary>
-        /// Every user whose pushLogsKey value is true, with the organization and study stored under
-        /// the other two keys and the user's log folder (<data folder>/Logs/<user>).
-        /// </summary>
-        public static List<MigrationData> GetMigrationData(string pushLogsKey, string organizationKey, string studyKey)
-        {
-            return GetAllUserData()
-                .Where(user => user.GetBool(pushLogsKey))
-                .Select(user => new MigrationData
-                {
-                    UserName = user.UserName,
-                    Organization = user.GetString(organizationKey),
-                    Study = user.GetString(studyKey),
-                    LogFolder = Path.Combine(DataManagement.DataRoot, "Logs", user.UserName)
-                })
-                .ToList();
-        }
+        // Every user whose pushLogsKey value is true.
+        public static List<MigrationData> GetMigrationData(string pushLogsKey, string organizationKey, string studyKey) =>
+            GetAllUserData().Where(user => user.GetBool(pushLogsKey)).Select(user => new MigrationData
+            {
+                UserName = user.UserName,
+                Organization = user.GetString(organizationKey),
+                Study = user.GetString(studyKey),
+                LogFolder = Path.Combine(DataManagement.DataRoot, "Logs", user.UserName)
+            }).ToList();
     }
 }

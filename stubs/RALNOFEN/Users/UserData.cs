@@ -17,16 +17,12 @@ namespace RALNOFEN.Users
             UserName = userName;
         }
 
-        /// <summary>Loads the user's file; a missing file leaves the values empty.</summary>
         public void Deserialize()
         {
             data = File.Exists(FilePath) ? JsonValue.Parse(File.ReadAllText(FilePath)).AsJsonObject : new JsonObject();
         }
 
-        public void Serialize()
-        {
-            File.WriteAllText(FilePath, data.ToString(true));
-        }
+        public void Serialize() => File.WriteAllText(FilePath, data.ToString(true));
 
         public void SetJsonValue(string key, JsonValue value) => data[key] = value;
 
@@ -39,10 +35,6 @@ namespace RALNOFEN.Users
         public int GetInt(string key, int defaultValue = 0) =>
             data[key].IsNumber ? data[key].AsInteger : defaultValue;
 
-        public void SetString(string key, string value) => data[key] = value;
-
         public void SetBool(string key, bool value) => data[key] = value;
-
-        public void SetInt(string key, int value) => data[key] = value;
     }
 }

@@ -7,7 +7,7 @@ namespace RALNOFEN.Utility
     {
         private static readonly double start = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
-        /// <summary>Wall time at first use plus the virtual clock, in ms; never 0.</summary>
+        // Wall time at first use plus the virtual clock.
         public static double Time => start + UnityEngine.Time.time * 1000.0;
     }
 }

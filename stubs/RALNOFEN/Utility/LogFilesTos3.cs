@@ -11,10 +11,7 @@ namespace RALNOFEN.Utility
 {
     public static class LogFilesTos3
     {
-        /// <summary>
-        /// Copies each user's log files to uploads/<organization>/<study>/<user>/, reporting the user
-        /// being uploaded and the count of files still to go.
-        /// </summary>
+        // Copies each user's log files to uploads/<organization>/<study>/<user>/.
         public static async Task MigrateFiles(IEnumerable<MigrationData> users, IProgress<string> userProgress,
             IProgress<int> remainingFilesProgress, string appName)
         {

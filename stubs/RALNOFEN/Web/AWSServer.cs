@@ -8,24 +8,22 @@ namespace RALNOFEN.Web
 {
     public static class AWSServer
     {
-        /// <summary>
-        /// Calls back at once with {"online", "acceptedVersion"} from server.json; no file means
-        /// offline and not accepted.
-        /// </summary>
+        // {"online", "acceptedVersion"} from server.json; no file means offline, and offline the version can't be refused.
         public static void UsingAcceptedServerVersion(StatusPanel panel, Action<bool, bool> callback)
         {
             panel.Title = "Connecting";
             panel.Status = "Checking server version";
 
             string path = ServerFolder.File("server.json");
-            if (!System.IO.File.Exists(path))
+            if (!File.Exists(path))
             {
-                callback(false, false);
+                callback(false, true);
                 return;
             }
 
-            JsonValue settings = JsonValue.Parse(System.IO.File.ReadAllText(path));
-            callback(settings["online"].AsBoolean, settings["acceptedVersion"].AsBoolean);
+            JsonValue settings = JsonValue.Parse(File.ReadAllText(path));
+            bool online = settings["online"].AsBoolean;
+            callback(online, !online || settings["acceptedVersion"].AsBoolean);
         }
     }
 }

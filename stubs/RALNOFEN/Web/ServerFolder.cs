@@ -6,10 +6,7 @@ namespace RALNOFEN.Web
 {
     public static class ServerFolder
     {
-        /// <summary>
-        /// APP_SERVER_PATH, or else stubs/server of the checkout (the folder holding App.sln above
-        /// the current folder or the program's folder).
-        /// </summary>
+        // APP_SERVER_PATH, or else stubs/server of the checkout (the folder holding App.sln).
         public static string Path
         {
             get
@@ -35,7 +32,6 @@ namespace RALNOFEN.Web
             }
         }
 
-        /// <summary>The full path of a file in the server folder.</summary>
         public static string File(string name) => System.IO.Path.Combine(Path, name);
     }
 }

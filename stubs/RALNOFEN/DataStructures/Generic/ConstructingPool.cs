@@ -18,7 +18,6 @@ namespace RALNOFEN.DataStructures.Generic
             this.constructor = constructor;
         }
 
-        /// <summary>A free item, or a new one, after onCheckOut.</summary>
         public T CheckOut()
         {
             T item = available.Count > 0 ? available.Pop() : constructor();
@@ -27,7 +26,6 @@ namespace RALNOFEN.DataStructures.Generic
             return item;
         }
 
-        /// <summary>Returns every checked-out item to the pool, calling onCheckIn on each.</summary>
         public void CheckInAll()
         {
             foreach (T item in checkedOut)

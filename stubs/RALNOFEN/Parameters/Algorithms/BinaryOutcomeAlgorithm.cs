@@ -17,11 +17,8 @@ namespace RALNOFEN.Parameters.Algorithms
         void SubmitTrialResult(bool correct);
     }
 
-    /// <summary>
-    /// Moves every controlled property of the tree that holds the algorithm to one shared step index
-    /// (positive steps lead toward the convergence value, i.e. harder). The initial value of
-    /// Initialize is the starting step. MaxTrials ends the run when a subclass binds it.
-    /// </summary>
+    // Moves every controlled property of the tree that holds the algorithm to one shared step index (positive
+    // steps lead toward the convergence value); Initialize takes the starting step. MaxTrials counts when bound.
     public abstract class BinaryOutcomeAlgorithm : CommonPropertyGroup, IBinaryOutcomeAlgorithm
     {
         [DisplayInputField("MaxTrials")]
@@ -36,10 +33,7 @@ namespace RALNOFEN.Parameters.Algorithms
 
         public void Initialize(double initial)
         {
-            controlled = PropertyGroups.Walk(PropertyGroups.GetRoot(this), "")
-                .Select(x => x.Value)
-                .OfType<ControlledSimpleDoubleProperty>()
-                .ToList();
+            controlled = PropertyGroups.Walk(PropertyGroups.GetRoot(this), "").Select(x => x.group).OfType<ControlledSimpleDoubleProperty>().ToList();
             StartStep = (int)Math.Round(initial);
             Trials = 0;
             Finished = false;
@@ -47,10 +41,7 @@ namespace RALNOFEN.Parameters.Algorithms
             Start();
         }
 
-        public bool IsDone()
-        {
-            return Finished || (MaxTrials > 0 && Trials >= MaxTrials);
-        }
+        public bool IsDone() => Finished || MaxTrials > 0 && Trials >= MaxTrials;
 
         public void SubmitTrialResult(bool correct)
         {
@@ -73,27 +64,13 @@ namespace RALNOFEN.Parameters.Algorithms
 
         protected abstract void Next(bool correct);
 
-        /// <summary>
-        /// Integers separated by commas, semicolons or spaces; other entries are skipped.
-        /// </summary>
-        protected static List<int> ParseSteps(string text)
-        {
-            List<int> steps = new List<int>();
-            foreach (string entry in (text ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                if (int.TryParse(entry, NumberStyles.Integer, CultureInfo.InvariantCulture, out int step))
-                {
-                    steps.Add(step);
-                }
-            }
-            return steps;
-        }
+        // Integers separated by commas, semicolons or spaces; other entries are skipped.
+        protected static List<int> ParseSteps(string text) => (text ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries)
+            .Where(entry => int.TryParse(entry, NumberStyles.Integer, CultureInfo.InvariantCulture, out _))
+            .Select(entry => int.Parse(entry, CultureInfo.InvariantCulture)).ToList();
     }
 
-    /// <summary>
-    /// Up after CorrectToStepDown correct answers in a row, down after each miss; a change of
-    /// direction counts as a reversal.
-    /// </summary>
+    // Up after CorrectToStepDown correct answers in a row, down after each miss.
     public abstract class StaircaseAlgorithm : BinaryOutcomeAlgorithm
     {
         [DisplayInputField("CorrectToStepDown")]
@@ -116,23 +93,14 @@ namespace RALNOFEN.Parameters.Algorithms
 
         protected override void Next(bool correct)
         {
-            int direction = 0;
-            if (!correct)
-            {
-                direction = -1;
-                correctRun = 0;
-            }
-            else if (++correctRun >= CorrectToStepDown)
-            {
-                direction = 1;
-                correctRun = 0;
-            }
-
-            if (direction == 0)
+            correctRun = correct ? correctRun + 1 : 0;
+            if (correct && correctRun < CorrectToStepDown)
             {
                 return;
             }
 
+            int direction = correct ? 1 : -1;
+            correctRun = 0;
             if (lastDirection != 0 && direction != lastDirection)
             {
                 Reversals++;
@@ -143,10 +111,7 @@ namespace RALNOFEN.Parameters.Algorithms
         }
     }
 
-    /// <summary>
-    /// Presents the steps of a fixed sequence (offsets from the starting step), one per trial, and
-    /// ends after the last.
-    /// </summary>
+    // Presents a sequence of steps (offsets from the starting step), one per trial.
     public abstract class SequenceAlgorithm : BinaryOutcomeAlgorithm
     {
         private List<int> sequence = new List<int>();
@@ -159,10 +124,7 @@ namespace RALNOFEN.Parameters.Algorithms
             Present();
         }
 
-        protected override void Next(bool correct)
-        {
-            Present();
-        }
+        protected override void Next(bool correct) => Present();
 
         private void Present()
         {

@@ -20,9 +20,7 @@ namespace RALNOFEN.UI.Dialogs
             NoAccept
         }
 
-        /// <summary>
-        /// Answers are named by button; the aliases let every caller's switch read its own names.
-        /// </summary>
+        // The aliases let every caller's switch read its own names.
         public enum Response
         {
             Pending,
@@ -37,13 +35,7 @@ namespace RALNOFEN.UI.Dialogs
             TertiaryButton
         }
 
-        private class Request
-        {
-            public string header;
-            public string body;
-            public string[] labels;
-            public Action<Response> callback;
-        }
+        private sealed record Request(string Header, string Body, string[] Labels, Action<Response> Callback);
 
         [SerializeField] private Text titleText = null;
         [SerializeField] private Text bodyText = null;
@@ -67,30 +59,23 @@ namespace RALNOFEN.UI.Dialogs
 
         public static void ShowSimpleModal(Mode mode, string header, string body, Action<Response> callback = null)
         {
-            switch (mode)
+            string[] labels = mode switch
             {
-                case Mode.OK: ShowCustomSimpleModal(header, body, "OK", null, null, callback); break;
-                case Mode.Yes: ShowCustomSimpleModal(header, body, "Yes", null, null, callback); break;
-                case Mode.BackOnly: ShowCustomSimpleModal(header, body, "Back", null, null, callback); break;
-                case Mode.OKCancel: ShowCustomSimpleModal(header, body, "OK", "Cancel", null, callback); break;
-                case Mode.YesNo: ShowCustomSimpleModal(header, body, "Yes", "No", null, callback); break;
-                case Mode.NoAccept: ShowCustomSimpleModal(header, body, "Accept", "No", null, callback); break;
-            }
+                Mode.OK => new[] { "OK", null },
+                Mode.Yes => new[] { "Yes", null },
+                Mode.BackOnly => new[] { "Back", null },
+                Mode.OKCancel => new[] { "OK", "Cancel" },
+                Mode.YesNo => new[] { "Yes", "No" },
+                _ => new[] { "Accept", "No" }
+            };
+            ShowCustomSimpleModal(header, body, labels[0], labels[1], null, callback);
         }
 
-        /// <summary>
-        /// Shows the dialog, or queues it behind the open one. A null or empty label hides its button.
-        /// </summary>
+        // Queued behind the open dialog; a null or empty label hides its button.
         public static void ShowCustomSimpleModal(string header, string body, string primaryLabel,
             string secondaryLabel, string tertiaryLabel, Action<Response> callback)
         {
-            instance.queue.Enqueue(new Request
-            {
-                header = header,
-                body = body,
-                labels = new[] { primaryLabel, secondaryLabel, tertiaryLabel },
-                callback = callback
-            });
+            instance.queue.Enqueue(new Request(header, body, new[] { primaryLabel, secondaryLabel, tertiaryLabel }, callback));
 
             if (instance.current == null)
             {
@@ -101,22 +86,18 @@ namespace RALNOFEN.UI.Dialogs
         private void ShowNext()
         {
             current = queue.Dequeue();
-            titleText.text = current.header;
-            bodyText.text = current.body;
-            SetButton(primaryButton, current.labels[0]);
-            SetButton(secondaryButton, current.labels[1]);
-            SetButton(tertiaryButton, current.labels[2]);
+            titleText.text = current.Header;
+            bodyText.text = current.Body;
+            SetButton(primaryButton, current.Labels[0]);
+            SetButton(secondaryButton, current.Labels[1]);
+            SetButton(tertiaryButton, current.Labels[2]);
             gameObject.SetActive(true);
         }
 
         private static void SetButton(Button button, string label)
         {
-            bool shown = !string.IsNullOrEmpty(label);
-            button.gameObject.SetActive(shown);
-            if (shown)
-            {
-                button.GetComponentInChildren<Text>().text = label;
-            }
+            button.gameObject.SetActive(!string.IsNullOrEmpty(label));
+            button.GetComponentInChildren<Text>().text = label;
         }
 
         private void Answer(Response response)
@@ -126,10 +107,9 @@ namespace RALNOFEN.UI.Dialogs
                 return;
             }
 
-            Action<Response> callback = current.callback;
+            Action<Response> callback = current.Callback;
             current = null;
             gameObject.SetActive(false);
-
             callback?.Invoke(response);
 
             // A dialog shown by the callback is already open; otherwise the next queued one shows.

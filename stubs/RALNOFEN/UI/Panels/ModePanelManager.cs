@@ -17,15 +17,9 @@ namespace RALNOFEN.UI.Panels
     {
         public ModePanel CurrentPanel { get; private set; }
 
-        public void ImmediatePanelSet(ModePanel panel)
-        {
-            SetPanelActive(panel, ShowPanelMode.LinkedInstantSwitch);
-        }
+        public void ImmediatePanelSet(ModePanel panel) => SetPanelActive(panel, ShowPanelMode.LinkedInstantSwitch);
 
-        /// <summary>
-        /// The old panel loses focus and is hidden, then the new one is shown and acquires focus.
-        /// A null panel only takes the focus away. The mode only names the transition.
-        /// </summary>
+        // The mode only names the transition.
         public void SetPanelActive(ModePanel panel, ShowPanelMode mode)
         {
             ModePanel oldPanel = CurrentPanel;
@@ -47,12 +41,7 @@ namespace RALNOFEN.UI.Panels
             }
         }
 
-        /// <summary>
-        /// The swipe keeps the same panel; midSwipe runs where the panel would be off-screen.
-        /// </summary>
-        public void SimulatePanelSwipe(ModePanel panel, Action midSwipe)
-        {
-            midSwipe?.Invoke();
-        }
+        // midSwipe runs where the panel would be off-screen.
+        public void SimulatePanelSwipe(ModePanel panel, Action midSwipe) => midSwipe?.Invoke();
     }
 }

@@ -1,11 +1,8 @@
 // Stand-in for the helper library: the adaptive scan algorithm.
 namespace RALNOFEN.Parameters.Algorithms.AdaptiveScan
 {
-    /// <summary>
-    /// Coarse scan: CoarseStepSize steps up after each correct answer. The first miss goes back to one
-    /// step above the last correct level and starts the fine scan (one step up per correct answer),
-    /// which ends at its first miss, or after MaxTrials.
-    /// </summary>
+    // Coarse steps up until the first miss, then back to one step above the last correct level and single
+    // steps up until the next miss.
     [PropertyChoiceTitle("Adaptive Scan", "AdaptiveScan")]
     [IntFieldDisplay("CoarseStepSize", "Coarse Step Size", 4, 1, 100)]
     [IntFieldDisplay("MaxTrials", "Maximum Trials", 100, 1, 10000)]

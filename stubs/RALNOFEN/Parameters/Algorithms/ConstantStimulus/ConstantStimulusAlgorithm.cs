@@ -4,10 +4,7 @@ using System.Collections.Generic;
 
 namespace RALNOFEN.Parameters.Algorithms.ConstantStimulus
 {
-    /// <summary>
-    /// Each of the steps 0 .. Levels - 1 (from the starting step) is presented Repetitions times, in
-    /// shuffled order.
-    /// </summary>
+    // Each of the steps 0 .. Levels - 1 is presented Repetitions times, in shuffled order.
     [PropertyChoiceTitle("Constant Stimulus", "ConstantStimulus")]
     [IntFieldDisplay("Levels", "Levels", 5, 1, 100)]
     [IntFieldDisplay("Repetitions", "Repetitions Per Level", 10, 1, 1000)]
@@ -29,7 +26,7 @@ namespace RALNOFEN.Parameters.Algorithms.ConstantStimulus
 
         protected override List<int> GetSequence()
         {
-            randomizer = randomizer ?? new Random();
+            randomizer ??= new Random();
             List<int> order = new List<int>();
             for (int level = 0; level < Levels; level++)
             {

@@ -1,9 +1,6 @@
 // Stand-in for the helper library: the fixed presentation algorithm.
 namespace RALNOFEN.Parameters.Algorithms.FixedPresentation
 {
-    /// <summary>
-    /// Keeps the starting step for MaxTrials trials.
-    /// </summary>
     [PropertyChoiceTitle("Fixed Presentation", "FixedPresentation")]
     [IntFieldDisplay("MaxTrials", "Trials", 20, 1, 10000)]
     public class FixedPresentationAlgorithm : BinaryOutcomeAlgorithm

@@ -1,9 +1,6 @@
 // Stand-in for the helper library: the progressive algorithm.
 namespace RALNOFEN.Parameters.Algorithms.Progressive
 {
-    /// <summary>
-    /// One step up after every trial; ends after MissesToEnd misses in all, or after MaxTrials.
-    /// </summary>
     [PropertyChoiceTitle("Progressive", "Progressive")]
     [IntFieldDisplay("MissesToEnd", "Misses To End", 3, 1, 100)]
     [IntFieldDisplay("MaxTrials", "Maximum Trials", 50, 1, 10000)]

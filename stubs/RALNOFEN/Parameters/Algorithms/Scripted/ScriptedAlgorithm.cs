@@ -3,9 +3,6 @@ using System.Collections.Generic;
 
 namespace RALNOFEN.Parameters.Algorithms.Scripted
 {
-    /// <summary>
-    /// Presents the listed steps (offsets from the starting step) in order, one per trial.
-    /// </summary>
     [PropertyChoiceTitle("Scripted", "Scripted")]
     [StringFieldDisplay("Steps", "Steps", "0,1,2,3,4")]
     public class ScriptedAlgorithm : SequenceAlgorithm

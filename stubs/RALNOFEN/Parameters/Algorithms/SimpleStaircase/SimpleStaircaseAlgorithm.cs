@@ -1,10 +1,6 @@
 // Stand-in for the helper library: the simple staircase algorithm.
 namespace RALNOFEN.Parameters.Algorithms.SimpleStaircase
 {
-    /// <summary>
-    /// One step up after CorrectToStepDown correct answers, one step down after a miss; ends after
-    /// ReversalsToEnd reversals or MaxTrials trials.
-    /// </summary>
     [PropertyChoiceTitle("Simple Staircase", "SimpleStaircase")]
     [IntFieldDisplay("CorrectToStepDown", "Correct Answers To Step", 2, 1, 10)]
     [IntFieldDisplay("ReversalsToEnd", "Reversals To End", 8, 1, 100)]

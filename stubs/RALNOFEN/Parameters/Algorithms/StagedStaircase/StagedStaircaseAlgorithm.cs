@@ -4,10 +4,7 @@ using System.Collections.Generic;
 
 namespace RALNOFEN.Parameters.Algorithms.StagedStaircase
 {
-    /// <summary>
-    /// A staircase whose step size is taken from StepSizes, moving to the next stage every
-    /// ReversalsPerStage reversals; ends when the last stage has had its reversals, or after MaxTrials.
-    /// </summary>
+    // The step size of stage n is the n-th of StepSizes; a stage lasts ReversalsPerStage reversals.
     [PropertyChoiceTitle("Staged Staircase", "StagedStaircase")]
     [StringFieldDisplay("StepSizes", "Step Sizes Per Stage", "4,2,1")]
     [IntFieldDisplay("ReversalsPerStage", "Reversals Per Stage", 2, 1, 100)]

@@ -11,11 +11,7 @@ namespace RALNOFEN.UI.CI.Dialogs
 {
     public static class CreateUserMenu
     {
-        /// <summary>
-        /// Shows a "CreateUserDialog" (InputField "NameInput", Buttons "CreateButton" and "CancelButton")
-        /// beside the status panel. Create with a name closes it and calls addUser(name, study data);
-        /// Cancel closes it. Without study data the error shows on the status panel.
-        /// </summary>
+        // A "CreateUserDialog" beside the status panel; Create with a name calls addUser(name, study data).
         public static void OnlineOnly(StatusPanel panel, string gameName, Func<string, JsonObject, bool> addUser)
         {
             string path = ServerFolder.File("study.json");
@@ -53,7 +49,6 @@ namespace RALNOFEN.UI.CI.Dialogs
         private static GameObject CreateObject(string name, Transform parent)
         {
             GameObject gameObject = new GameObject(name);
-            gameObject.AddComponent<RectTransform>();
             gameObject.transform.SetParent(parent, false);
             return gameObject;
         }

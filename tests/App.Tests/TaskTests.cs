@@ -1,0 +1,129 @@
+using System.IO;
+using System.Linq;
+using LightJson;
+using UnityEngine;
+using Xunit;
+
+namespace App.Tests
+{
+    public class WrongOpenIntervalTask : Stimuli.YesNoTask
+    {
+        public override TaskType GetTaskType() => TaskType.OpenInterval;
+    }
+
+    public class UnknownTask : Stimuli.YesNoTask
+    {
+        public override TaskType GetTaskType() => (TaskType)99;
+    }
+
+    public class TaskTests
+    {
+        public static string Task(string configuration, string extra = "", int trials = 1, string stimuli = "{\"Type\":\"Stimuli.Synthesized.WhiteNoiseStimulus\"}") =>
+            "{\"Type\":\"Stimuli.LocalAssessmentStageInfo\",\"AssessmentInfo\":{\"Type\":\"Stimuli.AssessmentInfo\",\"Name\":\"A\"," +
+            $"\"TaskConfiguration\":{{\"Type\":\"{(configuration.Contains('.') ? "" : "Stimuli.")}{configuration}\",{extra}\"Algorithm\":{{\"Type\":" +
+            $"\"RALNOFEN.Parameters.Algorithms.FixedPresentation.FixedPresentationAlgorithm\",\"MaxTrials\":{trials}}}}}," +
+            $"\"StimulusCollection\":{{\"Type\":\"Stimuli.StimulusCollection\",\"Stimuli\":[{stimuli}]}}}}}}";
+
+        public static string RunBattery(string stages, params string[] commands)
+        {
+            Directory.CreateDirectory(Path.Combine(Harness.Data, "Batteries"));
+            File.WriteAllText(Path.Combine(Harness.Data, "Batteries", "T.json"),
+                "{\"Type\":\"Stimuli.BatteryInfo\",\"Name\":\"T\",\"Stages\":[" + stages + "]}");
+            return Harness.Run(new[] { "battery T", "click RunButton" }.Concat(commands).Append("show").ToArray());
+        }
+
+        public static string Last(string output) => output.Substring(output.LastIndexOf("Panel:"));
+
+        public static string[] Files() => Directory.GetFiles(Path.Combine(Harness.Data, "Logs"), "*", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(x => x).ToArray();
+
+        public static string Log(string file) => File.ReadAllText(Directory.GetFiles(Harness.Data, file.Contains('_') ? file : file + "_*", SearchOption.AllDirectories).Single());
+
+        public static string Kinds() => string.Join(" ", Files().GroupBy(x => x.Split('_')[0]).Select(x => x.Key + x.Count()));
+
+        [Theory]
+        [InlineData("FourInterval", "QAAQTaskPanel", "wait 4", "click Interval2")]
+        [InlineData("CRMGrid", "SpatialReleasePanel", "click Blue1")]
+        [InlineData("CRMPipes", "PipesTaskPanel", "click Blue1")]
+        [InlineData("SwipeTask", "SwipeTaskPanel", "click Left")]
+        [InlineData("DichoticSentencesTask", "DichoticSentencesPanel", "click Sentence1", "click Sentence2")]
+        [InlineData("DigitSequenceTask", "DigitSequencePanel", "type ResponseField 123", "click Submit")]
+        [InlineData("DialTask", "DialTaskPanel", "type ResponseField 5", "click Submit")]
+        [InlineData("YesNoTask", "YesNoTaskPanel", "click Yes")]
+        [InlineData("OpenIntervalTask", "OpenIntervalTaskEngine", "wait 4")]
+        [InlineData("CustomSelectionTask", "CustomSelectionPanel", "click A")]
+        public void J6_InitiateTaskRunsEngine(string configuration, string panel, params string[] answer)
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task(configuration), answer.Prepend("show").Prepend("wait 2").Append("wait 3").ToArray());
+            Assert.Contains("Panel: " + panel, output);
+            Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
+            Assert.Contains("\"Trials\": [\n", Log("A"));
+        }
+
+        [Theory]
+        [InlineData("FourIntervalChoice", "Four Interval Choice Tasks\n      \n      Not Yet Fully Implemented: A")]
+        [InlineData("ThreeInterval", "Three Interval Tasks\n      \n      Not Yet Fully Implemented: A")]
+        [InlineData("App.Tests.UnknownTask", "Unexpected TaskType (99) for Task: A")]
+        public void J6_UnsupportedTaskShowsErrorBreak(string configuration, string text)
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task(configuration), "wait 1");
+            Assert.StartsWith("Panel: BreakPanelUI", Last(output));
+            Assert.Contains(text, output);
+            Assert.Contains(Harness.Errors, x => x.Contains(text.Split('\n')[0]));
+        }
+
+        [Fact]
+        public void J15_OpenIntervalHitsTimeoutsAndFalseAlarms()
+        {
+            Harness.Fresh();
+            string stats = null;
+            Application.LogCallback callback = (condition, stack, type) => stats = condition.StartsWith("Open interval") ? condition : stats;
+            Application.logMessageReceived += callback;
+            string output = RunBattery(Task("OpenIntervalTask", "\"FalseAlarmsForgiven\":1,\"PreStimulusInterval\":{\"Type\":\"Stimuli.FixedIntertrialInterval\",\"Duration\":2},", 2),
+                "wait 0.5", "click TaskButton", "show", "wait 0.5", "click TaskButton", "show", "wait 4.5", "click TaskButton", "wait 8");
+            Application.logMessageReceived -= callback;
+            string[] shown = output.Split("Panel:");
+            Assert.DoesNotContain("Too early", shown[1]);
+            Assert.Contains("ErrorText: Too early: wait for the sound.", shown[2]);
+            Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
+            Assert.Equal("FFHT", string.Concat(JsonValue.Parse(Log("A"))["Trials"].AsJsonArray
+                .Select(x => x["Correct"].AsBoolean ? "H" : x["Responded"].AsBoolean ? "F" : "T")));
+            Assert.Matches("^Open interval: 4 trials, .* 2 false alarms$", stats);
+        }
+
+        [Fact]
+        public void TrialLoopScoresEachTrialUntilAlgorithmDone()
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task("DialTask", "\"Minimum\":5,\"Maximum\":5,", 2), "wait 2", "type ResponseField 5", "click Submit", "show",
+                "wait 2", "type ResponseField 6", "click Submit", "show", "wait 3");
+            string[] shown = output.Split("Panel:");
+            Assert.Contains("FeedbackText: Correct", shown[1]);
+            Assert.StartsWith(" DialTaskPanel", shown[2]);
+            Assert.Contains("FeedbackText: Incorrect", shown[2]);
+            Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
+            Assert.Equal("TrueFalse", string.Concat(JsonValue.Parse(Log("A"))["Trials"].AsJsonArray.Select(x => x["Correct"].AsBoolean)));
+        }
+
+        [Theory]
+        [InlineData("OpenIntervalTask")]
+        [InlineData("YesNoTask")]
+        public void StimulusErrorAbortsBattery(string configuration)
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task(configuration, stimuli: "") + ",{\"Type\":\"Stimuli.InstructionsStageInfo\"}", "wait 3", "show", "click OK", "wait 1");
+            Assert.Contains("Title: Stimulus Error\n  [text] Body: The assessment has no stimuli.", output);
+            Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
+        }
+
+        [Fact]
+        public void OpenIntervalWrongConfigurationMovesOn()
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task("App.Tests.WrongOpenIntervalTask") + ",{\"Type\":\"Stimuli.InstructionsStageInfo\"}", "show", "click OK", "wait 1");
+            Assert.Contains("Title: Unknown Failure\n  [text] Body: OpenIntervalTask received inappropriate Stimulus type.", output);
+            Assert.StartsWith("Panel: InstructionsPanelUI", Last(output));
+        }
+    }
+}
