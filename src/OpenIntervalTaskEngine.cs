@@ -118,7 +118,7 @@ public class OpenIntervalTaskEngine : ModePanel
 		trialNum = 0;
 		quitButton.onClick.AddListener(QuitButtonPressed);
 		taskButton.onClick.AddListener(ResponseClicked);
-		quitButton.gameObject.SetActive(false);
+		quitButton.gameObject.SetActive(true);
 	}
 
 	private void Update()

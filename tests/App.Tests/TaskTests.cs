@@ -74,6 +74,17 @@ namespace App.Tests
         }
 
         [Fact]
+        public void J15_OpenIntervalQuitAbortsBattery()
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task("OpenIntervalTask", "", 5) + ",{\"Type\":\"Stimuli.ReportStageInfo\"}",
+                "wait 1", "click Quit", "show", "click OK", "wait 1");
+            Assert.Contains("Title: Confirm Quit", output);
+            Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
+            Assert.DoesNotContain(Files(), x => x.StartsWith("Report"));
+        }
+
+        [Fact]
         public void J15_OpenIntervalHitsTimeoutsAndFalseAlarms()
         {
             Harness.Fresh();

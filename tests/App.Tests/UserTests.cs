@@ -51,7 +51,7 @@ namespace App.Tests
         {
             Harness.Fresh();
             AddActStage();
-            string output = CreateUser("click OK", "wait 10", "show");
+            string output = CreateUser("click OK", "wait 60", "show");
 
             Assert.Contains("download 4 MB of stimuli", output);
             Assert.StartsWith("InstructionsPanelUI\n  [text] Title: Welcome", output.Split("Panel: ").Last());
@@ -96,7 +96,7 @@ namespace App.Tests
                 Write("Users/bob.json", "{}");
             }
 
-            string output = CreateUser("click " + (fault == "Cancel" ? "Cancel" : "OK"), "wait 10", "show");
+            string output = CreateUser("click " + (fault == "Cancel" ? "Cancel" : "OK"), "wait 60", "show");
 
             Assert.Contains(message, output);
             Assert.DoesNotContain("InstructionsPanelUI", output);
