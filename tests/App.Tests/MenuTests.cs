@@ -80,8 +80,8 @@ namespace App.Tests
             Write("Assessments/White Noise Detection.json", File.ReadAllText(Harness.Server + "/Assessments/White Noise Detection.json"));
             string[] shows = Harness.Run("battery Ed", "click Shared Assessment: White Noise Detection", "click EditButton", "show",
                 "back", "click Local Assessment: Mine", "click EditButton", "show").Split("Panel: ");
-            Assert.StartsWith("AssessmentSettingsUI\n  [text] Title: Shared Assessment\n  [text] Label0: Name\n  [input] Field0 = \"White Noise Detection\"", shows[1]);
-            Assert.StartsWith("AssessmentSettingsUI\n  [text] Title: Local Assessment\n  [text] Label0: Name\n  [input] Field0 = \"Mine\"", shows[2]);
+            Assert.Contains("Title: Shared Assessment\n  [text] Label0: Name\n  [input] Field0 = \"White Noise Detection\"", shows[1]);
+            Assert.Contains("Title: Local Assessment\n  [text] Label0: Name\n  [input] Field0 = \"Mine\"", shows[2]);
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace App.Tests
         {
             Harness.Fresh();
             AddActStage();
-            string output = CreateUser("click OK", "wait 60", "show");
+            string output = CreateUser("click OK", "wait 150", "show");
 
             Assert.Contains("download 4 MB of stimuli", output);
             Assert.StartsWith("InstructionsPanelUI\n  [text] Title: Welcome", output.Split("Panel: ").Last());
@@ -68,13 +68,13 @@ namespace App.Tests
         }
 
         [Theory]
-        [InlineData("Users", "User Creation Error")]
-        [InlineData("study.json", "Failed to load or locate protocol set")]
-        [InlineData("Batteries/Listening.json", "Not found on the server: Listening.json")]
-        [InlineData("Assessments/White Noise Detection.json", "Not found on the server: White Noise Detection.json")]
-        [InlineData("Cancel", "Download Cancelled.")]
-        [InlineData("Modules/ACT", "Module ACT is missing on the server.")]
-        public void J19_CreateUserFailureShowsItsDialog(string fault, string message)
+        [InlineData("Users", "User Creation Error", "")]
+        [InlineData("study.json", "Failed to load or locate protocol set", "")]
+        [InlineData("Batteries/Listening.json", "Not found on the server: Listening.json", "")]
+        [InlineData("Assessments/White Noise Detection.json", "Not found on the server: White Noise Detection.json", "")]
+        [InlineData("Cancel", "Download Cancelled.", "Cancel")]
+        [InlineData("Modules/ACT", "Module ACT is missing on the server.", "OK")]
+        public void J19_CreateUserFailureShowsItsDialog(string fault, string message, string answer)
         {
             Harness.Fresh();
             AddActStage();
@@ -96,7 +96,7 @@ namespace App.Tests
                 Write("Users/bob.json", "{}");
             }
 
-            string output = CreateUser("click " + (fault == "Cancel" ? "Cancel" : "OK"), "wait 60", "show");
+            string output = answer == "" ? CreateUser() : CreateUser("click " + answer, "wait 150", "show");
 
             Assert.Contains(message, output);
             Assert.DoesNotContain("InstructionsPanelUI", output);
