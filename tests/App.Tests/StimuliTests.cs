@@ -8,6 +8,8 @@ using RALNOFEN.Parameters.Algorithms.SimpleStaircase;
 using Serialization;
 using Stimuli;
 using Stimuli.Custom;
+using Stimuli.GapDetection;
+using RALNOFEN.Audio;
 using Stimuli.DigitSequence;
 using Stimuli.SpatialRelease;
 using Stimuli.Synthesized;
@@ -43,6 +45,20 @@ namespace App.Tests
             Assert.Equal(new[] { D.Left, D.Right, D.Down, D.Up, D.Left }, new[] { D.Right, D.Left, D.Up, D.Down, (D)9 }.Select(x => x.Invert()));
             Assert.Equal("Up/Down Left/Right ", $"{SwipeOrientation.UpDown.ToDisplayName()} {SwipeOrientation.LeftRight.ToDisplayName()} {((D)9).ToDisplayName()}");
             Assert.Equal(2, Harness.Errors.Count);
+        }
+
+        [Fact]
+        public void RenderedClipsFollowDurationAndTarget()
+        {
+            StimulusCollection collection = new AssessmentInfo().StimulusCollection;
+            collection.Stimuli.Add(new GapDetectionStimulus { Duration = new FixedStimulusDuration { Value = 500 } });
+            StimulusCollectionRenderer renderer = collection.ConstructSound();
+            renderer.BuildSet(new[] { true, false });
+            SpinWait.SpinUntil(() => renderer.AllSoundsReady, 5000);
+            SampleStream[] clips = renderer.GetClips().Cast<SampleStream>().ToArray();
+            Assert.Equal(new[] { 0.5, 1.0 }, clips.Select(x => ((IBGCStream)x).Duration));
+            Assert.InRange(clips[0].Samples.Count(x => x == 0) / clips[0].Channels, 880, 890);
+            Assert.InRange(clips[1].Samples.Count(x => x == 0), 0, 5);
         }
 
         [Fact]

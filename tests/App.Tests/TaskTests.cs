@@ -73,11 +73,13 @@ namespace App.Tests
             Assert.Contains(Harness.Errors, x => x.Contains(text.Split('\n')[0]));
         }
 
-        [Fact]
-        public void J15_OpenIntervalQuitAbortsBattery()
+        [Theory]
+        [InlineData("OpenIntervalTask")]
+        [InlineData("YesNoTask")]
+        public void QuitConfirmedAbortsTask(string configuration)
         {
             Harness.Fresh();
-            string output = RunBattery(Task("OpenIntervalTask", "", 5) + ",{\"Type\":\"Stimuli.ReportStageInfo\"}",
+            string output = RunBattery(Task(configuration, "", 5) + ",{\"Type\":\"Stimuli.ReportStageInfo\"}",
                 "wait 1", "click Quit", "show", "click OK", "wait 1");
             Assert.Contains("Title: Confirm Quit", output);
             Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
