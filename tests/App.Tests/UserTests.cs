@@ -5,10 +5,8 @@ using Xunit;
 
 namespace App.Tests
 {
-    public class UserTests : System.IDisposable
+    public class UserTests
     {
-        public void Dispose() => RALNOFEN.Users.PlayerData.LogOut();
-
         private static void Write(string file, string json)
         {
             string path = Path.Combine(Harness.Data, file);
