@@ -71,9 +71,9 @@ namespace Scene
             return menuManager;
         }
 
-        public static T CreatePanel<T>(Transform canvas, out Transform panel) where T : Component
+        public static T CreatePanel<T>(Transform canvas, out Transform panel, string name = null) where T : Component
         {
-            GameObject gameObject = CreateObject(typeof(T).Name, canvas);
+            GameObject gameObject = CreateObject(name ?? typeof(T).Name, canvas);
             gameObject.SetActive(false);
             panel = gameObject.transform;
             return gameObject.AddComponent<T>();

@@ -43,12 +43,8 @@ namespace Scene
         private static T BuildTrialTask<T>(Transform canvas, string name, bool typed, params string[] responses)
             where T : TrialTaskEngine
         {
-            GameObject panel = CreateObject(name, canvas);
-            panel.SetActive(false);
-            Transform root = panel.transform;
-
-            T engine = panel.AddComponent<T>();
-            engine.SetField("clipPlayer", panel.AddComponent<RALNOFENClipPlayer>())
+            T engine = CreatePanel<T>(canvas, out Transform root, name);
+            engine.SetField("clipPlayer", root.gameObject.AddComponent<RALNOFENClipPlayer>())
                 .SetField("instructionsText", CreateText("InstructionsText", root))
                 .SetField("feedbackText", CreateText("FeedbackText", root))
                 .SetField("responseButtons", responses.Select(x => CreateButton(x + "Button", root, x)).ToArray());
