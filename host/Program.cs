@@ -185,9 +185,12 @@ public static class Program
         return screens.SelectMany(x => x.GetComponentsInChildren<T>(false));
     }
 
+    // "<name>#<n>" is the n-th of several active buttons with that name or label.
     private static void Click(string name)
     {
-        Button button = Active<Button>().FirstOrDefault(x => x.name == name || Label(x) == name)
+        string[] parts = name.Split('#');
+        int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
+        Button button = Active<Button>().Where(x => x.name == parts[0] || Label(x) == parts[0]).ElementAtOrDefault(index)
             ?? throw new ArgumentException("No active button " + name);
         if (!button.interactable)
         {

@@ -14,6 +14,9 @@ public static class BatteryManager
     // Set by every run, and by the scene, since a protocol element starts its battery without one.
     public static MenuManager MenuManager { get; set; }
 
+    // The name of the running battery, which its logs carry; a stage under test runs without one.
+    public static string BatteryName { get; private set; }
+
     private static bool running;
     private static List<BatteryStageInfo> stages = new List<BatteryStageInfo>();
     private static int stageIndex = -1;
@@ -21,10 +24,10 @@ public static class BatteryManager
     private static bool protocolElement;
 
     public static void RunBattery(BatteryInfo battery, MenuManager menuManager, bool fromProtocol = false) =>
-        Run(battery.Stages, menuManager, fromProtocol);
+        Run(battery.Name, battery.Stages, menuManager, fromProtocol);
 
     public static void RunTestBatteryStage(BatteryStageInfo stage, MenuManager menuManager) =>
-        Run(new[] { stage }, menuManager, false);
+        Run(null, new[] { stage }, menuManager, false);
 
     public static void VisualizeAssessment(AssessmentInfo assessment, MenuManager menuManager)
     {
@@ -32,9 +35,10 @@ public static class BatteryManager
         menuManager.InitiateVisualization(assessment, new GlobalRuntimeContext());
     }
 
-    private static void Run(IEnumerable<BatteryStageInfo> batteryStages, MenuManager menuManager, bool fromProtocol)
+    private static void Run(string batteryName, IEnumerable<BatteryStageInfo> batteryStages, MenuManager menuManager, bool fromProtocol)
     {
         MenuManager = menuManager;
+        BatteryName = batteryName;
         running = true;
         // Copies, so the run never changes the caller's stages.
         stages = batteryStages.Select(x => PropertyGroups.Clone(x)).ToList();

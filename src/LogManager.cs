@@ -19,8 +19,11 @@ public static class LogManager
     // The clock moves once a frame, so a running count keeps two files of one frame apart.
     private static string Stamp => $"{(long)Epoch.Time}_{fileCount++}";
 
-    private static void Write(string fileName, JsonObject log) =>
+    private static void Write(string fileName, JsonObject log)
+    {
+        log["Battery"] = BatteryManager.BatteryName;
         File.WriteAllText(DataManagement.PathForDataFile(LogFolder, fileName), log.ToString(true));
+    }
 
     public static void ClearAllLogs()
     {

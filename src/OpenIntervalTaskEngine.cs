@@ -402,6 +402,7 @@ public class OpenIntervalTaskEngine : ModePanel
 		// A timeout is logged with no response time, -1, and submitted to the algorithm as a miss.
 		LogManager.LogOpenIntervalTrial(trialNum, false, false, true, trialStartTime, presentationTime, -1, assessment.GetLoggedParameters());
 		trialNum++;
+		taskButton.interactable = false;
 		algorithm.SubmitTrialResult(false);
 	}
 

@@ -156,6 +156,7 @@ public class QuestionTaskEngine : PortraitModePanel
 	{
 		this.baseStageInfo = baseStageInfo;
 		this.scriptContext = scriptContext;
+		selectedAnswerIndex = 0;
 
 		// Parameters must be initialized from the script context before TitleText and the other
 		// stage values are read below.

@@ -11,11 +11,19 @@ namespace Serialization
 {
     // One JSON file per name in a data folder; downloaded files carry "Standard": true, which locks
     // them against unforced saves.
-    internal class GroupStore<T>(string folder, Func<T, string> getName) where T : class, IPropertyGroup
+    internal class GroupStore<T> where T : class, IPropertyGroup
     {
         private const string StandardKey = "Standard";
+        private readonly string folder;
+        private readonly Func<T, string> getName;
         private Dictionary<string, JsonObject> stored;
         private string storedRoot;
+
+        public GroupStore(string folder, Func<T, string> getName)
+        {
+            this.folder = folder;
+            this.getName = getName;
+        }
 
         public static string FileName(string name) => FilePath.SanitizeForFilename(name, '_', "Unnamed") + ".json";
 

@@ -129,22 +129,41 @@ namespace Stimuli
     }
 
     // Requests from the add panel.
-    public class AddSharedAssessmentStageInfo(string assessmentName, bool copyAsLocal) : BatteryStageInfo
+    public class AddSharedAssessmentStageInfo : BatteryStageInfo
     {
-        public string AssessmentName { get; } = assessmentName;
-        public bool CopyAsLocal { get; } = copyAsLocal;
+        public string AssessmentName { get; }
+        public bool CopyAsLocal { get; }
+
+        public AddSharedAssessmentStageInfo(string assessmentName, bool copyAsLocal)
+        {
+            AssessmentName = assessmentName;
+            CopyAsLocal = copyAsLocal;
+        }
 
         public AssessmentInfo GetAssessment() => Serialization.AssessmentSerialization.GetAssessment(AssessmentName);
     }
 
-    public class NewAssessmentStageInfo(string assessmentName, bool addAsLocal) : BatteryStageInfo
+    public class NewAssessmentStageInfo : BatteryStageInfo
     {
-        public string AssessmentName { get; } = assessmentName;
-        public bool AddAsLocal { get; } = addAsLocal;
+        public string AssessmentName { get; }
+        public bool AddAsLocal { get; }
+
+        public NewAssessmentStageInfo(string assessmentName, bool addAsLocal)
+        {
+            AssessmentName = assessmentName;
+            AddAsLocal = addAsLocal;
+        }
     }
 
-    public class CloneBatteryStageInfo(BatteryStageInfo source) : BatteryStageInfo
+    public class CloneBatteryStageInfo : BatteryStageInfo
     {
+        private readonly BatteryStageInfo source;
+
+        public CloneBatteryStageInfo(BatteryStageInfo source)
+        {
+            this.source = source;
+        }
+
         public BatteryStageInfo GetBatteryStageInfo() => PropertyGroups.Clone(source);
     }
 }

@@ -8,8 +8,11 @@ namespace Stimuli
 {
     // Renders one clip per interval, the collection's stimuli mixed and then transformed, on the
     // frame after BuildSet, off the caller's stack.
-    public class StimulusCollectionRenderer(StimulusCollection collection, int maxCount)
+    public class StimulusCollectionRenderer
     {
+        private readonly StimulusCollection collection;
+        private readonly int maxCount;
+
         // Why the last set could not be rendered; null when it could.
         public string errorReport = null;
         public List<Exception> cachedExceptions = new List<Exception>();
@@ -19,6 +22,12 @@ namespace Stimuli
         private bool allSoundsReady = true;
 
         public bool AllSoundsReady => allSoundsReady;
+
+        public StimulusCollectionRenderer(StimulusCollection collection, int maxCount)
+        {
+            this.collection = collection;
+            this.maxCount = maxCount;
+        }
 
         // One clip per entry (true for a target interval); AllSoundsReady turns true when clips or error are ready.
         public async void BuildSet(bool[] targets)

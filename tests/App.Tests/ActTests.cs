@@ -1,7 +1,5 @@
 using System.Linq;
 using LightJson;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace App.Tests
@@ -45,28 +43,24 @@ namespace App.Tests
                 .AsJsonArray.Select(x => x["Type"].AsString + System.Math.Round(x["Stats"]["Distance"].AsNumber))));
         }
 
-        private static Button[] Buttons() => EngineLoop.RootObjects.SelectMany(x => x.GetComponentsInChildren<Button>()).ToArray();
-
         [Fact]
         public void J16_QuestionAnswersLoggedAndInContext()
         {
             Harness.Fresh();
-            string output = TaskTests.RunBattery(Stage("Question.QuestionSingle", ",\"QuestionText\":\"Q?\",\"Answers\":[" + answers + "]") +
-                Multi(false) + Stage("Question.QuestionMulti") + "{\"Type\":\"Stimuli.ReportStageInfo\"}," + Multi(true).TrimEnd(','),
-                "show", "click Bee", "click Continue", "wait 1", "click Ay", "click Continue", "wait 1", "show", "click Bee", "click Continue",
-                "wait 1", "show", "click Continue", "wait 1");
-            Button[] grid = Buttons().Where(x => x.name.StartsWith("GridAnswer")).ToArray();
-            grid[0].onClick.Invoke();
-            grid[3].onClick.Invoke();
-            Buttons().Single(x => x.name == "ContinueButton").onClick.Invoke();
-            EngineLoop.Run(1);
-            Assert.Contains("QuestionText: Q?", output);
-            Assert.Contains("QuestionText: Second?", output.Split("Panel:")[2]);
-            Assert.Contains("ReportText: Answer: b", output);
-            Assert.Contains("QuestionText: Grid!", TaskTests.Last(output));
+            string output = TaskTests.RunBattery(Stage("Question.QuestionSingle", ",\"QuestionText\":\"Q?\",\"Answers\":[" + answers + "," + Element("Answer", "c", "Sea").TrimEnd(',') + "]") +
+                Multi(false) + Stage("Question.QuestionMulti") + "{\"Type\":\"Stimuli.ReportStageInfo\"}," + Multi(true) +
+                Stage("Question.QuestionSingle", ",\"Answers\":[" + answers + "]").TrimEnd(','),
+                "show", "click Sea", "click Continue", "wait 1", "click Ay", "click Continue", "wait 1", "show", "click Bee", "click Continue",
+                "wait 1", "show", "click Continue", "wait 1", "show", "click a", "click b#2", "click Continue", "wait 1", "click Quit", "click Yes", "wait 1");
+            string[] shown = output.Split("Panel:");
+            Assert.Contains("QuestionText: Q?", shown[1]);
+            Assert.Contains("QuestionText: Second?", shown[2]);
+            Assert.Contains("ReportText: Answer: c", shown[3]);
+            Assert.Contains("QuestionText: Grid!", shown[4]);
+            Assert.StartsWith("Panel: BatteryCustomizationUI", TaskTests.Last(output));
             string[] logs = TaskTests.Files().Where(x => x.StartsWith("Questionnaire")).ToArray();
-            Assert.Equal(4, logs.Length);
-            Assert.Equal("babab", string.Concat(logs.SelectMany(x => JsonValue.Parse(TaskTests.Log(x))["Answers"]
+            Assert.Equal(5, logs.Length);
+            Assert.Equal("cababa", string.Concat(logs.SelectMany(x => JsonValue.Parse(TaskTests.Log(x))["Answers"]
                 .AsJsonArray.Select(a => a["AnswerTitle"].AsString))));
         }
 

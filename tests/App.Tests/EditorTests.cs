@@ -104,6 +104,7 @@ namespace App.Tests
             Assert.StartsWith("ReportPanelUI", s[2]);
             Assert.StartsWith("BatteryCustomizationUI", s[3]);
             Assert.Single(Harness.Logs(), x => x.StartsWith("Report_"));
+            Assert.Contains("\"Battery\": \"tempTest\"", TaskTests.Log("Report"));
         }
 
         [Fact]

@@ -47,6 +47,7 @@ namespace App.Tests
             Assert.DoesNotContain("StatusPanel", shows[3]);
             string uploads = Path.Combine(Harness.Server, "uploads/o/s/u");
             Assert.Equal(shown?.Contains("Uploading") == true ? 10 : 0, Directory.Exists(uploads) ? Directory.GetFiles(uploads).Length : 0);
+            Assert.Equal(shown?.Contains("Uploading") == true ? 0 : 10, Directory.GetFiles(Path.Combine(Harness.Data, "Logs/u")).Length);
             Assert.DoesNotContain("Recalibration", Harness.Run("show"));
         }
 

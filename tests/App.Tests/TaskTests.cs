@@ -106,6 +106,16 @@ namespace App.Tests
         }
 
         [Fact]
+        public void J15_OpenIntervalPressAfterTimeoutIsNoHit()
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task("OpenIntervalTask", "\"ResponseTime\":200,\"PreStimulusInterval\":{\"Type\":\"Stimuli.FixedIntertrialInterval\",\"Duration\":1},", 2),
+                "wait 1.3", "click TaskButton", "wait 5");
+            Assert.Contains("Button TaskButton is disabled", output);
+            Assert.All(JsonValue.Parse(Log("A"))["Trials"].AsJsonArray, x => Assert.False(x["Responded"].AsBoolean));
+        }
+
+        [Fact]
         public void TrialLoopScoresEachTrialUntilAlgorithmDone()
         {
             Harness.Fresh();

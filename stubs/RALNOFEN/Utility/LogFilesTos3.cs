@@ -1,4 +1,4 @@
-// Stand-in for the helper library: the log upload, copying logs into <server folder>/uploads.
+// Stand-in for the helper library: the log upload, moving logs into <server folder>/uploads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,7 @@ namespace RALNOFEN.Utility
 {
     public static class LogFilesTos3
     {
-        // Copies each user's log files to uploads/<organization>/<study>/<user>/.
+        // Moves each user's log files to uploads/<organization>/<study>/<user>/.
         public static async Task MigrateFiles(IEnumerable<MigrationData> users, IProgress<string> userProgress,
             IProgress<int> remainingFilesProgress, string appName)
         {
@@ -30,7 +30,7 @@ namespace RALNOFEN.Utility
                 {
                     string destination = Path.Combine(target, Path.GetRelativePath(user.LogFolder, file));
                     Directory.CreateDirectory(Path.GetDirectoryName(destination));
-                    File.Copy(file, destination, true);
+                    File.Move(file, destination, true);
                     remainingFilesProgress.Report(--remaining);
                     await Task.Yield();
                 }

@@ -35,7 +35,13 @@ namespace RALNOFEN.UI.Dialogs
             TertiaryButton
         }
 
-        private sealed record Request(string Header, string Body, string[] Labels, Action<Response> Callback);
+        private sealed class Request
+        {
+            public string Header;
+            public string Body;
+            public string[] Labels;
+            public Action<Response> Callback;
+        }
 
         [SerializeField] private Text titleText = null;
         [SerializeField] private Text bodyText = null;
@@ -75,7 +81,7 @@ namespace RALNOFEN.UI.Dialogs
         public static void ShowCustomSimpleModal(string header, string body, string primaryLabel,
             string secondaryLabel, string tertiaryLabel, Action<Response> callback)
         {
-            instance.queue.Enqueue(new Request(header, body, new[] { primaryLabel, secondaryLabel, tertiaryLabel }, callback));
+            instance.queue.Enqueue(new Request { Header = header, Body = body, Labels = new[] { primaryLabel, secondaryLabel, tertiaryLabel }, Callback = callback });
 
             if (instance.current == null)
             {
