@@ -47,6 +47,7 @@ namespace Scene
             engine.SetField("clipPlayer", root.gameObject.AddComponent<RALNOFENClipPlayer>())
                 .SetField("instructionsText", CreateText("InstructionsText", root))
                 .SetField("feedbackText", CreateText("FeedbackText", root))
+                .SetField("parameterDisplay", CreateText("ParameterDisplay", root))
                 .SetField("responseButtons", responses.Select(x => CreateButton(x + "Button", root, x)).ToArray());
 
             if (typed)

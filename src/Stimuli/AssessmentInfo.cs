@@ -47,7 +47,7 @@ namespace Stimuli
         public AssessmentInfo Clone() => PropertyGroups.Clone(this);
 
         // Every randomizer of the assessment draws from one generator for the run.
-        public void InitializeParameters(GlobalRuntimeContext scriptContext) => InitializeRandomizers(() => random);
+        public void InitializeParameters(GlobalRuntimeContext scriptContext) => StimulusCollection.InitializeAllRandomizers(() => random);
 
         // A context value under a field's title (e.g. "TaskConfiguration > Algorithm > Max Trials") replaces it.
         public void InitializeScripts(GlobalRuntimeContext scriptContext)

@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALNOFEN.Audio;
+using RALNOFEN.Parameters;
 
 namespace Stimuli
 {
     // Renders one clip per interval, the collection's stimuli mixed and then transformed, on the
-    // frame after BuildSet, off the caller's stack.
+    // frame after BuildSet, off the caller's stack. Each set starts a Trial phase, each clip an Interval phase.
     public class StimulusCollectionRenderer
     {
         private readonly StimulusCollection collection;
@@ -38,6 +39,7 @@ namespace Stimuli
             await Task.Yield();
             try
             {
+                collection.InitiatePhase(GenerationPhase.Trial);
                 clips = targets.Select(Render).ToList();
             }
             catch (Exception ex)
@@ -61,11 +63,11 @@ namespace Stimuli
             {
                 throw new InvalidOperationException("The assessment has no stimuli.");
             }
-            StimulusBase missing = collection.Stimuli.FirstOrDefault(x => !x.GetHasRequiredModules());
-            if (missing != null)
+            if (!collection.GetHasRequiredModules())
             {
-                throw new InvalidOperationException($"{missing.ItemTitle} needs files that have not been downloaded.");
+                throw new InvalidOperationException("The stimuli need files that have not been downloaded.");
             }
+            collection.InitiatePhase(GenerationPhase.Interval);
 
             List<(float[], int)> sounds = new List<(float[], int)>();
             foreach (StimulusBase stimulus in collection.Stimuli)

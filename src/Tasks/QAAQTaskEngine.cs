@@ -1,13 +1,22 @@
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
+using UnityEngine;
+using UnityEngine.UI;
 
 public class QAAQTaskEngine : TrialTaskEngine
 {
+    // The interval lights' colour for each IntervalStyle.
+    private static readonly Color[] styleColors = { Color.white, new Color(1f, 0.8f, 0f), new Color(0.5f, 0f, 0.5f) };
+
     private IIntervalTaskParameters task;
 
     protected override IBinaryOutcomeAlgorithm ReadConfiguration(ITaskConfiguration configuration)
     {
         task = configuration as IIntervalTaskParameters;
+        foreach (Button button in ResponseButtons)
+        {
+            button.GetComponent<Image>().color = styleColors[(int)(task?.IntervalStyle ?? IntervalStyle.Sterile)];
+        }
         return task?.GetAlgorithm();
     }
 

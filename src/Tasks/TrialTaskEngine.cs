@@ -34,6 +34,7 @@ public abstract class TrialTaskEngine : ModePanel
 
     [SerializeField] private Text instructionsText;
     [SerializeField] private Text feedbackText;
+    [SerializeField] private Text parameterDisplay;
 
     [SerializeField] private Button[] responseButtons;
     [SerializeField] private InputField responseField;
@@ -54,6 +55,7 @@ public abstract class TrialTaskEngine : ModePanel
     private float stateTimer;
     private string assessmentName = "";
     private string target;
+    private bool showParams;
     private int trialNum;
     private double taskStartTime;
     private double trialStartTime;
@@ -135,6 +137,8 @@ public abstract class TrialTaskEngine : ModePanel
 
         instructionsText.text = Instructions;
         feedbackText.text = "";
+        showParams = assessment.TestingFeatures.GetDisplayParameters();
+        parameterDisplay.gameObject.SetActive(showParams);
         SetResponseActive(false);
         StartTrial();
     }
@@ -222,6 +226,10 @@ public abstract class TrialTaskEngine : ModePanel
         bool[] targets;
         (target, targets) = NextTrial();
         stim.BuildSet(targets);
+        if (showParams)
+        {
+            parameterDisplay.text = assessment.GetControlledParameterDisplay();
+        }
         taskState = TaskState.PreTrial;
         stateTimer = Time.time + 0.5f;
     }

@@ -61,6 +61,24 @@ namespace App.Tests
             Assert.InRange(clips[1].Samples.Count(x => x == 0), 0, 5);
         }
 
+        [Theory]
+        [InlineData(GenerationPhase.Interval, 4)]
+        [InlineData(GenerationPhase.Trial, 1)]
+        public void RendererStartsTrialAndIntervalPhases(GenerationPhase frequency, int lengthsInSet)
+        {
+            StimulusCollection collection = new AssessmentInfo().StimulusCollection;
+            collection.Stimuli.Add(new WhiteNoiseStimulus { Duration = new RovingStimulusDuration { GenerationFrequency = frequency, RovingRadialFactor = 1 } });
+            StimulusCollectionRenderer renderer = collection.ConstructSound();
+            double[][] sets = Enumerable.Range(0, 2).Select(_ =>
+            {
+                renderer.BuildSet(new bool[4]);
+                SpinWait.SpinUntil(() => renderer.AllSoundsReady, 5000);
+                return renderer.GetClips().Select(x => x.Duration).ToArray();
+            }).ToArray();
+            Assert.Equal(lengthsInSet, sets[0].Distinct().Count());
+            Assert.NotEqual(sets[0][0], sets[1][0]);
+        }
+
         [Fact]
         public void J22_StimulusCollectionForwardsAndReports()
         {

@@ -116,6 +116,16 @@ namespace App.Tests
         }
 
         [Fact]
+        public void FourIntervalShowsStyleAndParameters()
+        {
+            Harness.Fresh();
+            string output = RunBattery(Task("FourInterval", "\"Style\":1,").Replace("\"Name\":\"A\"",
+                "\"Name\":\"A\",\"TestingFeatures\":{\"Type\":\"Stimuli.TestingFeatures\",\"DisplayParams\":true}"), "wait 1", "show");
+            Assert.Contains("ParameterDisplay: StimulusCollection > White Noise > Duration: 500", output);
+            Assert.Contains("Interval2Button \"Interval2\" disabled rgb(1,0.8,0)", output);
+        }
+
+        [Fact]
         public void TrialLoopScoresEachTrialUntilAlgorithmDone()
         {
             Harness.Fresh();
