@@ -105,7 +105,8 @@ public static class Program
         }
         foreach (RALNOFENClipPlayer player in menuManager.GetComponentsInChildren<RALNOFENClipPlayer>(true).Where(x => x.IsPlaying))
         {
-            Console.WriteLine($"Audio: {player.name} playing {player.CurrentStream.Duration:0.###} s");
+            Console.WriteLine($"Audio: {player.name} playing {player.CurrentStream.Duration:0.###} s" +
+                (player.CurrentStream is Stimuli.RenderedClip { Item: not null } clip ? ": " + clip.Item : ""));
         }
     }
 

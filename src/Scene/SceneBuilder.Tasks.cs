@@ -10,10 +10,10 @@ namespace Scene
             BuildTrialTask<QAAQTaskEngine>(canvas, "QAAQTaskPanel", false, "Interval2", "Interval3");
 
         public static SpatialReleaseEngine BuildSpatialReleaseEngine(Transform canvas) =>
-            BuildTrialTask<SpatialReleaseEngine>(canvas, "SpatialReleasePanel", false, CallSignResponses());
+            BuildTrialTask<SpatialReleaseEngine>(canvas, "SpatialReleasePanel", false, SpatialReleaseEngine.CallSigns);
 
         public static PipesTaskEngine BuildPipesTaskEngine(Transform canvas) =>
-            BuildTrialTask<PipesTaskEngine>(canvas, "PipesTaskPanel", false, CallSignResponses());
+            BuildTrialTask<PipesTaskEngine>(canvas, "PipesTaskPanel", false, SpatialReleaseEngine.CallSigns);
 
         public static SwipeTaskEngine BuildSwipeTaskEngine(Transform canvas) =>
             BuildTrialTask<SwipeTaskEngine>(canvas, "SwipeTaskPanel", false, "Up", "Down", "Left", "Right");
@@ -36,9 +36,6 @@ namespace Scene
 
         private static string[] Numbered(string prefix, int count) =>
             Enumerable.Range(1, count).Select(x => prefix + x).ToArray();
-
-        private static string[] CallSignResponses() =>
-            SpatialReleaseEngine.Colors.SelectMany(x => Numbered(x, SpatialReleaseEngine.NumberCount)).ToArray();
 
         private static T BuildTrialTask<T>(Transform canvas, string name, bool typed, params string[] responses)
             where T : TrialTaskEngine

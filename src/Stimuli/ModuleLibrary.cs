@@ -36,12 +36,10 @@ namespace Stimuli
             }
         }
 
-        // One of the module's recordings, drawn at random, as mono scaled to the level.
-        public static float[] ReadRandomWav(ModuleType module, System.Random random, double level)
+        // The module's recording of the item (<item>.wav), as mono scaled to the level.
+        public static float[] ReadItem(ModuleType module, string item, double level)
         {
-            string[] files = Directory.GetFiles(GetPath(module), "*.wav", SearchOption.AllDirectories);
-            Array.Sort(files, StringComparer.Ordinal);
-            float[] samples = Synth.ReadWav(files[random.Next(files.Length)], out int channels);
+            float[] samples = Synth.ReadWav(Path.Combine(GetPath(module), item + ".wav"), out int channels);
             float[] mono = new float[samples.Length / channels];
             for (int i = 0; i < samples.Length; i++)
             {

@@ -13,8 +13,12 @@ namespace Stimuli
 
         public virtual bool HasLevelRegulation() => false;
 
-        // Interleaved samples at Synth.SamplingRate for the target or the standard interval.
-        public abstract float[] Render(bool target, Random random, out int channels);
+        // True for the stimuli that speak the item of the set (a call sign, digits, sentences, an option).
+        public virtual bool SpeaksItem => false;
+
+        // Interleaved samples at Synth.SamplingRate for the target or the standard interval; item is null
+        // when the task names none.
+        public abstract float[] Render(bool target, string item, Random random, out int channels);
     }
 
     [DoubleFieldDisplay("Level", "Level", 65.0, 0.0, 100.0, "dB")]
@@ -36,7 +40,7 @@ namespace Stimuli
             typeof(RovingStimulusDuration))]
         public ISimulusDuration Duration { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
+        public override float[] Render(bool target, string item, Random random, out int channels)
         {
             channels = 1;
             return Render(target, random, Duration.GetStimulusDuration(target));

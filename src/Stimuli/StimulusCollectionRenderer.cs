@@ -30,8 +30,9 @@ namespace Stimuli
             this.maxCount = maxCount;
         }
 
-        // One clip per entry (true for a target interval); AllSoundsReady turns true when clips or error are ready.
-        public async void BuildSet(bool[] targets)
+        // One clip per entry (true for a target interval), speaking the item if given; AllSoundsReady
+        // turns true when clips or error are ready.
+        public async void BuildSet(bool[] targets, string item = null)
         {
             allSoundsReady = false;
             errorReport = null;
@@ -40,7 +41,7 @@ namespace Stimuli
             try
             {
                 collection.InitiatePhase(GenerationPhase.Trial);
-                clips = targets.Select(Render).ToList();
+                clips = targets.Select((target, index) => Render(target, index, item)).ToList();
             }
             catch (Exception ex)
             {
@@ -53,7 +54,7 @@ namespace Stimuli
 
         public IEnumerable<IBGCStream> GetClips() => clips;
 
-        private IBGCStream Render(bool target, int index)
+        private IBGCStream Render(bool target, int index, string item)
         {
             if (index >= maxCount)
             {
@@ -72,11 +73,22 @@ namespace Stimuli
             List<(float[], int)> sounds = new List<(float[], int)>();
             foreach (StimulusBase stimulus in collection.Stimuli)
             {
-                sounds.Add((stimulus.Render(target, random, out int stimulusChannels), stimulusChannels));
+                sounds.Add((stimulus.Render(target, item, random, out int stimulusChannels), stimulusChannels));
             }
             float[] mix = Synth.Mix(sounds, out int channels);
             mix = collection.TransformCollection.Apply(mix, ref channels);
-            return new SampleStream(mix, channels, Synth.SamplingRate);
+            return new RenderedClip(mix, channels, collection.Stimuli.Any(x => x.SpeaksItem) ? item : null);
+        }
+    }
+
+    // A rendered clip and the item that its stimuli speak (null when none does).
+    public class RenderedClip : SampleStream
+    {
+        public string Item { get; }
+
+        public RenderedClip(float[] samples, int channels, string item) : base(samples, channels, Synth.SamplingRate)
+        {
+            Item = item;
         }
     }
 }

@@ -81,7 +81,8 @@ namespace Stimuli
         public override TaskType GetTaskType() => TaskType.YesNo;
     }
 
-    // One of the options (comma-separated) is the answer of each trial.
+    // One of the options (comma-separated), each the name of a WAV file beside the Custom Import
+    // stimulus's file, is the answer of each trial.
     [PropertyChoiceTitle("Custom Selection", "")]
     [StringFieldDisplay("Options", "Options", "A,B,C")]
     public class CustomSelectionTask : BinaryTaskConfiguration

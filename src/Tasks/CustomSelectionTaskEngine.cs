@@ -27,7 +27,10 @@ public class CustomSelectionTaskEngine : TrialTaskEngine
     }
 
     protected override (string target, bool[] targets) NextTrial() =>
-        ($"Option{random.Next(options.Length) + 1}", singleTarget);
+        (options[random.Next(options.Length)], singleTarget);
+
+    // Button Option<n> answers the n-th option.
+    protected override string CollectResponse(string clicked) => options[int.Parse(clicked.Substring("Option".Length)) - 1];
 
     protected override string Instructions => "Choose what you heard.";
 }

@@ -13,9 +13,14 @@ public class DichoticSentencesTaskEngine : TrialTaskEngine
     protected override (string target, bool[] targets) NextTrial()
     {
         firstPick = null;
+        return (NextPair(random), singleTarget);
+    }
+
+    public static string NextPair(System.Random random)
+    {
         int left = random.Next(SentenceCount) + 1;
         int right = (left + random.Next(SentenceCount - 1)) % SentenceCount + 1;
-        return (Pair($"Sentence{left}", $"Sentence{right}"), singleTarget);
+        return Pair($"Sentence{left}", $"Sentence{right}");
     }
 
     protected override string CollectResponse(string clicked)

@@ -1,3 +1,4 @@
+using System.Linq;
 using RALNOFEN.Parameters.Algorithms;
 using Stimuli;
 
@@ -5,6 +6,8 @@ public class SpatialReleaseEngine : TrialTaskEngine
 {
     public static readonly string[] Colors = { "Blue", "Red", "White", "Green" };
     public const int NumberCount = 8;
+    public static readonly string[] CallSigns =
+        Colors.SelectMany(color => Enumerable.Range(1, NumberCount).Select(number => color + number)).ToArray();
 
     private ICRMGridTask task;
 
@@ -16,7 +19,7 @@ public class SpatialReleaseEngine : TrialTaskEngine
 
     protected override (string target, bool[] targets) NextTrial() => (NextCallSignTarget(), singleTarget);
 
-    public static string NextCallSignTarget() => Colors[random.Next(Colors.Length)] + (random.Next(NumberCount) + 1);
+    public static string NextCallSignTarget() => Stimuli.SpatialRelease.SpatialReleaseLibrary.GetCallSign(random);
 
     protected override string Instructions => "Choose the colour and number you heard after \"Baron\".";
     protected override bool RespondDuringPlayback => task.Interruptible;

@@ -83,6 +83,7 @@ public abstract class TrialTaskEngine : ModePanel
     protected virtual bool AutoAdvance => true;
 
     protected IEnumerable<Button> ResponseButtons => responseButtons;
+    protected AssessmentInfo Assessment => assessment;
 
     #endregion
 
@@ -225,7 +226,7 @@ public abstract class TrialTaskEngine : ModePanel
         presentationTime = -1;
         bool[] targets;
         (target, targets) = NextTrial();
-        stim.BuildSet(targets);
+        stim.BuildSet(targets, target);
         if (showParams)
         {
             parameterDisplay.text = assessment.GetControlledParameterDisplay();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -48,7 +49,10 @@ namespace App.Tests
             Errors.Clear();
         }
 
-        /// <summary>Starts the program, types the commands and returns what it printed.</summary>
+        /// <summary>
+        /// Starts the program, types the commands and returns what it printed. "{0}", "{1}" in a command
+        /// are the parts (split at '+') of the item last shown playing.
+        /// </summary>
         public static string Run(params string[] commands)
         {
             TextReader input = Console.In;
@@ -56,7 +60,7 @@ namespace App.Tests
             StringWriter written = new StringWriter();
             try
             {
-                Console.SetIn(new StringReader(string.Join("\n", commands.Append("quit"))));
+                Console.SetIn(new Answering(commands.Append("quit"), written));
                 Console.SetOut(written);
                 Program.Main();
             }
@@ -66,6 +70,28 @@ namespace App.Tests
                 Console.SetOut(output);
             }
             return written.ToString();
+        }
+
+        private class Answering : TextReader
+        {
+            private readonly Queue<string> commands;
+            private readonly StringWriter written;
+
+            public Answering(IEnumerable<string> commands, StringWriter written)
+            {
+                this.commands = new Queue<string>(commands);
+                this.written = written;
+            }
+
+            public override string ReadLine()
+            {
+                if (commands.Count == 0)
+                {
+                    return null;
+                }
+                Match played = Regex.Matches(written.ToString(), @"Audio: .* s: (\S+)").LastOrDefault();
+                return string.Format(commands.Dequeue(), played?.Groups[1].Value.Split('+') ?? new string[0]);
+            }
         }
 
         public static string[] Logs(string user = "Guest")

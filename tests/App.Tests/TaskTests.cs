@@ -1,6 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using LightJson;
+using Stimuli;
 using UnityEngine;
 using Xunit;
 
@@ -42,15 +45,9 @@ namespace App.Tests
 
         [Theory]
         [InlineData("FourInterval", "QAAQTaskPanel", "wait 4", "click Interval2")]
-        [InlineData("CRMGrid", "SpatialReleasePanel", "click Blue1")]
-        [InlineData("CRMPipes", "PipesTaskPanel", "click Blue1")]
         [InlineData("SwipeTask", "SwipeTaskPanel", "click Left")]
-        [InlineData("DichoticSentencesTask", "DichoticSentencesPanel", "click Sentence1", "click Sentence2")]
-        [InlineData("DigitSequenceTask", "DigitSequencePanel", "type ResponseField 123", "click Submit")]
-        [InlineData("DialTask", "DialTaskPanel", "type ResponseField 5", "click Submit")]
         [InlineData("YesNoTask", "YesNoTaskPanel", "click Yes")]
         [InlineData("OpenIntervalTask", "OpenIntervalTaskEngine", "wait 4")]
-        [InlineData("CustomSelectionTask", "CustomSelectionPanel", "click A")]
         public void J6_InitiateTaskRunsEngine(string configuration, string panel, params string[] answer)
         {
             Harness.Fresh();
@@ -58,6 +55,33 @@ namespace App.Tests
             Assert.Contains("Panel: " + panel, output);
             Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
             Assert.Contains("\"Trials\": [\n", Log("A"));
+        }
+
+        // The stored assessments of the server, answered from the item that show names as playing.
+        [Theory]
+        [InlineData("CRM Grid", "SpatialReleasePanel", "click {0}")]
+        [InlineData("CRM Pipes", "PipesTaskPanel", "click {0}")]
+        [InlineData("Dichotic Sentences", "DichoticSentencesPanel", "click {0}", "click {1}")]
+        [InlineData("Digit Sequence", "DigitSequencePanel", "type ResponseField {0}", "click Submit")]
+        [InlineData("Dial", "DialTaskPanel", "type ResponseField {0}", "click Submit")]
+        [InlineData("Custom Selection", "CustomSelectionPanel", "click {0}")]
+        public void J6_SpeechTaskScoresTheItemPlayed(string assessment, string panel, params string[] answer)
+        {
+            Harness.Fresh();
+            string path = Path.Combine(Harness.Server, "Assessments", assessment + ".json");
+            File.WriteAllText(path, File.ReadAllText(path).Replace("\"MaxTrials\": 3", "\"MaxTrials\": 1"));
+            Serialization.AssessmentSerialization.DownloadAssessments(new[] { assessment + ".json" }, () => { }, null);
+            foreach (ModuleType module in Enum.GetValues<ModuleType>())
+            {
+                ModuleLibrary.Download(module).Wait();
+            }
+            string output = RunBattery($"{{\"Type\":\"Stimuli.SharedAssessmentStageInfo\",\"AssessmentName\":\"{assessment}\"}}",
+                answer.Prepend("wait 2.5").Prepend("show").Prepend("wait 0.7").Append("wait 3").ToArray());
+            Assert.Contains("Panel: " + panel, output);
+            JsonValue trial = JsonValue.Parse(Log(assessment))["Trials"].AsJsonArray.Single();
+            Assert.True(trial["Correct"].AsBoolean);
+            Assert.Equal(Regex.Match(output, @"Audio: .* s: (\S+)").Groups[1].Value, trial["Target"].AsString);
+            Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
         }
 
         [Theory]

@@ -51,7 +51,7 @@ namespace App.Tests
             AddActStage();
             string output = CreateUser("click OK", "wait 150", "show");
 
-            Assert.Contains("download 4 MB of stimuli", output);
+            Assert.Contains("download 246 MB of stimuli", output);
             Assert.StartsWith("InstructionsPanelUI\n  [text] Title: Welcome", output.Split("Panel: ").Last());
             string user = File.ReadAllText(Path.Combine(Harness.Data, "Users/bob.json"));
             foreach (string value in new[] { "'LoggingName': 'demo'", "'Group': 'A'", "'PushLogs': true", "'Organization': 'demo-organization'",

@@ -7,7 +7,7 @@ namespace Stimuli.Clicks
     [PropertyChoiceTitle("Single Click", "")]
     public class SingleClickStimulus : LeveledStimulus
     {
-        public override float[] Render(bool target, Random random, out int channels)
+        public override float[] Render(bool target, string item, Random random, out int channels)
         {
             channels = 1;
             float[] samples = new float[Synth.Samples(0.05)];

@@ -16,7 +16,10 @@ namespace Stimuli.Custom
 
         public override bool GetHasRequiredModules() => File.Exists(FullPath);
 
-        public override float[] Render(bool target, System.Random random, out int channels) =>
-            Synth.ReadWav(FullPath, out channels);
+        public override bool SpeaksItem => true;
+
+        // The item is the name of another WAV file beside this one.
+        public override float[] Render(bool target, string item, System.Random random, out int channels) =>
+            Synth.ReadWav(item == null ? FullPath : Path.Combine(Path.GetDirectoryName(FullPath), item + ".wav"), out channels);
     }
 }

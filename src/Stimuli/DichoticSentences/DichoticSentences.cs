@@ -16,12 +16,16 @@ namespace Stimuli.DichoticSentences
     {
         public override bool GetHasRequiredModules() => DichoticSentencesLibrary.GetDichoticSentencesAvailable();
 
-        public override float[] Render(bool target, Random random, out int channels)
+        public override bool SpeaksItem => true;
+
+        // The two sentences of the item ("Sentence<n>+Sentence<m>"), one in each ear.
+        public override float[] Render(bool target, string item, Random random, out int channels)
         {
+            string[] sentences = (item ?? DichoticSentencesTaskEngine.NextPair(random)).Split('+');
             channels = 2;
             return Synth.Stereo(
-                ModuleLibrary.ReadRandomWav(ModuleType.DichoticSentences, random, Level),
-                ModuleLibrary.ReadRandomWav(ModuleType.DichoticSentences, random, Level));
+                ModuleLibrary.ReadItem(ModuleType.DichoticSentences, sentences[0], Level),
+                ModuleLibrary.ReadItem(ModuleType.DichoticSentences, sentences[1], Level));
         }
     }
 }

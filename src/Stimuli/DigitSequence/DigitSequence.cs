@@ -20,10 +20,14 @@ namespace Stimuli.DigitSequence
 
         public override bool GetHasRequiredModules() => DigitSequenceLibrary.GetDigitsAvailable();
 
-        public override float[] Render(bool target, Random random, out int channels)
+        public override bool SpeaksItem => true;
+
+        // One <digit>.wav per digit of the item, or of Digits random digits.
+        public override float[] Render(bool target, string item, Random random, out int channels)
         {
+            string digits = item ?? DigitSequenceEngine.NextDigits(Digits, random);
             channels = 1;
-            return Synth.Train(Digits, 0.25, i => ModuleLibrary.ReadRandomWav(ModuleType.Digits, random, Level));
+            return Synth.Train(digits.Length, 0.25, i => ModuleLibrary.ReadItem(ModuleType.Digits, digits[i].ToString(), Level));
         }
     }
 }

@@ -25,14 +25,22 @@ namespace Stimuli.SpatialRelease
 
         public static bool GetCRMTalkerAvailable(Talker talker) => ModuleLibrary.IsAvailable(GetModule(talker));
 
-        public static float[] GetSentence(Talker talker, Random random, double level) =>
-            ModuleLibrary.ReadRandomWav(GetModule(talker), random, level);
+        // The talker's sentence with the call sign (<Colour><Number>.wav).
+        public static float[] GetSentence(Talker talker, string callSign, double level) =>
+            ModuleLibrary.ReadItem(GetModule(talker), callSign, level);
+
+        public static string GetCallSign(Random random, string except = null)
+        {
+            string[] callSigns = SpatialReleaseEngine.CallSigns.Where(x => x != except).ToArray();
+            return callSigns[random.Next(callSigns.Length)];
+        }
 
         private static ModuleType GetModule(Talker talker) => ModuleType.CoordinateResponse_0 + (int)talker;
     }
 
-    // By default the talker's sentence with two other talkers as maskers at the level less the ratio:
-    // one masker in each ear in the target, both in both ears (co-located) in the standard.
+    // By default the talker's sentence with the item's call sign, and two other talkers with other call
+    // signs as maskers at the level less the ratio: one masker in each ear in the target, both in both
+    // ears (co-located) in the standard.
     public abstract class CRMStimulusBase : LeveledStimulus
     {
         [DisplayInputField("Talker")]
@@ -45,12 +53,15 @@ namespace Stimuli.SpatialRelease
 
         public static List<ValueNamePair> TalkerChoices() => Synth.EnumChoices(typeof(Talker));
 
-        public override float[] Render(bool target, Random random, out int channels)
+        public override bool SpeaksItem => true;
+
+        public override float[] Render(bool target, string item, Random random, out int channels)
         {
+            item ??= SpatialReleaseLibrary.GetCallSign(random);
             Talker[] maskers = Enum.GetValues<Talker>().Where(x => x != Talker).OrderBy(x => random.Next()).ToArray();
-            float[] first = SpatialReleaseLibrary.GetSentence(maskers[0], random, Level - TargetToMaskerRatio);
-            float[] second = SpatialReleaseLibrary.GetSentence(maskers[1], random, Level - TargetToMaskerRatio);
-            List<(float[], int)> sounds = new List<(float[], int)> { (SpatialReleaseLibrary.GetSentence(Talker, random, Level), 1) };
+            float[] first = SpatialReleaseLibrary.GetSentence(maskers[0], SpatialReleaseLibrary.GetCallSign(random, item), Level - TargetToMaskerRatio);
+            float[] second = SpatialReleaseLibrary.GetSentence(maskers[1], SpatialReleaseLibrary.GetCallSign(random, item), Level - TargetToMaskerRatio);
+            List<(float[], int)> sounds = new List<(float[], int)> { (SpatialReleaseLibrary.GetSentence(Talker, item, Level), 1) };
             if (target)
             {
                 sounds.Add((Synth.Stereo(first, new float[0]), 2));
@@ -83,10 +94,10 @@ namespace Stimuli.SpatialRelease
     [EnumDropdownDisplay("Talker", "Talker", 0, "TalkerChoices")]
     public class CRMSentenceStimulus : CRMStimulusBase
     {
-        public override float[] Render(bool target, Random random, out int channels)
+        public override float[] Render(bool target, string item, Random random, out int channels)
         {
             channels = 1;
-            return SpatialReleaseLibrary.GetSentence(Talker, random, Level);
+            return SpatialReleaseLibrary.GetSentence(Talker, item ?? SpatialReleaseLibrary.GetCallSign(random), Level);
         }
     }
 
@@ -97,10 +108,12 @@ namespace Stimuli.SpatialRelease
         [DisplayInputField("Talkers")]
         public int Talkers { get; set; }
 
-        public override float[] Render(bool target, Random random, out int channels)
+        public override bool SpeaksItem => false;
+
+        public override float[] Render(bool target, string item, Random random, out int channels)
         {
             List<(float[], int)> sounds = Enum.GetValues<Talker>().OrderBy(x => random.Next()).Take(Talkers)
-                .Select(x => (SpatialReleaseLibrary.GetSentence(x, random, Level), 1)).ToList();
+                .Select(x => (SpatialReleaseLibrary.GetSentence(x, SpatialReleaseLibrary.GetCallSign(random), Level), 1)).ToList();
             return Synth.Scale(Synth.Mix(sounds, out channels), Level);
         }
     }
