@@ -123,6 +123,9 @@ namespace App.Tests
         [InlineData(false, Add + "click New Instructions;click TestButton;show", "InstructionsPanelUI\n  [text] Title: Instructions")]
         [InlineData(false, Add + "click New Instructions;click EditButton;type Field0 Hi;click ApplyButton;show", "StageTitle: Instructions: Hi")]
         [InlineData(false, Local + "click EditButton;type Field0 M;click SaveButton;show", "StageTitle: Local Assessment: M")]
+        [InlineData(false, Local + "click EditButton;click TaskConfiguration: CRM Grid;click StimulusCollection > Stimuli: Add Digit Sequence;" +
+            "click StimulusCollection > TransformCollection > Ear: Left;click SaveButton;show", "TaskConfiguration: CRM Grid|Digit Count: 3|Ear: Left")]
+        [InlineData(false, Local + "click EditButton;click TaskConfiguration: CRM Grid;click CancelButton;show", "TaskConfiguration: Open Interval")]
         [InlineData(true, Shared + "click EditButton;show", "Title: Shared Assessment|Field0 = \"White Noise Detection\"|> White Noise > Level")]
         [InlineData(false, Shared + "click EditButton;show", "Title: Shared Assessment|Field0 = \"White Noise Detection\"|Label12: StimulusCollection > TransformCollection")]
         [InlineData(false, Local + "click VisualizeButton;show", "Visualization: L")]

@@ -136,11 +136,15 @@ namespace RALNOFEN.Parameters
         }
     }
 
+    // The group types that can be added to a list.
     [AttributeUsage(AttributeTargets.Property)]
     public class AppendAdditionAttribute : Attribute
     {
+        public Type[] Types { get; }
+
         public AppendAdditionAttribute(params Type[] types)
         {
+            Types = types;
         }
     }
 

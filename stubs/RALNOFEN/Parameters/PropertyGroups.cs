@@ -25,11 +25,53 @@ namespace RALNOFEN.Parameters
             set => PropertyGroups.Parse(group, member, value);
         }
 
+        // The named choices of an enum field; null for other fields.
+        public List<ValueNamePair> Choices =>
+            member.Display is EnumDropdownDisplayAttribute dropdown ? PropertyGroups.GetChoices(group, dropdown) : null;
+
         internal PropertyField(IPropertyGroup group, PropertyGroups.GroupMember member, string title)
         {
             this.group = group;
             this.member = member;
             Title = title;
+        }
+    }
+
+    // A selection ([AppendSelection]) or a list ([PropertyGroupList]) of a group.
+    public class PropertyChoice
+    {
+        private readonly IPropertyGroup group;
+        private readonly PropertyGroups.GroupMember member;
+
+        public string Title { get; }
+
+        public bool IsList => member.Choices == null;
+
+        // The types the selection offers or the list adds.
+        public Type[] Types => member.Choices ?? member.Additions ?? new Type[0];
+
+        public object Value => member.Property.GetValue(group);
+
+        internal PropertyChoice(IPropertyGroup group, PropertyGroups.GroupMember member, string title)
+        {
+            this.group = group;
+            this.member = member;
+            Title = title;
+        }
+
+        // A new group of the type, with its defaults, in the selection's place or at the list's end.
+        public void Choose(Type type)
+        {
+            IPropertyGroup child = (IPropertyGroup)Activator.CreateInstance(type);
+            child.SetParent(group);
+            if (IsList)
+            {
+                ((IList)Value).Add(child);
+            }
+            else
+            {
+                member.Property.SetValue(group, child);
+            }
         }
     }
 
@@ -41,6 +83,7 @@ namespace RALNOFEN.Parameters
             public PropertyInfo Property;
             public FieldDisplayAttribute Display;
             public Type[] Choices;
+            public Type[] Additions;
             public string ListName;
 
             public string Key => Display?.FieldName ?? ListName ?? Property.Name;
@@ -177,6 +220,44 @@ namespace RALNOFEN.Parameters
             Walk(group, "").SelectMany(node => GetMembers(node.group.GetType()).Where(x => x.Display != null)
                 .Select(member => new PropertyField(node.group, member, Join(node.path, member.Display.DisplayTitle)))).ToList();
 
+        // The editor's rows: a group's values, then each selection or list followed by the rows of its groups.
+        public static IEnumerable<object> GetRows(IPropertyGroup group, string path = "")
+        {
+            foreach (GroupMember member in GetMembers(group.GetType()))
+            {
+                if (member.Display != null)
+                {
+                    yield return new PropertyField(group, member, Join(path, member.Display.DisplayTitle));
+                    continue;
+                }
+                yield return new PropertyChoice(group, member, Join(path, member.ListName ?? member.Property.Name));
+                object value = member.Property.GetValue(group);
+                IEnumerable<IPropertyGroup> children = member.Choices == null ? ((IEnumerable)value).Cast<IPropertyGroup>() :
+                    value == null ? new IPropertyGroup[0] : new[] { (IPropertyGroup)value };
+                foreach (IPropertyGroup child in children)
+                {
+                    string childPath = Join(path, member.Choices == null ? GetTitle(child.GetType()) : member.Property.Name);
+                    foreach (object row in GetRows(child, childPath))
+                    {
+                        yield return row;
+                    }
+                }
+            }
+        }
+
+        // Puts the values, selections and lists of source (a group of the same type) in target.
+        public static void Assign(IPropertyGroup target, IPropertyGroup source)
+        {
+            foreach (GroupMember member in GetMembers(target.GetType()))
+            {
+                member.Property.SetValue(target, member.Property.GetValue(source));
+            }
+            foreach ((string _, IPropertyGroup child) in GetChildren(target))
+            {
+                child.SetParent(target);
+            }
+        }
+
         public static IEnumerable<KeyValuePair<string, double>> ControlledValues(IPropertyGroup root) =>
             Walk(root, "").Where(node => node.group is ControlledSimpleDoubleProperty).Select(node => new KeyValuePair<string, double>(
                 node.path == "" ? GetTitle(node.group.GetType()) : node.path, ((ControlledSimpleDoubleProperty)node.group).GetValue()));
@@ -225,11 +306,11 @@ namespace RALNOFEN.Parameters
             }
         }
 
-        private static List<ValueNamePair> GetChoices(IPropertyGroup group, EnumDropdownDisplayAttribute dropdown) =>
+        internal static List<ValueNamePair> GetChoices(IPropertyGroup group, EnumDropdownDisplayAttribute dropdown) =>
             (List<ValueNamePair>)group.GetType().GetMethod(dropdown.ChoiceListMethodName,
                 BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).Invoke(null, null);
 
-        private static string GetTitle(Type type) => type.GetCustomAttribute<PropertyChoiceTitleAttribute>(false)?.Title ??
+        public static string GetTitle(Type type) => type.GetCustomAttribute<PropertyChoiceTitleAttribute>(false)?.Title ??
             type.GetCustomAttribute<PropertyGroupTitleAttribute>(false)?.Title ?? type.Name;
 
         private static string Join(string path, string name) => path == "" ? name : path + " > " + name;
@@ -321,7 +402,8 @@ namespace RALNOFEN.Parameters
                     Property = property,
                     Display = displays.FirstOrDefault(x => key != null && x.FieldName == key),
                     Choices = key == null ? property.GetCustomAttribute<AppendSelectionAttribute>()?.Types : null,
-                    ListName = key == null ? property.GetCustomAttribute<PropertyGroupListAttribute>()?.FieldName : null
+                    ListName = key == null ? property.GetCustomAttribute<PropertyGroupListAttribute>()?.FieldName : null,
+                    Additions = property.GetCustomAttribute<AppendAdditionAttribute>()?.Types
                 };
                 if (member.Display != null || member.Choices != null || member.ListName != null)
                 {
