@@ -71,10 +71,7 @@ namespace App.Tests
             string path = Path.Combine(Harness.Server, "Assessments", assessment + ".json");
             File.WriteAllText(path, File.ReadAllText(path).Replace("\"MaxTrials\": 3", "\"MaxTrials\": 1"));
             Serialization.AssessmentSerialization.DownloadAssessments(new[] { assessment + ".json" }, () => { }, null);
-            foreach (ModuleType module in Enum.GetValues<ModuleType>())
-            {
-                ModuleLibrary.Download(module).Wait();
-            }
+            Enum.GetValues<ModuleType>().ToList().ForEach(x => ModuleLibrary.Download(x).Wait());
             string output = RunBattery($"{{\"Type\":\"Stimuli.SharedAssessmentStageInfo\",\"AssessmentName\":\"{assessment}\"}}",
                 answer.Prepend("wait 2.5").Prepend("show").Prepend("wait 0.7").Append("wait 3").ToArray());
             Assert.Contains("Panel: " + panel, output);
