@@ -231,13 +231,9 @@ namespace RALNOFEN.Parameters
                     continue;
                 }
                 yield return new PropertyChoice(group, member, Join(path, member.ListName ?? member.Property.Name));
-                object value = member.Property.GetValue(group);
-                IEnumerable<IPropertyGroup> children = member.Choices == null ? ((IEnumerable)value).Cast<IPropertyGroup>() :
-                    value == null ? new IPropertyGroup[0] : new[] { (IPropertyGroup)value };
-                foreach (IPropertyGroup child in children)
+                foreach ((string name, IPropertyGroup child) in GetChildren(group, member))
                 {
-                    string childPath = Join(path, member.Choices == null ? GetTitle(child.GetType()) : member.Property.Name);
-                    foreach (object row in GetRows(child, childPath))
+                    foreach (object row in GetRows(child, Join(path, name)))
                     {
                         yield return row;
                     }
@@ -338,23 +334,23 @@ namespace RALNOFEN.Parameters
             }
         }
 
+        internal static IEnumerable<(string name, IPropertyGroup group)> GetChildren(IPropertyGroup group) =>
+            GetMembers(group.GetType()).Where(x => x.Display == null).SelectMany(member => GetChildren(group, member));
+
         // Selections are named by their property, list items by their title.
-        internal static IEnumerable<(string name, IPropertyGroup group)> GetChildren(IPropertyGroup group)
+        private static IEnumerable<(string name, IPropertyGroup group)> GetChildren(IPropertyGroup group, GroupMember member)
         {
-            foreach (GroupMember member in GetMembers(group.GetType()).Where(x => x.Display == null))
+            object value = member.Property.GetValue(group);
+            if (member.Choices == null)
             {
-                object value = member.Property.GetValue(group);
-                if (member.Choices == null)
+                foreach (IPropertyGroup item in (IEnumerable)value)
                 {
-                    foreach (IPropertyGroup item in (IEnumerable)value)
-                    {
-                        yield return (GetTitle(item.GetType()), item);
-                    }
+                    yield return (GetTitle(item.GetType()), item);
                 }
-                else if (value != null)
-                {
-                    yield return (member.Property.Name, (IPropertyGroup)value);
-                }
+            }
+            else if (value != null)
+            {
+                yield return (member.Property.Name, (IPropertyGroup)value);
             }
         }
 
