@@ -33,4 +33,5 @@ public class CustomSelectionTaskEngine : TrialTaskEngine
     protected override string CollectResponse(string clicked) => options[int.Parse(clicked.Substring("Option".Length)) - 1];
 
     protected override string Instructions => "Choose what you heard.";
+    protected override bool SpeaksTarget => true;
 }

@@ -18,4 +18,5 @@ public class DialTaskEngine : TrialTaskEngine
         int.TryParse(response, out int value) && value.ToString() == target;
 
     protected override string Instructions => $"Set the dial ({task.Minimum} to {task.Maximum}) to the value you heard, then Submit.";
+    protected override bool SpeaksTarget => true;
 }

@@ -37,4 +37,5 @@ public class DichoticSentencesTaskEngine : TrialTaskEngine
     private static string Pair(string a, string b) => string.CompareOrdinal(a, b) < 0 ? $"{a}+{b}" : $"{b}+{a}";
 
     protected override string Instructions => "Choose the two sentences you heard, one in each ear.";
+    protected override bool SpeaksTarget => true;
 }

@@ -18,4 +18,5 @@ public class DigitSequenceEngine : TrialTaskEngine
     protected override bool Score(string response, string target) => response.Replace(" ", "") == target;
 
     protected override string Instructions => "Type the digits you heard, then Submit.";
+    protected override bool SpeaksTarget => true;
 }

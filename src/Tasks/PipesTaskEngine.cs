@@ -9,4 +9,5 @@ public class PipesTaskEngine : TrialTaskEngine
     protected override (string target, bool[] targets) NextTrial() => (SpatialReleaseEngine.NextCallSignTarget(), singleTarget);
 
     protected override string Instructions => "Choose the pipe of the colour and number you heard.";
+    protected override bool SpeaksTarget => true;
 }

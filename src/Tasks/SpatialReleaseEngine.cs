@@ -22,6 +22,7 @@ public class SpatialReleaseEngine : TrialTaskEngine
     public static string NextCallSignTarget() => Stimuli.SpatialRelease.SpatialReleaseLibrary.GetCallSign(random);
 
     protected override string Instructions => "Choose the colour and number you heard after \"Baron\".";
+    protected override bool SpeaksTarget => true;
     protected override bool RespondDuringPlayback => task.Interruptible;
     protected override bool AutoAdvance => task.AutoAdvance;
     protected override double InterTrialInterval => task.InterTrialInterval;

@@ -74,6 +74,7 @@ public abstract class TrialTaskEngine : ModePanel
     protected virtual string CollectResponse(string clicked) => clicked;
 
     protected virtual string Instructions => "";
+    protected virtual bool SpeaksTarget => false;
     protected virtual int IntervalCount => 1;
     protected virtual double InterStimulusInterval => 0.0;
     protected virtual double MinimumStimulusInterval => 0.0;
@@ -226,7 +227,7 @@ public abstract class TrialTaskEngine : ModePanel
         presentationTime = -1;
         bool[] targets;
         (target, targets) = NextTrial();
-        stim.BuildSet(targets, target);
+        stim.BuildSet(targets, SpeaksTarget ? target : null);
         if (showParams)
         {
             parameterDisplay.text = assessment.GetControlledParameterDisplay();

@@ -81,6 +81,17 @@ namespace App.Tests
             Assert.StartsWith("Panel: BatteryCustomizationUI", Last(output));
         }
 
+        [Fact]
+        public void YesNoPlaysCustomImportFileWithoutItem()
+        {
+            Harness.Fresh();
+            ModuleLibrary.Download(ModuleType.Digits).Wait();
+            string output = RunBattery(Task("YesNoTask", stimuli: "{\"Type\":\"Stimuli.Custom.CustomImportStimulus\",\"Path\":\"Modules/Digits/4.wav\"}"),
+                "wait 0.7", "show", "wait 2.5");
+            Assert.Matches(@"Audio: .* playing 0\.5 s\n", output);
+            Assert.DoesNotContain("Stimulus Error", output);
+        }
+
         [Theory]
         [InlineData("FourIntervalChoice", "Four Interval Choice Tasks\n      \n      Not Yet Fully Implemented: A")]
         [InlineData("ThreeInterval", "Three Interval Tasks\n      \n      Not Yet Fully Implemented: A")]
