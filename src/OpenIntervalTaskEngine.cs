@@ -334,16 +334,7 @@ public class OpenIntervalTaskEngine : ModePanel
 		assessment.InitializeAssessment();
 		trialNum = 0;
 		taskStartTime = Epoch.Time;
-		assessmentName = assessment.Name;
-
-		if (string.IsNullOrEmpty(assessmentName))
-		{
-			assessmentName = "Custom_" + string.Join("_", assessment.StimulusCollection.Stimuli.Select(x => x.ItemTitle));
-		}
-
-		// The name becomes a log file name. An empty or unusable result falls back to
-		// "CustomAssessment".
-		assessmentName = FilePath.SanitizeForFilename(assessmentName, ' ', "CustomAssessment");
+		assessmentName = GetLogName(assessment);
 
 
 		LogManager.CreateNewAssessmentLogFile(assessmentName, TaskType.OpenInterval, assessment, scriptContext.Serialize());
@@ -367,6 +358,20 @@ public class OpenIntervalTaskEngine : ModePanel
 
 		falseAlarmCount = 0;
 		responseTimes.Clear();
+	}
+
+	public static string GetLogName(AssessmentInfo assessment)
+	{
+		string assessmentName = assessment.Name;
+
+		if (string.IsNullOrEmpty(assessmentName))
+		{
+			assessmentName = "Custom_" + string.Join("_", assessment.StimulusCollection.Stimuli.Select(x => x.ItemTitle));
+		}
+
+		// The name becomes a log file name. An empty or unusable result falls back to
+		// "CustomAssessment".
+		return FilePath.SanitizeForFilename(assessmentName, ' ', "CustomAssessment");
 	}
 
 	private void QuitButtonPressed()

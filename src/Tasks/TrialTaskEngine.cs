@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using LightJson;
@@ -128,13 +127,7 @@ public abstract class TrialTaskEngine : ModePanel
 
         trialNum = 0;
         taskStartTime = Epoch.Time;
-        assessmentName = assessment.Name;
-        if (string.IsNullOrEmpty(assessmentName))
-        {
-            assessmentName = "Custom_" + string.Join("_", assessment.StimulusCollection.Stimuli.Select(x => x.ItemTitle));
-        }
-
-        assessmentName = FilePath.SanitizeForFilename(assessmentName, ' ', "CustomAssessment");
+        assessmentName = OpenIntervalTaskEngine.GetLogName(assessment);
         LogManager.CreateNewAssessmentLogFile(assessmentName, assessment.TaskType, assessment, scriptContext.Serialize());
 
         instructionsText.text = Instructions;
