@@ -263,13 +263,13 @@ public class BatteryCustomizationUI : ModePanel
                 {
                     Name = newAssessmentInfo.AssessmentName
                 };
-                // The group is built before the local/shared split, yet only the shared branch
-                // saves newAssessment; the local stage is built from the name alone.
+                // The group is built before the local/shared split; the local stage holds
+                // newAssessment and the shared branch saves it.
                 newAssessment.BuildPartialPropertyGroup();
 
                 if (newAssessmentInfo.AddAsLocal)
                 {
-                    newStageInfo = new LocalAssessmentStageInfo(newAssessmentInfo.AssessmentName);
+                    newStageInfo = new LocalAssessmentStageInfo(newAssessment);
                 }
                 else
                 {

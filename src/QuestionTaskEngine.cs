@@ -627,6 +627,16 @@ public class QuestionTaskEngine : PortraitModePanel
 			singleAnswerObject.SetActive(false);
 		}
 
+		foreach (var answerTextObject in multiAnswerTextObjects)
+		{
+			answerTextObject.SetActive(false);
+		}
+
+		foreach (var questionTextObject in multiQuestionTextObjects)
+		{
+			questionTextObject.SetActive(false);
+		}
+
 		foreach (var answerButtonList in multiAnswerButtonObjects)
 		{
 			foreach (var answerButton in answerButtonList)

@@ -747,7 +747,7 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 					"Protocol Failure",
 					$"Failed to load or locate protocol set \"{Key.ProtocolSet}\".\n\nChange to valid value, like \"DefaultSet\", before proceeding.");
 
-				return true;
+				return false;
 			}
 			case ProtocolStatus.KeyError:
 			{
@@ -757,7 +757,7 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 					"Protocol Failure",
 					$"Invalid protocolKey \"{Key.ProtocolKey}\".\n\nChange to a valid value before proceeding.");
 
-				return true;
+				return false;
 			}
 			case ProtocolStatus.UncaughtEnding:
 			{
@@ -777,7 +777,7 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 					"Load user error",
 					$"There was an error - unable to Initiate Study.  Error code: {retValue}");
 
-				return true;
+				return false;
 			}
 		}
 	}

@@ -1333,7 +1333,8 @@ public class TrailMakingTaskEngine : PortraitModePanel
 
             firstCircleIndex++;
             secondCircleIndex++;
-        } while (taskBaseStage.DemonstrateAllAtStart && firstCircleIndex + 1 < taskBaseStage.DemonstrateCount);
+        } while (taskBaseStage.DemonstrateAllAtStart && firstCircleIndex + 1 < taskBaseStage.DemonstrateCount
+            && secondCircleIndex < circleGrid.Circles.Length);
     }
 
     /// <returns><see langword="true"/> if in bounds, <see langword="false"/> if not</returns>

@@ -34,11 +34,6 @@ namespace Stimuli
             assessment.SetParent(this);
         }
 
-        public LocalAssessmentStageInfo(string assessmentName)
-        {
-            AssessmentInfo.Name = assessmentName;
-        }
-
         public override string DisplayText => "Local Assessment: " + AssessmentInfo.Name;
         public override bool IsVisualizable => true;
         public override bool UsesStandardEditor => false;

@@ -65,11 +65,25 @@ namespace App.Tests
         }
 
         [Fact]
+        public void GridShowsOnlyItsOwnQuestionsAndAnswers()
+        {
+            Harness.Fresh();
+            string output = TaskTests.RunBattery(Stage("Question.QuestionMulti", ",\"GridLayout\":true,\"QuestionsAndAnswers\":[" + Element("Question", "q1", "First?") +
+                Element("Question", "q3", "Third?") + answers + "," + Element("Answer", "c", "Sea").TrimEnd(',') + "]") + Multi(true).TrimEnd(','),
+                "click a", "click a#2", "click Continue", "wait 1", "show");
+            string[] shown = output.Split("Panel:");
+            Assert.Contains("QuestionText: Grid!", shown[1]);
+            Assert.DoesNotContain("Third?", shown[1]);
+            Assert.DoesNotContain("Sea", shown[1]);
+        }
+
+        [Fact]
         public void J17_TrailMakingStagesRun()
         {
             Harness.Fresh();
             string output = TaskTests.RunBattery(Stage("TrailMaking.TrailMakingInstructions", ",\"Instructions\":\"Connect\"") +
-                Stage("TrailMaking.TrailMakingDemonstration", ",\"DemoNodeCount\":3") + Stage("TrailMaking.TrailMakingTask", ",\"GridType\":\"Sample A\",\"SoftContinueTime\":1") +
+                Stage("TrailMaking.TrailMakingDemonstration", ",\"DemoNodeCount\":3") + Stage("TrailMaking.TrailMakingTask",
+                ",\"GridType\":\"Sample A\",\"SoftContinueTime\":1,\"DemonstrateCount\":100,\"DemonstrateAllAtStart\":true") +
                 "{\"Type\":\"Stimuli.ReportStageInfo\"}", new[] { "wait 1", "show", "click Continue", "wait 5", "show", "click Continue", "wait 1" }.Concat(trail).ToArray());
             string[] shown = output.Split("Panel:");
             Assert.Contains("Instructions: Connect", shown[1]);

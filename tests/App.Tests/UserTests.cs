@@ -67,7 +67,7 @@ namespace App.Tests
 
         [Theory]
         [InlineData("Users", "User Creation Error", "")]
-        [InlineData("study.json", "Failed to load or locate protocol set", "")]
+        [InlineData("study.json", "Failed to load or locate protocol set", "OK")]
         [InlineData("Batteries/Listening.json", "Not found on the server: Listening.json", "")]
         [InlineData("Assessments/White Noise Detection.json", "Not found on the server: White Noise Detection.json", "")]
         [InlineData("Cancel", "Download Cancelled.", "Cancel")]
@@ -97,8 +97,21 @@ namespace App.Tests
             string output = answer == "" ? CreateUser() : CreateUser("click " + answer, "wait 150", "show");
 
             Assert.Contains(message, output);
+            Assert.Contains(fault == "study.json" ? "Unable to load protocol for user bob" : "", output);
             Assert.DoesNotContain("InstructionsPanelUI", output);
             Assert.DoesNotContain("StatusPanel", output.Split("Panel: ").Last());
+        }
+
+        [Fact]
+        public void StartUserWithWrongProtocolKeyFails()
+        {
+            Harness.Fresh();
+            Write("Protocols/bob.json", "{'protocolKey':'k','sessions':[]}");
+            Write("Users/bob.json", "{'ProtocolSet':'bob','ProtocolKey':'x'}");
+            string output = Harness.Run("window Title", "click bob", "click StartButton", "show", "click OK", "show");
+
+            Assert.Contains("Invalid protocolKey", output);
+            Assert.Contains("Unable to load user bob", output);
         }
 
         [Fact]
