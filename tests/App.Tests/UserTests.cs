@@ -97,7 +97,10 @@ namespace App.Tests
             string output = answer == "" ? CreateUser() : CreateUser("click " + answer, "wait 150", "show");
 
             Assert.Contains(message, output);
-            Assert.Contains(fault == "study.json" ? "Unable to load protocol for user bob" : "", output);
+            if (fault == "study.json")
+            {
+                Assert.Contains("Unable to load protocol for user bob", output);
+            }
             Assert.DoesNotContain("InstructionsPanelUI", output);
             Assert.DoesNotContain("StatusPanel", output.Split("Panel: ").Last());
         }
