@@ -384,13 +384,13 @@ public class DrawingTaskEngine : ACT.Utility.PortraitModePanel
         instance.SetActive(true);
         previewImages.Add(instance);
 
-        float titleYOffset = (float)previewCanvas.GetComponentInChildren<Text>().GetComponent<RectTransform>().rect.height + 10;
+        float titleYOffset = previewCanvas.GetComponentInChildren<Text>().GetComponent<RectTransform>().rect.height + 10;
 
         // Room for at least four previews is kept, so the first submissions don't fill the whole
         // canvas; from the fifth on, every preview shrinks to share the height.
-        const float minElements = 4;
+        const int minElements = 4;
         float maxHeight = canvasRect.rect.height - titleYOffset - 10;
-        int numElements = previewImages.Count > minElements ? previewImages.Count : (int)minElements;
+        int numElements = previewImages.Count > minElements ? previewImages.Count : minElements;
         // With a maxHeight of 400 and two previews, each slot is 400 / 4 = 100 tall; with eight
         // previews it is 400 / 8 = 50.
         float elementHeight = maxHeight / numElements;

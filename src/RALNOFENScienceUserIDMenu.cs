@@ -285,7 +285,6 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 			.GroupBy(x => x.id)
 			.Select(x => x.First().Element)
 			.OfType<Study.BatterySessionElement>()
-			.Cast<Study.BatterySessionElement>()
 			.Select(x => x.batteryName));
 
 		int erroredAttempts = 0;
@@ -378,7 +377,6 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 			.GroupBy(x => x.id)
 			.Select(x => x.First().Element)
 			.OfType<Study.BatterySessionElement>()
-			.Cast<Study.BatterySessionElement>()
 			.Select(x => x.batteryName));
 
 		// By this point every battery and sub-battery must be stored locally. A missing one throws
@@ -456,7 +454,6 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 			.GroupBy(x => x.id)
 			.Select(x => x.First().Element)
 			.OfType<Study.BatterySessionElement>()
-			.Cast<Study.BatterySessionElement>()
 			.Select(x => x.batteryName));
 
 		var bq = new Queue<string>(batteries);

@@ -377,7 +377,7 @@ public class TrailMakingTaskEngine : PortraitModePanel
 
             // Ratio of the recorded radius to the locally computed one. For example 40 recorded
             // over 20 computed gives 2, which doubles the continue distance.
-            float pixelUnitScale = pixelMinUnit / (float)circlePixelRadius;
+            float pixelUnitScale = pixelMinUnit / circlePixelRadius;
 
             circlePixelRadius = pixelMinUnit;
             maximumContinuePathPixelDistance *= pixelUnitScale;
@@ -1615,7 +1615,7 @@ public class TrailMakingTaskEngine : PortraitModePanel
             double heightToWidthClientRatio = drawingImageWidth / (double)drawingImageHeight;
             double heightToWidthOriginalRatio = reconstructionResolutionWidth / (double)reconstructionResolutionHeight;
 
-            var drawingImageRectTransform = ((Component)drawingImageClient).GetComponent<RectTransform>();
+            var drawingImageRectTransform = drawingImageClient.GetComponent<RectTransform>();
 
             // Anchors shrink the image to the recorded aspect ratio and centre it, keeping the
             // logged pixel coordinates in proportion.
@@ -1765,7 +1765,7 @@ public class TrailMakingTaskEngine : PortraitModePanel
         // layout after playback.
         drawingImageClient.OverrideDrawingTextureSize = Vector2Int.zero;
 
-        var drawingImageRectTransform = ((Component)drawingImageClient).GetComponent<RectTransform>();
+        var drawingImageRectTransform = drawingImageClient.GetComponent<RectTransform>();
         drawingImageRectTransform.anchorMin = Vector2.zero;
         drawingImageRectTransform.anchorMax = Vector2.one;
     }

@@ -63,7 +63,7 @@ namespace Stimuli
         /// </summary>
         public void InitiatePhase(GenerationPhase trial)
         {
-            if (((IPropertyGroup)this).GetParent() is AssessmentInfo assessmentInfo)
+            if (GetParent() is AssessmentInfo assessmentInfo)
             {
                 assessmentInfo.InitiatePhase(trial);
             }
@@ -75,9 +75,9 @@ namespace Stimuli
         /// </summary>
         public void InitializeAllRandomizers(Func<System.Random> randomizerGetter)
         {
-            if (((IPropertyGroup)this).GetParent() is AssessmentInfo assessmentInfo)
+            if (GetParent() is AssessmentInfo assessmentInfo)
             {
-                ((IPropertyGroup)assessmentInfo).InitializeRandomizers(randomizerGetter);
+                assessmentInfo.InitializeRandomizers(randomizerGetter);
             }
         }
 
