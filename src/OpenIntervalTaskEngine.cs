@@ -426,12 +426,12 @@ public class OpenIntervalTaskEngine : ModePanel
 		// A press before the stimulus started leaves presentationTime at -1, since the
 		// PreStimulusInterval transition resets it. Such a press counts as a false alarm and is
 		// not submitted to the algorithm.
-		bool timedOut = presentationTime == -1;
-		LogManager.LogOpenIntervalTrial(trialNum, !timedOut, true, !timedOut, trialStartTime, presentationTime, Epoch.Time, assessment.GetLoggedParameters());
+		bool falseAlarm = presentationTime == -1;
+		LogManager.LogOpenIntervalTrial(trialNum, !falseAlarm, true, !falseAlarm, trialStartTime, presentationTime, Epoch.Time, assessment.GetLoggedParameters());
 		trialNum++;
 		newTaskState = TaskState.Feedback;
 
-		if (!timedOut)
+		if (!falseAlarm)
 		{
 			// Reaction time is the press time minus the start of stimulus playback, both taken
 			// from Epoch.Time.

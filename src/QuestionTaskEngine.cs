@@ -336,18 +336,18 @@ public class QuestionTaskEngine : PortraitModePanel
 		multiAnswerStrings.Clear();
 		multiQuestionCurrentIndex = 0;
 
-		foreach (var psyObject in questionMultiStageInfo.QuestionsAndAnswers)
+		foreach (var stageElement in questionMultiStageInfo.QuestionsAndAnswers)
 		{
-			switch (psyObject)
+			switch (stageElement)
 			{
-				case MultiQuestionStageElement currentContent:
-					multiQuestionStrings.Add(new QAInfo(currentContent.QuestionTitle, currentContent.QuestionText));
+				case MultiQuestionStageElement currentQuestion:
+					multiQuestionStrings.Add(new QAInfo(currentQuestion.QuestionTitle, currentQuestion.QuestionText));
 					break;
 				case MultiAnswerStageElement currentAnswer:
 					multiAnswerStrings.Add(new QAInfo(currentAnswer.AnswerTitle, currentAnswer.AnswerText));
 					break;
 				default:
-					Debug.LogError($"Unexpected propertyGroup: {psyObject.GetType().Name}");
+					Debug.LogError($"Unexpected propertyGroup: {stageElement.GetType().Name}");
 					break;
 			}
 		}

@@ -73,8 +73,8 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 			button.transform.SetParent(userButtonPanel.transform, false);
 			button.GetComponent<OnlineUserButton>().Initialize(userData, UpdateSelectedUserButton);
 
-			GameObject seperator = Instantiate(userEntrySeparatorTemplate);
-			seperator.transform.SetParent(userButtonPanel.transform, false);
+			GameObject separator = Instantiate(userEntrySeparatorTemplate);
+			separator.transform.SetParent(userButtonPanel.transform, false);
 		}
 
 
@@ -381,18 +381,18 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 
 		// By this point every battery and sub-battery must be stored locally. A missing one throws
 		// rather than being downloaded here.
-		var bq = new Queue<string>(batteries);
+		var batteryQueue = new Queue<string>(batteries);
 
-		while (bq.Count > 0)
+		while (batteryQueue.Count > 0)
 		{
-			var current = bq.Dequeue();
+			var current = batteryQueue.Dequeue();
 
 			if (!Serialization.BatterySerialization.HasBattery(current))
 				throw new Exception($"Missing battery when download assessments: {current}");
 
 			foreach (var battery in Serialization.BatterySerialization.GetSubBatteries(current))
 			{
-				if (batteries.Add(battery)) bq.Enqueue(battery);
+				if (batteries.Add(battery)) batteryQueue.Enqueue(battery);
 			}
 		}
 
@@ -456,18 +456,18 @@ public class RALNOFENScienceUserIDMenu : ModePanel {
 			.OfType<Study.BatterySessionElement>()
 			.Select(x => x.batteryName));
 
-		var bq = new Queue<string>(batteries);
+		var batteryQueue = new Queue<string>(batteries);
 
-		while (bq.Count > 0)
+		while (batteryQueue.Count > 0)
 		{
-			var current = bq.Dequeue();
+			var current = batteryQueue.Dequeue();
 
 			if (!Serialization.BatterySerialization.HasBattery(current))
 				throw new Exception($"Missing battery when download assessments: {current}");
 
 			foreach (var battery in Serialization.BatterySerialization.GetSubBatteries(current))
 			{
-				if (batteries.Add(battery)) bq.Enqueue(battery);
+				if (batteries.Add(battery)) batteryQueue.Enqueue(battery);
 			}
 		}
 

@@ -284,8 +284,8 @@ public class TrailMakingTaskEngine : PortraitModePanel
                     {
                         summaryData?.SaveIntermediateSummary();
 
-                        string screenshotScriptable = LogManager.GetBinaryFileWritePath(screenshotLogIndex++, "Screenshot", ".png");
-                        _ = StartCoroutine(SaveScreenshot(screenshotScriptable));
+                        string screenshotPath = LogManager.GetBinaryFileWritePath(screenshotLogIndex++, "Screenshot", ".png");
+                        _ = StartCoroutine(SaveScreenshot(screenshotPath));
 
                         haveSoftStopped = true;
                     }
@@ -436,14 +436,14 @@ public class TrailMakingTaskEngine : PortraitModePanel
         {
             Vector2Int lastPoint = new Vector2Int(0, 0);
             float minSqrDistance = float.MaxValue;
-            foreach (var t in currentPath)
+            foreach (var point in currentPath)
             {
-                float dx = t.x - x;
-                float dy = t.y - y;
+                float dx = point.x - x;
+                float dy = point.y - y;
                 float sqrDistance = dx * dx + dy * dy;
                 if (minSqrDistance > sqrDistance)
                 {
-                    lastPoint = t;
+                    lastPoint = point;
                     minSqrDistance = sqrDistance;
                 }
             }
@@ -1100,8 +1100,7 @@ public class TrailMakingTaskEngine : PortraitModePanel
         bool hasEventLogFile = eventLog != null;
 
         // A null grid type gives the instructions layout, with no circles.
-        const string defaultGridType = null;
-        string gridType = defaultGridType;
+        string gridType = null;
 
         switch (baseStageInfo)
         {
@@ -1226,8 +1225,8 @@ public class TrailMakingTaskEngine : PortraitModePanel
                 // Update.
                 advanceAfterScreenshot = true;
 
-                string screenshotFinished = LogManager.GetBinaryFileWritePath(screenshotLogIndex++, "Screenshot", ".png");
-                _ = StartCoroutine(SaveScreenshot(screenshotFinished));
+                string screenshotPath = LogManager.GetBinaryFileWritePath(screenshotLogIndex++, "Screenshot", ".png");
+                _ = StartCoroutine(SaveScreenshot(screenshotPath));
                 break;
 
             default:
@@ -1321,15 +1320,15 @@ public class TrailMakingTaskEngine : PortraitModePanel
             Vector2 p1 = firstCircle.position * imageSize;
             Vector2 p2 = secondCircle.position * imageSize;
 
-            Vector2Int v2i1 = new Vector2Int(Mathf.RoundToInt(p1.x), Mathf.RoundToInt(p1.y));
-            Vector2Int v2i2 = new Vector2Int(Mathf.RoundToInt(p2.x), Mathf.RoundToInt(p2.y));
+            Vector2Int firstPixel = new Vector2Int(Mathf.RoundToInt(p1.x), Mathf.RoundToInt(p1.y));
+            Vector2Int secondPixel = new Vector2Int(Mathf.RoundToInt(p2.x), Mathf.RoundToInt(p2.y));
 
             // Dash length is 2% of the image width. On 1000 pixels that gives 20 pixel dashes and
             // gaps of about 6.7 pixels.
             float dashSize = imageSize.x / 50;
             float gapSize = dashSize / 3;
 
-            drawingImageClient.DrawDottedLine(v2i1, v2i2, Color.gray, dashSize, gapSize);
+            drawingImageClient.DrawDottedLine(firstPixel, secondPixel, Color.gray, dashSize, gapSize);
 
             firstCircleIndex++;
             secondCircleIndex++;

@@ -38,7 +38,7 @@ namespace Stimuli
             typeof(FixedStimulusDuration),
             typeof(FixedSimpleStimulusDuration),
             typeof(RovingStimulusDuration))]
-        public ISimulusDuration Duration { get; set; }
+        public IStimulusDuration Duration { get; set; }
 
         public override float[] Render(bool target, string item, Random random, out int channels)
         {

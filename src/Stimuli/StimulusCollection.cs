@@ -61,11 +61,11 @@ namespace Stimuli
         /// Does nothing unless this collection's parent is an AssessmentInfo; the phase is then
         /// forwarded to the parent rather than handled here.
         /// </summary>
-        public void InitiatePhase(GenerationPhase trial)
+        public void InitiatePhase(GenerationPhase phase)
         {
             if (GetParent() is AssessmentInfo assessmentInfo)
             {
-                assessmentInfo.InitiatePhase(trial);
+                assessmentInfo.InitiatePhase(phase);
             }
         }
 

@@ -14,12 +14,12 @@ namespace Stimuli
     [DoubleFieldDisplay("BaseMajorFactor", "Base Major Factor", 2.0, 1.0, 100000.0, "")]
     [DoubleFieldDisplay("StepsToMajorFactor", "Steps To Major Factor", 10.0, 1.0, 10000.0, "")]
     [DoubleFieldDisplay("BaseStepSize", "Base Step Size", 2.0, 0.0, 10000.0, "ms")]
-    public class ControlledStimulusDuration : ControlledDoubleProperty, ISimulusDuration
+    public class ControlledStimulusDuration : ControlledDoubleProperty, IStimulusDuration
     {
         /// <summary>
         /// Converts milliseconds to seconds, e.g. 500 ms gives 0.5.
         /// </summary>
-        double ISimulusDuration.GetStimulusDuration(bool target)
+        double IStimulusDuration.GetStimulusDuration(bool target)
         {
             return 0.001 * this.GetValue(target);
         }
@@ -37,9 +37,9 @@ namespace Stimuli
     [DoubleFieldDisplay("BaseMajorFactor", "Base Major Factor", 2.0, 1.0, 100000.0, "")]
     [DoubleFieldDisplay("StepsToMajorFactor", "Steps To Major Factor", 10.0, 1.0, 10000.0, "")]
     [DoubleFieldDisplay("BaseStepSize", "Base Step Size", 2.0, 0.0, 10000.0, "ms")]
-    public class ControlledSimpleStimulusDuration : ControlledSimpleDoubleProperty, ISimulusDuration
+    public class ControlledSimpleStimulusDuration : ControlledSimpleDoubleProperty, IStimulusDuration
     {
-        double ISimulusDuration.GetStimulusDuration(bool target)
+        double IStimulusDuration.GetStimulusDuration(bool target)
         {
             return 0.001 * this.GetValue();
         }
@@ -50,9 +50,9 @@ namespace Stimuli
     /// </summary>
     [DoubleFieldDisplay("Value", "Duration", 1000.0, 0.0, 10000.0, "ms")]
     [DoubleFieldDisplay("StandardValue", "Standard Duration", 1000.0, 0.0, 10000.0, "ms")]
-    public class FixedStimulusDuration : SimpleDoubleValueStore, ISimulusDuration
+    public class FixedStimulusDuration : SimpleDoubleValueStore, IStimulusDuration
     {
-        double ISimulusDuration.GetStimulusDuration(bool target)
+        double IStimulusDuration.GetStimulusDuration(bool target)
         {
             return 0.001 * this.GetValue(target);
         }
@@ -62,9 +62,9 @@ namespace Stimuli
     /// Single fixed duration; the target flag is ignored.
     /// </summary>
     [DoubleFieldDisplay("Value", "Duration", 1000.0, 0.0, 10000.0, "ms")]
-    public class FixedSimpleStimulusDuration : SimpleValueStore<double>, ISimulusDuration
+    public class FixedSimpleStimulusDuration : SimpleValueStore<double>, IStimulusDuration
     {
-        double ISimulusDuration.GetStimulusDuration(bool target)
+        double IStimulusDuration.GetStimulusDuration(bool target)
         {
             return 0.001 * this.Value;
         }
@@ -80,12 +80,12 @@ namespace Stimuli
     [DoubleFieldDisplay("CentralValue", "Duration Central Value", 1000.0, 0.0, 10000.0, "ms")]
     [DoubleFieldDisplay("RovingRadius", "Duration Roving Radius", 500.0, 0.0, 10000.0, "ms")]
     [DoubleFieldDisplay("RovingRadialFactor", "Duration Roving Radial Factor", 2.0, 1.0, 100000.0, "")]
-    public class RovingStimulusDuration : RandomizingDoubleProperty, ISimulusDuration
+    public class RovingStimulusDuration : RandomizingDoubleProperty, IStimulusDuration
     {
         /// <summary>
         /// Returns the current randomized value in seconds, e.g. 1000 ms gives 1.0.
         /// </summary>
-        double ISimulusDuration.GetStimulusDuration(bool target)
+        double IStimulusDuration.GetStimulusDuration(bool target)
         {
             return 0.001 * this.DoubleValue;
         }

@@ -77,7 +77,7 @@ namespace Stimuli
         LeftRight = 1
     }
 
-    public interface ISimulusDuration
+    public interface IStimulusDuration
     {
         double GetStimulusDuration(bool target); // seconds
     }

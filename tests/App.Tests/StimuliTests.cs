@@ -122,7 +122,7 @@ namespace App.Tests
         [InlineData(typeof(RovingStimulusDuration), 0.3, 0.3)]
         public void J23_DurationsInSeconds(Type type, double target, double standard)
         {
-            ISimulusDuration duration = Edit<ISimulusDuration>(Activator.CreateInstance(type),
+            IStimulusDuration duration = Edit<IStimulusDuration>(Activator.CreateInstance(type),
                 "Standard Duration", "300", "Duration", "200", "Duration Upper Bound", "300");
             Assert.Equal(target, duration.GetStimulusDuration(true), 6);
             Assert.Equal(standard, duration.GetStimulusDuration(false), 6);
